@@ -1,0 +1,10 @@
+/*
+ * Contract for any type exposing a parameterless Clear method.
+ */
+namespace UGCFramework
+{
+    public interface IReference
+    {
+        void Clear();
+    }
+}
