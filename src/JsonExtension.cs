@@ -1,8 +1,9 @@
 using LitJson;
+using Utils;
 
 public static class JsonExtension {
     public static string TryGetString(this JsonData self, string key, string defaultValue = "") {
-        if (self == null || !self.Contains(key))
+        if (self == null || !self.ContainsKey(key))
             return defaultValue;
 
         if (self[key] != null)
@@ -65,5 +66,9 @@ public static class JsonExtension {
 
     public static bool TryGetBool(this JsonData self, string key) {
         return self.TryGetString(key, "0").Equals("1");
+    }
+
+    public static JsonData MatchJsonDataByKey(this JsonData self, string value, string key) {
+        return JsonUtils.MatchJsonDataByKey(self, value, key);
     }
 }

@@ -73,7 +73,8 @@ public static class StringUtils
     #region IsIlligal
     public static bool IsIlligal(string str)
     {
-        return false;
+        string words = Managers.AssetManager.Instance.GetCommonTextByPath(ConstantUtils.IllegalConfigName);
+        return new CtentCheck(new WordsLib(words.Split('|')), str).FindSensitiveWords().Count > 0;
     }
     #endregion
 }

@@ -19,6 +19,8 @@ namespace Utils
 
         private const string _prikey = "YOUR_PRIVATE_KEY";
 
+        public const string url = "https://" + NetConstant.HostAdrs + "/api/";
+
         public static bool IsNetworkConnecting()
         {
             return Application.internetReachability != NetworkReachability.NotReachable;
