@@ -46,7 +46,8 @@ namespace UnityEngine
         public static void Tick(float deltaTime)
         {
             Time.Advance(deltaTime);
-            while (s_posts.TryDequeue(out var a))
+            // Only what was posted before this frame: work posted now runs next frame.
+            for (int n = s_posts.Count; n > 0 && s_posts.TryDequeue(out var a); n--)
             {
                 try { a(); } catch (Exception e) { Debug.LogException(e); }
             }
