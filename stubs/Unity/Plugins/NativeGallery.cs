@@ -29,7 +29,7 @@ public static class NativeGallery
     public static Permission GetImageFromGallery(MediaPickCallback callback, string title = "", string mime = "image/*")
     {
         string path = HostPickedImagePath;
-        Debug.Log("gallery: picked " + (path ?? "nothing"));
+        EngineHost.WriteLog("gallery: picked " + (path ?? "nothing"));
         EngineHost.Post(() => callback?.Invoke(path));
         return Permission.Granted;
     }

@@ -45,21 +45,21 @@ namespace Unity.Notifications.Android
         {
             Channels.RemoveAll(c => c.Id == channel.Id);
             Channels.Add(channel);
-            Debug.Log($"notification channel: {channel.Id} ({channel.Name}, {channel.Importance})");
+            EngineHost.WriteLog($"notification channel: {channel.Id} ({channel.Name}, {channel.Importance})");
         }
 
         public static int SendNotification(AndroidNotification notification, string channelId)
         {
             int id = ++_nextId;
             Scheduled.Add((id, channelId, notification));
-            Debug.Log($"notification {id} on {channelId} at {notification.FireTime:yyyy-MM-dd HH:mm}: {notification.Title} - {notification.Text}");
+            EngineHost.WriteLog($"notification {id} on {channelId} at {notification.FireTime:yyyy-MM-dd HH:mm}: {notification.Title} - {notification.Text}");
             return id;
         }
 
         public static void CancelAllNotifications()
         {
             Scheduled.Clear();
-            Debug.Log("notifications: all cancelled");
+            EngineHost.WriteLog("notifications: all cancelled");
         }
     }
 }

@@ -25,12 +25,12 @@ public class UniWebView : MonoBehaviour
     public void Load(string url, bool skipEncoding = false, string readAccessURL = null)
     {
         Url = url;
-        Debug.Log("web view: " + url);
+        EngineHost.WriteLog("web view: " + url);
     }
 
     public void Reload()
     {
-        Debug.Log("web view: " + Url);
+        EngineHost.WriteLog("web view: " + Url);
     }
 
     // `edge` is the UniWebViewTransitionEdge the game declares.

@@ -85,7 +85,7 @@ namespace UnityEngine
         {
             string call = $"{target.className}.{method}({string.Join(", ", (args ?? Array.Empty<object>()).Select(Show))})";
             Calls.Add(call);
-            Debug.Log("java: " + call);
+            EngineHost.WriteLog("java: " + call);
             return Answer(target, method, args ?? Array.Empty<object>());
         }
 

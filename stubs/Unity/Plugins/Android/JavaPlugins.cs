@@ -2,6 +2,7 @@
 // video, splash, full-screen, banner, floating ads), its tools plug-in (MainTools: channel, analytics, installs,
 // app checks), QQ and WeChat sign-in, and com.unity3d.player.UnityPlayer. Ads load and finish at once, sign-in
 // returns this phone's user; answers go back through SendMessage on a later frame, as the plug-ins do.
+// Other calls (analytics, installs, app launches, the share class) are only recorded (JavaSide.Calls).
 using System.Collections.Generic;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -17,11 +18,6 @@ namespace UnityEngine
 
         private static object Answer(AndroidJavaObject target, string method, object[] args)
         {
-            if (method.IndexOf("Share", System.StringComparison.OrdinalIgnoreCase) >= 0)
-            {
-                Debug.Log("share: " + method);
-                return true;
-            }
             switch (target.className)
             {
                 case "com.unity3d.player.UnityPlayer":
