@@ -21,13 +21,19 @@ namespace UnityEngine.EventSystems
             return true;
         }
 
-        // Press on `from`, move in steps to `to` (begin drag past the threshold, drag), release over `to`.
+        // Press on `from`, move to `to` (begin drag past the threshold, drag in steps), release over `to`.
         public static bool Drag(GameObject from, GameObject to)
         {
             if (!Reachable(from) || to == null)
                 return false;
             var e = Press(from);
-            Vector2 start = e.position, end = to.transform.position;
+            Vector2 start = e.position, end = to.transform.position, way = end - start;
+            // As a finger: the drag begins just past the threshold, then moves on in steps.
+            if (way.magnitude > DragThreshold)
+            {
+                start += way * (DragThreshold / way.magnitude);
+                Move(e, start, from);
+            }
             for (var i = 1; i <= DragSteps; i++)
                 Move(e, start + (end - start) * ((float)i / DragSteps), i == DragSteps ? to : from);
             Release(e, to);
