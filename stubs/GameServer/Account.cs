@@ -60,7 +60,12 @@ namespace GameServer
                 ["advertisement/index"] = c => new JsonArray(new JsonObject { ["ad_type"] = "toutiao" }),
                 ["sms/index"] = Sms,
                 ["user/phone"] = BindPhone,
-                ["user/wechat"] = c => Bind(c, p => { p.WxOpenid = c.Str("openid"); p.WxNickname = c.Opt("wx_nickname"); p.WxUnionid = c.Opt("wx_unionid"); }),
+                ["user/wechat"] = c => Bind(c, p =>
+                {
+                    p.WxOpenid = ByWx(c.Str("openid")) is Player o && o != p ? throw new Refusal(400, "该微信已绑定其他账号") : c.Str("openid");
+                    p.WxNickname = c.Opt("wx_nickname");
+                    p.WxUnionid = c.Opt("wx_unionid");
+                }),
                 ["user/qq"] = c => Bind(c, p => { p.QqOpenid = c.Str("openid"); p.QqNickname = c.Opt("qq_nickname"); }),
                 ["user/alipay"] = c => Bind(c, p => { p.AliAccount = c.Str("ali_account"); p.AliNickname = c.Str("ali_nickname"); }),
                 ["user/nickname"] = c => Bind(c, p => p.Nickname = c.Str("nickname")),
@@ -223,6 +228,8 @@ namespace GameServer
                 ["fullScreenAd"] = new JsonObject { ["task"] = 30, ["lottery"] = 30 },
                 ["gifts"] = new JsonArray(p.Gifts.Select(g => (JsonNode)new JsonObject { ["giftId"] = g.Id, ["type"] = g.Type, ["giftNum"] = g.Num }).ToArray()),
                 ["uTimes"] = 20,
+                ["channelRevenueToday"] = p.Channel ? Earned(p, Day()) : 0,
+                ["channelRevenue"] = p.Channel ? p.Division : 0,
             };
         }
 

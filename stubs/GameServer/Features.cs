@@ -478,6 +478,7 @@ namespace GameServer
             }
             var p = NewPlayer(null, teacher.Uid);
             p.Imei = form.GetValueOrDefault("imei") ?? "";
+            p.LastSeen = 0;
             return "已接受 " + teacher.Nickname + " 的邀请，新账号 " + p.Uid;
         }
     }

@@ -4,7 +4,8 @@
 // Settings: GAME_SERVER_PORT (default a free port), GAME_SERVER_ISCHECK (review mode, default 0),
 // GAME_SERVER_VERSION (newest client version, default 1.0.20: no update offered; a newer build
 // number offers an optional update, a newer major or minor number a forced one),
-// GAME_DATA_PATH (the Assets folder; default: found upward like the game does).
+// GAME_DATA_PATH (the Assets folder; default: found upward like the game does), GAME_SERVER_STATE
+// (a file that keeps the players across runs, so a second start finds the same player; default none).
 // SMS codes: sms/index makes a random 4-digit code, prints it on the console ("[server] SMS code
 // for <phone>: <code>") and hands it to the client as `salt`, as the client compares against it.
 using System;
@@ -51,12 +52,17 @@ namespace GameServer
         }
 
         /// <summary>Starts the server; arguments left null come from the settings (environment variables).</summary>
-        public static StandInServer Start(int? port = null, int? isCheck = null, string version = null, string dataPath = null)
+        public static StandInServer Start(int? port = null, int? isCheck = null, string version = null, string dataPath = null, string stateFile = null)
         {
             int p = port ?? (int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out var ep) ? ep : FreePort());
             int c = isCheck ?? (int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_ISCHECK"), out var ec) ? ec : 0);
             string v = version ?? Environment.GetEnvironmentVariable("GAME_SERVER_VERSION");
             var server = new StandInServer(p, c, string.IsNullOrEmpty(v) ? ClientVersion : v, dataPath ?? FindAssets());
+            server.Load(stateFile ?? Environment.GetEnvironmentVariable("GAME_SERVER_STATE"));
+            if (server.ConfigFiles().Length == 0)
+            {
+                server.Log("no config files under " + server.ConfigDir + " (set GAME_DATA_PATH)");
+            }
             server._listener.Start();
             Task.Run(server.Serve);
             return server;
@@ -160,6 +166,7 @@ namespace GameServer
                 {
                     call.Player.LastSeen = Now;
                 }
+                Save();
                 if (call.Message != null)
                 {
                     reply["message"] = call.Message;
