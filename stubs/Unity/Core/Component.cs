@@ -147,12 +147,13 @@ namespace UnityEngine
         {
             bool now = go.activeInHierarchy;
             if (now == wasActive) { return; }
-            Walk(go, now);
+            Walk(go, now, true);
         }
 
-        static void Walk(GameObject go, bool activate)
+        // The first object is walked whatever its own flag (SetActive(false) has just cleared it).
+        internal static void Walk(GameObject go, bool activate, bool first)
         {
-            if (!go._activeSelf || go._dead) { return; }
+            if ((!go._activeSelf && !first) || go._dead) { return; }
             foreach (var c in go._components.ToArray())
             {
                 if (c is not MonoBehaviour mb) { continue; }
@@ -163,7 +164,7 @@ namespace UnityEngine
                     Coroutine.StopAll(mb);
                 }
             }
-            foreach (var ch in go.transform._children.ToArray()) { Walk(ch._go, activate); }
+            foreach (var ch in go.transform._children.ToArray()) { Walk(ch._go, activate, false); }
         }
     }
 }

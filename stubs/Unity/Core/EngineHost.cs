@@ -78,6 +78,19 @@ namespace UnityEngine
             }
         }
 
+        // Builds a scene object carrying componentType, filled like a prefab placeholder (see Placeholder.cs) with the
+        // view file at viewFile (a path; null for none), put under parent and woken. Returns the component.
+        public static Component CreateObject(Type componentType, string viewFile = null, Transform parent = null)
+        {
+            System.Text.Json.JsonElement? spec = null;
+            if (viewFile is not null)
+            {
+                using var doc = System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(viewFile));
+                spec = doc.RootElement.Clone();
+            }
+            return Placeholder.Build(componentType, componentType.Name, spec, false, parent).GetComponent(componentType);
+        }
+
         // Destroys every object and clears the engine's state (tests start from nothing).
         public static void Reset()
         {
@@ -122,8 +135,7 @@ namespace UnityEngine
         {
             if (obj is GameObject g)
             {
-                bool active = g.activeInHierarchy;
-                if (active) { g._activeSelf = false; Life.HierarchyChanged(g, true); g._activeSelf = true; }
+                if (g.activeInHierarchy) { Life.Walk(g, false, true); }
                 Gone(g);
                 g.transform.Detach();
             }
