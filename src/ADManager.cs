@@ -614,7 +614,7 @@ public class ADManager : MonoBehaviour
     /// <param name="width"></param>
     /// <param name="height"></param>
     /// <param name="isup"></param>
-    public void SetAdRect(int x, int y, int width, int height, bool isup)
+    public void SetAdRect(int x, int y, int width, int height, bool isup = true)
     {
         if (nbObj != null)
         {
@@ -686,7 +686,7 @@ public class ADManager : MonoBehaviour
     /// <summary>
     /// 加载横幅插屏
     /// </summary>
-    public void LoadBanner(int width)
+    public void LoadBanner(int width = 0)
     {
         if (nbObj != null)
         {
@@ -709,7 +709,7 @@ public class ADManager : MonoBehaviour
     /// <param name="y"></param>
     /// <param name="width"></param>
     /// <param name="height"></param>
-    public void SetBannerRect(int x, int y, int width, int height, bool isup)
+    public void SetBannerRect(int x, int y, int width, int height, bool isup = true)
     {
         if (nbObj != null)
         {

@@ -35,7 +35,7 @@ public class AnnounceUI : BaseUIForm
             ClosePointer(false);
         };
     }
-    public void SetProperties(AnnounceStatu statu,string ac,string title,int AutoCloseTime)
+    public void SetProperties(AnnounceStatu statu,string ac,string title = "",int AutoCloseTime = 0)
     {
         _curStatu = statu;
         _txtButton.text = _curStatu == AnnounceStatu.Announce ? BtnAnnounceText : BtnMaintainText;

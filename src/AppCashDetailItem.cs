@@ -1,6 +1,7 @@
 using UIGF;
 using UnityEngine;
 using UnityEngine.UI;
+using Utils;
 
 public class AppCashDetailItem : MonoBehaviour
 {

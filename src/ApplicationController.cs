@@ -122,9 +122,9 @@ public class ApplicationController : MonoBehaviour
         paramHeart["uid"] = uid;
         _heartInterval = interval > 5 ? interval : 20;
         _coinInterval = interval > 5 ? interval : 20;
-        NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/heart", NetworkUtils.GetParamSrc(paramHeart), HeartCallback, isShowConn: false, offline: CoinCallback);
+        NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/heart", NetworkUtils.GetParamSrc(paramHeart), HeartCallback, isPrevent: false, requestFailCallback: CoinCallback);
         PmdCallback = false;
-        NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/medal", NetworkUtils.GetParamSrc("uid", UserInfoModel.Instance.UserId), PMDRequestCallback, isShowConn: true);
+        NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/medal", NetworkUtils.GetParamSrc("uid", UserInfoModel.Instance.UserId), PMDRequestCallback, isPrevent: true);
     }
     void PMDRequestCallback(UnityWebRequest uwr)
     {
@@ -255,7 +255,7 @@ public class ApplicationController : MonoBehaviour
             if (_heartT >= _heartInterval)
             {
                 _heartT = 0;
-                NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/heart", NetworkUtils.GetParamSrc(paramHeart), HeartCallback, isShowConn: false);
+                NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/heart", NetworkUtils.GetParamSrc(paramHeart), HeartCallback, isPrevent: false);
             }
         }
         if (IsStartHeart)
@@ -265,7 +265,7 @@ public class ApplicationController : MonoBehaviour
             {
                 _coinT = 0;
                 coinDict["coin"] = UserInfoModel.Instance.CurCoins;
-                NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/updateCoin", NetworkUtils.GetParamSrc(coinDict), CoinCallback, isShowConn: false);
+                NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/updateCoin", NetworkUtils.GetParamSrc(coinDict), CoinCallback, isPrevent: false);
             }
         }
     }
@@ -323,7 +323,7 @@ public class ApplicationController : MonoBehaviour
         Dictionary<string, string> paramObj = new Dictionary<string, string>();
         paramObj.Add("device", ChannelUtils.GetPlatformString());
         paramObj.Add("version", "1.0.20");
-        NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/version", NetworkUtils.GetParamSrc(paramObj), VersionCheckResult, isShowConn: true);
+        NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/version", NetworkUtils.GetParamSrc(paramObj), VersionCheckResult, isPrevent: true);
     }
 
     void VersionCheckResult(UnityWebRequest uwr)
@@ -408,7 +408,7 @@ public class ApplicationController : MonoBehaviour
     }
     void RequestCheckConfVersion()
     {
-        NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/resVersion", NetworkUtils.GetParamSrc(new Dictionary<string, string>()), ConfCallback, isShowConn: true, offline: (_)=>
+        NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/resVersion", NetworkUtils.GetParamSrc(new Dictionary<string, string>()), ConfCallback, isPrevent: true, requestFailCallback: (_)=>
         {
             TempOffline();
         });
@@ -461,7 +461,7 @@ public class ApplicationController : MonoBehaviour
                 Dictionary<string, string> paramObj = new Dictionary<string, string>();
                 paramObj.Add("uid", UserInfoModel.Instance.UserId);
                 paramObj = StartUIs.AddExtraParams(paramObj);
-                NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/login", NetworkUtils.GetParamSrc(paramObj), LoginCallback, isShowConn: true);
+                NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/login", NetworkUtils.GetParamSrc(paramObj), LoginCallback, isPrevent: true);
             }
             RedEnvelopUIs.IsInHonor = false;
         }
@@ -490,7 +490,7 @@ public class ApplicationController : MonoBehaviour
     {
         if (isDouble)
         {
-            NetworkUtils.SendHttpPostRequest("https://api.game.example/api/coin/offlineEarning", NetworkUtils.GetParamSrc("uid", UserInfoModel.Instance.UserId), OfflineDoubleCall, isShowConn: true);
+            NetworkUtils.SendHttpPostRequest("https://api.game.example/api/coin/offlineEarning", NetworkUtils.GetParamSrc("uid", UserInfoModel.Instance.UserId), OfflineDoubleCall, isPrevent: true);
 
         }
         else

@@ -55,7 +55,7 @@ public class BindPhoneUIs : BaseUIForm
         StartCoroutine(ResumeTime());
     }
 
-    public void SetProperties(int way,System.Action<UnityWebRequest> action)
+    public void SetProperties(int way,System.Action<UnityWebRequest> action = null)
     {
         _traPanel.gameObject.SetActive(true);
         var seq = DOTween.Sequence();

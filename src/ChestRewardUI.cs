@@ -158,7 +158,7 @@ public class ChestRewardUI : BaseUIForm
         _btnVideo.SetActive(true);
     }
 
-    public void SetProperties(int rewardType, string count, bool isMayDouble, bool isJump, bool isMayTrible, Action<bool> _callback)
+    public void SetProperties(int rewardType, string count, bool isMayDouble, bool isJump, bool isMayTrible, Action<bool> _callback = null)
     {
         _doubleCallback = _callback;
         _objRDDiamond.SetActive(rewardType == RewardType_Diamond);

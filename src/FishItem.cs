@@ -315,7 +315,7 @@ public class FishItem : MonoBehaviour
     /// endTime 1000 and beginTime 400 give 600, while beginTime 0 at time 700 gives 300. The cash
     /// value is cut to an int.
     /// </summary>
-    public void SetData(FishModel itemModel, FishItemType itemType, long endTime, float cash, long beginTime, DigitTypeReward digitType)
+    public void SetData(FishModel itemModel, FishItemType itemType, long endTime, float cash, long beginTime = 0, DigitTypeReward digitType = DigitTypeReward.Diamond)
     {
         if (beginTime <= 0)
         {
@@ -350,7 +350,7 @@ public class FishItem : MonoBehaviour
     /// Preview only: it changes images, alpha and the normal sprite, and never reads or changes
     /// _itemModel.
     /// </summary>
-    public void SetTmpView(float alpha,int level,bool isBonus)
+    public void SetTmpView(float alpha,int level,bool isBonus = false)
     {
         _imgFishBonus.gameObject.SetActive(isBonus);
         _imgFishNormal.gameObject.SetActive(!isBonus);

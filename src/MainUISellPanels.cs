@@ -1,4 +1,5 @@
 using DG.Tweening;
+using Utils;
 using UIGF;
 using UnityEngine;
 using UnityEngine.UI;

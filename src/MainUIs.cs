@@ -467,7 +467,7 @@ public class MainUIs : BaseUIForm
             var item = Instantiate(_prefMainItem, _itemPanel);
             item.name = "" + i;
 
-            item.SetData(_lstCurFishModels[i]);
+            item.SetData(_lstCurFishModels[i], FishItemType.Game);
             item.transform.position = _itemPosList[i].position;
             UGUIEventListenerWithDrag.Get(item.gameObject, i).onDownWithIndex = ItemOnDown;
             UGUIEventListenerWithDrag.Get(item.gameObject).onUpWithIndex = ItemOnUp;
@@ -944,7 +944,7 @@ public class MainUIs : BaseUIForm
             if (NetworkUtils.ValidateResponse(ref jd))
             {
 				TipsManager.Instance.OpenTips("已获得免费金币");
-                UserInfoModel.Instance.AddCoins(GameMainManager.Instance.GetFishCurMaxOrigiPrice().TrimFloat());
+                UserInfoModel.Instance.AddCoins(GameMainManager.Instance.GetFishCurMaxOrigiPrice(true).TrimFloat());
 			}
 		}
         catch (System.Exception e)
@@ -1293,7 +1293,7 @@ public class MainUIs : BaseUIForm
                     }
                     else
                     {
-                        UIManager.Instance.OpenUiForm<RewardGetUI2s>().SetUIProperties(RewardUIType.Combine_Failed, "0");
+                        UIManager.Instance.OpenUiForm<RewardGetUI2s>().SetUIProperties(RewardUIType.Combine_Failed, "0", 0, false);
                         _lstAllItems[id2].Clear();
                     }
                 }

@@ -35,7 +35,7 @@ public class ScrollRectPaged : ScrollRect
         base.Start();
     }
 
-    public void SetActions(Action nextPageAction, Action<bool> onDragAction)
+    public void SetActions(Action nextPageAction, Action<bool> onDragAction = null)
     {
         SendMessageGetList = nextPageAction;
         ScrollOnDragAction = onDragAction;

@@ -7,6 +7,7 @@ using Unity.Notifications.Android;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
+using UIGF;
 using Utils;
 using WXWelvaBex;
 using Debug = UnityEngine.Debug;

@@ -99,7 +99,7 @@ public class UGUIEventListener : EventTrigger
 
         return listener;
     }
-    public static UGUIEventListener Get(GameObject go,bool ClickAnimation)
+    public static UGUIEventListener Get(GameObject go,bool isPointClick)
     {
         UGUIEventListener listener = go.GetComponent<UGUIEventListener>();
 
@@ -109,9 +109,9 @@ public class UGUIEventListener : EventTrigger
         }
 
         // Only turns the effect on; passing false leaves any earlier setting as it is.
-        if (ClickAnimation)
+        if (isPointClick)
         {
-            listener.IsClickAnimate = ClickAnimation;
+            listener.IsClickAnimate = isPointClick;
         }
             
         return listener;

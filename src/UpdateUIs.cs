@@ -77,7 +77,7 @@ public class UpdateUIs : UIGF.BaseUIForm
             IsClickNext = true;
         }
     }
-    public void SetProperties(bool isForce, string url, string note, Action callback, string version, string officialNet, bool isAutoExit) {
+    public void SetProperties(bool isForce, string url, string note, Action callback, string version, string officialNet, bool isAutoExit = false) {
         _officialUrl = officialNet;
         DownloadUrl = url;
         _consumeRunAction = callback;

@@ -14,6 +14,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using Utils;
 
 namespace UIGF
 {
