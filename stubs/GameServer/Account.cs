@@ -120,22 +120,26 @@ namespace GameServer
             }
             else if (c.Opt("wx_openid").Length > 0)
             {
-                p = ByWx(c.Opt("wx_openid"));
-                if (c.Opt("phone").Length > 0)
+                string phone = c.Opt("phone");
+                p = ByWx(c.Opt("wx_openid")) ?? (phone.Length > 0 ? ByPhone(phone) : null);
+                if (phone.Length > 0)
                 {
                     CheckCode(c);
-                    p ??= ByPhone(c.Opt("phone"));
                 }
                 else if (p == null || p.Phone.Length == 0)
                 {
                     throw new Refusal(400, "请先绑定手机号");
                 }
-                p ??= NewPlayer(c);
+                if (p == null)
+                {
+                    p = NewPlayer(c);
+                    p.Nickname = c.Opt("nickname").Length > 0 ? c.Opt("nickname") : p.Nickname;
+                    p.Avatar = c.Opt("avatar").Length > 0 ? c.Opt("avatar") : p.Avatar;
+                }
+                p.Phone = phone.Length > 0 ? phone : p.Phone;
                 p.WxOpenid = c.Opt("wx_openid");
                 p.WxUnionid = c.Opt("wx_unionid");
-                p.WxNickname = p.Nickname = c.Opt("nickname").Length > 0 ? c.Opt("nickname") : p.Nickname;
-                p.Avatar = c.Opt("avatar").Length > 0 ? c.Opt("avatar") : p.Avatar;
-                p.Phone = c.Opt("phone").Length > 0 ? c.Opt("phone") : p.Phone;
+                p.WxNickname = c.Opt("nickname");
             }
             else if (c.Opt("phone").Length > 0)
             {

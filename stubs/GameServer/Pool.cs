@@ -174,7 +174,7 @@ namespace GameServer
                     }
                 }
             }
-            if (bonus < 0 && p.Pool.Count < PoolSize - 1 && _random.NextDouble() < GiftChance)
+            if (bonus < 0 && p.Pool.Count + p.Gifts.Count < PoolSize && _random.NextDouble() < GiftChance)
             {
                 var gift = new Gift { Id = "g" + (++p.NextGift), Type = _random.Next(1, 3) };
                 gift.Num = gift.Type == 1 ? Math.Max(1, p.Upper - 4) : 20;
@@ -220,10 +220,6 @@ namespace GameServer
             }
             fish.Level = I(FishRow(fish.Level + 1), "LV");
             p.Meeting = null;
-            if (fish.Level > p.Upper)
-            {
-                p.Upper = fish.Level;
-            }
             return null;
         }
 
