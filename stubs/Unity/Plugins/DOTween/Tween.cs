@@ -319,6 +319,10 @@ namespace DG.Tweening
                         if (t.backwards && t.elapsed <= 0f)
                         {
                             t.playing = false;
+                            if (t.autoKill)
+                            {
+                                t.Kill(false);
+                            }
                         }
                     }
                 }
