@@ -202,7 +202,7 @@ namespace DG.Tweening
         private readonly List<(float At, Tween Child, TweenCallback Callback)> _items = new List<(float, Tween, TweenCallback)>();
         private float _lastAt;
 
-        public Sequence()
+        internal Sequence()
         {
             ease = Ease.Linear;
         }
