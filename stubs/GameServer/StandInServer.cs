@@ -8,6 +8,7 @@
 // (a file that keeps the players across runs, so a second start finds the same player; default none).
 // SMS codes: sms/index makes a random 4-digit code, prints it on the console ("[server] SMS code
 // for <phone>: <code>") and hands it to the client as `salt`, as the client compares against it.
+// Refusals answer code 400 (missing or bad field), 401 (unknown uid) or 403 (a game rule), with a message.
 using System;
 using System.Collections.Generic;
 using System.IO;
