@@ -47,14 +47,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1 : 0;
-        public event Action<AsyncOperation> completed;
-
-        internal void Finish()
-        {
-            isDone = true;
-            completed?.Invoke(this);
-        }
     }
 
     public sealed class Coroutine : YieldInstruction

@@ -15,8 +15,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
-        public static RenderTexture active { get; set; }
     }
 
     public enum TextureFormat
@@ -38,24 +36,15 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
-        public Color GetPixel(int x, int y) => _pixels[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)];
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < width && y < height) { _pixels[y * width + x] = color; }
-        }
-
-        public Color[] GetPixels() => Array.ConvertAll(_pixels, c => (Color)c);
-        public void SetPixels(Color[] colors) => _pixels = Array.ConvertAll(colors, c => (Color32)c);
-        public Color32[] GetPixels32() => (Color32[])_pixels.Clone();
         public void SetPixels32(Color32[] colors) => _pixels = (Color32[])colors.Clone();
         public void Apply() { }
 
         // Reads from the screen, which is never drawn here: the pixels read are blank.
         public void ReadPixels(Rect source, int destX, int destY)
         {
-            for (int y = 0; y < (int)source.height; y++)
+            for (int y = destY; y < destY + (int)source.height && y < height; y++)
             {
-                for (int x = 0; x < (int)source.width; x++) { SetPixel(destX + x, destY + y, Color.clear); }
+                for (int x = destX; x < destX + (int)source.width && x < width; x++) { _pixels[y * width + x] = default; }
             }
         }
 
@@ -269,33 +258,10 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 
-    public enum GradientMode
-    {
-        Blend,
-        Fixed
-    }
-
-    public struct GradientColorKey
-    {
-        public Color color;
-        public float time;
-        public GradientColorKey(Color col, float time) { color = col; this.time = time; }
-    }
-
+    // No script sets colour keys, so every gradient is Unity's default: white from end to end.
     public class Gradient
     {
-        public GradientColorKey[] colorKeys { get; set; } = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
-
-        public Color Evaluate(float time)
-        {
-            var k = colorKeys;
-            if (time <= k[0].time) { return k[0].color; }
-            for (int i = 1; i < k.Length; i++)
-            {
-                if (time <= k[i].time) { return Color.Lerp(k[i - 1].color, k[i].color, (time - k[i - 1].time) / (k[i].time - k[i - 1].time)); }
-            }
-            return k[k.Length - 1].color;
-        }
+        public Color Evaluate(float time) => Color.white;
     }
 
     public class TextAsset : Object
@@ -323,8 +289,7 @@ namespace UnityEngine
         public bool mute { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
+        // Nothing sounds here; a one-shot leaves no state.
         public void PlayOneShot(AudioClip clip) { }
     }
 
@@ -332,7 +297,6 @@ namespace UnityEngine
     {
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
     }
 }
 

@@ -48,12 +48,6 @@ namespace UnityEngine
         ReachableViaLocalAreaNetwork
     }
 
-    public enum RuntimePlatform
-    {
-        WindowsEditor = 7,
-        Android = 11
-    }
-
     public interface ILogger
     {
         bool logEnabled { get; set; }
@@ -70,12 +64,13 @@ namespace UnityEngine
 
         static void Write(string prefix, object message)
         {
-            if (unityLogger.logEnabled) { EngineHost.WriteLog(prefix + (message ?? "Null")); }
+            if (unityLogger.logEnabled || message is Exception) { EngineHost.WriteLog(prefix + (message ?? "Null")); }
         }
 
         public static void Log(object message) => Write("", message);
         public static void LogWarning(object message) => Write("[Warning] ", message);
         public static void LogError(object message) => Write("[Error] ", message);
+        // Exceptions show even with logging off, so a host always sees a failing script.
         public static void LogException(Exception exception) => Write("[Exception] ", exception);
     }
 
@@ -113,11 +108,8 @@ namespace UnityEngine
             }
         }
 
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static string version => "1.0.0";
         public static string productName => "FishGame";
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying => true;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         // URLs the game asked the system to open, in order (the host shows them).
         public static List<string> OpenedUrls { get; } = new List<string>();
@@ -171,12 +163,7 @@ namespace UnityEngine
                         var p = line.Split('\t', 3);
                         if (p.Length < 3) { continue; }
                         var v = Uri.UnescapeDataString(p[2]);
-                        s_values[Uri.UnescapeDataString(p[0])] = p[1] switch
-                        {
-                            "i" => int.Parse(v),
-                            "f" => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture),
-                            _ => v
-                        };
+                        s_values[Uri.UnescapeDataString(p[0])] = p[1] == "i" ? int.Parse(v) : v;
                     }
                 }
                 return s_values;
@@ -188,23 +175,10 @@ namespace UnityEngine
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
-
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key)) { Save(); }
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
 
         static void Set(string key, object value)
         {
@@ -217,9 +191,7 @@ namespace UnityEngine
             var lines = new List<string>();
             foreach (var kv in Values)
             {
-                string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-                var text = kv.Value is float f ? f.ToString("R", System.Globalization.CultureInfo.InvariantCulture) : kv.Value.ToString();
-                lines.Add(Uri.EscapeDataString(kv.Key) + "\t" + type + "\t" + Uri.EscapeDataString(text));
+                lines.Add(Uri.EscapeDataString(kv.Key) + (kv.Value is int ? "\ti\t" : "\ts\t") + Uri.EscapeDataString(kv.Value?.ToString() ?? ""));
             }
             File.WriteAllLines(FilePath, lines);
         }

@@ -15,7 +15,6 @@ namespace UnityEngine
         internal readonly List<KeyValuePair<string, string>> _fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) => _fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
 
         public byte[] data => Encoding.UTF8.GetBytes(Encode(_fields));
 
@@ -39,7 +38,6 @@ namespace UnityEngine.Networking
         internal byte[] _data;
         public byte[] data => _data;
         public string text => Encoding.UTF8.GetString(_data ?? Array.Empty<byte>());
-        public bool isDone { get; internal set; }
         public void Dispose() { }
     }
 
@@ -49,41 +47,34 @@ namespace UnityEngine.Networking
 
     public sealed class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient s_http = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = Timeout.InfiniteTimeSpan };
         readonly Dictionary<string, string> _headers = new Dictionary<string, string>();
+        readonly string _url;
+        string _method = "GET";
         byte[] _body;
         string _contentType;
         UnityWebRequestAsyncOperation _op;
+        long _code;
 
-        public UnityWebRequest(string url) : this(url, "GET") { }
+        public UnityWebRequest(string url) { _url = url; }
 
-        public UnityWebRequest(string url, string method)
-        {
-            this.url = url;
-            this.method = method;
-        }
-
-        public string url { get; set; }
-        public string method { get; set; }
         public int timeout { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isNetworkError { get; private set; }
-        public bool isHttpError => responseCode >= 400;
-        public bool isDone => _op is not null && _op.isDone;
+        public bool isHttpError => _code >= 400;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri) { downloadHandler = new DownloadHandlerBuffer() };
 
         public static UnityWebRequest Post(string uri, WWWForm formData)
         {
-            return new UnityWebRequest(uri, "POST")
+            return new UnityWebRequest(uri)
             {
+                _method = "POST",
                 downloadHandler = new DownloadHandlerBuffer(),
                 _body = formData.data,
                 _contentType = "application/x-www-form-urlencoded"
@@ -93,8 +84,9 @@ namespace UnityEngine.Networking
         // As Unity's old Post(string, string): the string goes URL-escaped, as a form body.
         public static UnityWebRequest Post(string uri, string postData)
         {
-            return new UnityWebRequest(uri, "POST")
+            return new UnityWebRequest(uri)
             {
+                _method = "POST",
                 downloadHandler = new DownloadHandlerBuffer(),
                 _body = Encoding.UTF8.GetBytes(WebUtility.UrlEncode(postData ?? "")),
                 _contentType = "application/x-www-form-urlencoded"
@@ -106,7 +98,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (_op is not null) { throw new InvalidOperationException("UnityWebRequest has already been sent; its field cannot be altered"); }
-            _op = new UnityWebRequestAsyncOperation { webRequest = this };
+            _op = new UnityWebRequestAsyncOperation();
             Task.Run(Send);
             return _op;
         }
@@ -128,7 +120,7 @@ namespace UnityEngine.Networking
             try
             {
                 using var cts = new CancellationTokenSource(timeout > 0 ? TimeSpan.FromSeconds(timeout) : Timeout.InfiniteTimeSpan);
-                using var req = new HttpRequestMessage(new HttpMethod(method), Target(url));
+                using var req = new HttpRequestMessage(new HttpMethod(_method), Target(_url));
                 if (_body is not null)
                 {
                     req.Content = new ByteArrayContent(_body);
@@ -158,15 +150,11 @@ namespace UnityEngine.Networking
             }
             EngineHost.Post(() =>
             {
-                responseCode = code;
+                _code = code;
                 error = err;
                 isNetworkError = code == 0;
-                if (downloadHandler is not null)
-                {
-                    downloadHandler._data = data;
-                    downloadHandler.isDone = true;
-                }
-                _op.Finish();
+                if (downloadHandler is not null) { downloadHandler._data = data; }
+                _op.isDone = true;
             });
         }
 

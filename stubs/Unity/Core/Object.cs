@@ -21,8 +21,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID() => _id;
-
         public override string ToString() => this ? $"{name} ({GetType().FullName})" : "null";
         public override bool Equals(object other) => other is Object o ? this == o : other is null && !this;
         public override int GetHashCode() => _id;
@@ -44,11 +42,6 @@ namespace UnityEngine
             EngineHost.QueueDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj) { EngineHost.DestroyNow(obj); }
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             // One scene only: nothing is unloaded, so every object already survives.
@@ -60,15 +53,6 @@ namespace UnityEngine
         {
             if (!original) { throw new ArgumentException("The Object you want to instantiate is null."); }
             return (T)Cloner.Clone(original, parent);
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (var mb in EngineHost.Behaviours())
-            {
-                if (mb is T t && mb.gameObject.activeInHierarchy) { return t; }
-            }
-            return null;
         }
     }
 
@@ -166,35 +150,6 @@ namespace UnityEngine
                 if (c is T t && !c._dead) { list.Add(t); }
             }
             return list.ToArray();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            var all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default;
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            void Walk(GameObject g)
-            {
-                if (!includeInactive && !g.activeInHierarchy && !g._asset) { return; }
-                list.AddRange(g.GetComponents<T>());
-                foreach (var ch in g.transform._children.ToArray()) { Walk(ch._go); }
-            }
-            Walk(this);
-            return list.ToArray();
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t is not null; t = t._parent)
-            {
-                var c = t._go.GetComponent<T>();
-                if (c is not null) { return c; }
-            }
-            return default;
         }
 
         public void SendMessage(string methodName) => SendMessage(methodName, null);

@@ -18,7 +18,8 @@
  *   "a/b" or "/A/B"        for an object field: the object at that path from the prefab root, or an active scene object.
  * Keys starting with "@" describe the object itself: "@active": false, "@pos": [x, y] (anchoredPosition),
  * "@size": [w, h] (sizeDelta), "@anchorMin", "@anchorMax", "@pivot": [x, y], "@scale": [x, y, z],
- * "@name": "n", "@parent": "path from the root" (moves the object under another one).
+ * "@name": "n", "@parent": "path from the root" (moves the object under another one),
+ * "@children": [{...}, ...] (plain child objects, named "<name>_<i>" unless "@name" says, e.g. for GetChild(0)).
  * Example: {"CloseMode": 1, "_title": {"text": "Shop"}, "_items": [{}, {}, {"@active": false}]}
  */
 using System;
@@ -219,6 +220,10 @@ namespace UnityEngine
                 case "@anchorMin": rt._anchorMin = (Vector2)Plain(typeof(Vector2), v); break;
                 case "@anchorMax": rt._anchorMax = (Vector2)Plain(typeof(Vector2), v); break;
                 case "@scale": rt._localScale = (Vector3)Plain(typeof(Vector3), v); break;
+                case "@children":
+                    int i = 0;
+                    foreach (var el in v.EnumerateArray()) { Make(typeof(GameObject), go.name + "_" + i++, go, el); }
+                    break;
                 case "@parent":
                     var path = v.GetString();
                     _late.Add(() => rt.SetParent((Transform)Resolve(path, typeof(Transform)), false));

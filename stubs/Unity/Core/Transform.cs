@@ -22,7 +22,6 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
 
-        public Transform root => _parent is null ? this : _parent.root;
         public int childCount => _children.Count;
         public Transform GetChild(int index) => _children[index];
         public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
@@ -60,16 +59,12 @@ namespace UnityEngine
 
         public int GetSiblingIndex() => _parent is null ? 0 : _parent._children.IndexOf(this);
 
-        public void SetSiblingIndex(int index)
+        public void SetAsLastSibling()
         {
             if (_parent is null) { return; }
-            var list = _parent._children;
-            list.Remove(this);
-            list.Insert(System.Math.Clamp(index, 0, list.Count), this);
+            _parent._children.Remove(this);
+            _parent._children.Add(this);
         }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         // A child (inactive ones too) by name or by a relative path "a/b".
         public Transform Find(string n)
@@ -223,26 +218,10 @@ namespace UnityEngine
                 _anchored += Vector2.Scale(d, _pivot);
             }
         }
-
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            var r = rect;
-            var m = localToWorldMatrix;
-            corners[0] = m.MultiplyPoint3x4(new Vector3(r.xMin, r.yMin));
-            corners[1] = m.MultiplyPoint3x4(new Vector3(r.xMin, r.yMax));
-            corners[2] = m.MultiplyPoint3x4(new Vector3(r.xMax, r.yMax));
-            corners[3] = m.MultiplyPoint3x4(new Vector3(r.xMax, r.yMin));
-        }
     }
 
     public static class RectTransformUtility
     {
-        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-        {
-            localPoint = rect.InverseTransformPoint(screenPoint);
-            return true;
-        }
-
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
             return rect.rect.Contains((Vector2)rect.InverseTransformPoint(screenPoint));
