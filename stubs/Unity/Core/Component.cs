@@ -98,9 +98,9 @@ namespace UnityEngine
                 var r = m.Invoke(mb, args);
                 if (r is IEnumerator e && mb._go.activeInHierarchy) { mb.StartCoroutine(e); }
             }
-            catch (TargetInvocationException e)
+            catch (Exception e)
             {
-                Debug.LogException(e.InnerException ?? e);
+                Debug.LogException(e is TargetInvocationException t && t.InnerException is not null ? t.InnerException : e);
             }
             return true;
         }

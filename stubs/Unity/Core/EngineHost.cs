@@ -105,6 +105,9 @@ namespace UnityEngine
             s_posts.Clear();
             LateTick = null;
             Time.Reset();
+            Debug.unityLogger.logEnabled = true;
+            Application.OpenedUrls.Clear();
+            Application.QuitRequested = false;
             PlayerPrefs.Reload();
             Assets.Reset();
         }

@@ -113,7 +113,7 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         // URLs the game asked the system to open, in order (the host shows them).
         public static List<string> OpenedUrls { get; } = new List<string>();
-        public static bool QuitRequested { get; private set; }
+        public static bool QuitRequested { get; internal set; }
 
         public static void OpenURL(string url)
         {

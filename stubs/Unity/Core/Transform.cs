@@ -104,7 +104,7 @@ namespace UnityEngine
         public Quaternion localRotation
         {
             get => _localRotation;
-            set => _localRotation = value;
+            set => _localRotation = Quaternion.Normalized(value);
         }
 
         public Vector3 localScale
@@ -128,7 +128,7 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get => _parent is null ? _localRotation : _parent.rotation * _localRotation;
-            set => _localRotation = _parent is null ? value : Quaternion.Inverse(_parent.rotation) * value;
+            set => _localRotation = Quaternion.Normalized(_parent is null ? value : Quaternion.Inverse(_parent.rotation) * value);
         }
 
         public Vector3 eulerAngles
