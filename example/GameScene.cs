@@ -1,4 +1,5 @@
 // The host's part of Unity: builds the scene the game expects, finds objects by path and shows the screen as text.
+using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
@@ -23,7 +24,7 @@ namespace Example
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(1080, 1920);
             Canvas = canvas.transform;
 
-            Object.Instantiate(Resources.Load<GameMainManager>("GameMainManager"));
+            UnityEngine.Object.Instantiate(Resources.Load<GameMainManager>("GameMainManager"));
             var app = new GameObject("ApplicationController");
             app.SetActive(false);
             var controller = app.AddComponent<ApplicationController>();
@@ -34,8 +35,42 @@ namespace Example
             app.SetActive(true);
         }
 
+        // One host command (all but wait and quit); returns what it prints.
+        public static string Command(string line)
+        {
+            var words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            GameObject target = words.Length > 1 ? Find(words[1]) : null;
+            string missing = "no such object: " + (words.Length > 1 ? words[1] : "") + "\n";
+            switch (words.Length > 0 ? words[0] : "")
+            {
+                case "show":
+                    return Show();
+                case "tap":
+                    return target && HostInput.Click(target) ? "" : missing;
+                case "drag":
+                    GameObject to = words.Length > 2 ? Find(words[2]) : null;
+                    return target && to && HostInput.Drag(target, to) ? "" : missing;
+                case "type":
+                    return target && HostInput.Type(target, words.Length > 2 ? words[2] : "") ? "" : missing;
+                case "focus":
+                    EngineHost.SetFocus(line.EndsWith(" on"));
+                    return "";
+                case "web":
+                    UniWebView.Current?.HostOpenUrl(words[1]);
+                    return "";
+                case "webclose":
+                    UniWebView.Current?.HostClose();
+                    return "";
+                case "pick":
+                    NativeGallery.HostPickedImagePath = words[1] == "none" ? null : words[1];
+                    return "";
+                default:
+                    return "commands: show, tap PATH, drag PATH PATH, type PATH TEXT, wait SECONDS, focus on|off, web URL, webclose, pick FILE|none, quit\n";
+            }
+        }
+
         // Object names from the canvas down; "(Clone)" is left out. The last active match wins (topmost).
-        public static GameObject Find(string path)
+        static GameObject Find(string path)
         {
             GameObject found = null;
             foreach (var (p, t) in Walk(Canvas, ""))
@@ -48,17 +83,21 @@ namespace Example
             return found;
         }
 
+        // Each active object with a text, a picture or a tap target (marked on the outermost object a tap reaches).
         public static string Show()
         {
             var sb = new StringBuilder();
             foreach (var (p, t) in Walk(Canvas, ""))
             {
                 string text = Text(t.gameObject);
-                bool tap = HostInput.IsTappable(t.gameObject);
-                if (text != null || tap)
+                var image = t.GetComponent<Image>();
+                string sprite = image && image.sprite ? image.sprite.name : "";
+                bool tap = HostInput.IsTappable(t.gameObject) && !HostInput.IsTappable(t.parent.gameObject);
+                if (text != null || sprite != "" || tap)
                 {
                     sb.Append(p);
                     if (text != null) { sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"'); }
+                    if (sprite != "") { sb.Append(" <").Append(sprite).Append('>'); }
                     if (tap) { sb.Append(" [tap]"); }
                     sb.AppendLine();
                 }
@@ -68,6 +107,8 @@ namespace Example
 
         public static string Text(GameObject go)
         {
+            var slider = go.GetComponent<Slider>();
+            if (slider) { return slider.value.ToString(); }
             var input = go.GetComponent<InputField>();
             if (input) { return input.text; }
             var tmpInput = go.GetComponent<TMPro.TMP_InputField>();

@@ -7,12 +7,13 @@ using System.Diagnostics;
 using System.Threading;
 using Example;
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 if (string.IsNullOrEmpty(url))
 {
-    var server = GameServer.StandInServer.Start();
+    // The server keeps its players beside the game's own data, so that a second start finds the same user.
+    string state = Environment.GetEnvironmentVariable("GAME_SERVER_STATE");
+    var server = GameServer.StandInServer.Start(stateFile: string.IsNullOrEmpty(state) ? System.IO.Path.Combine(EngineHost.PersistentDataPath, "server.json") : null);
     Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
 }
 EngineHost.Log += line => Console.WriteLine(line);
@@ -42,53 +43,20 @@ while (true)
         continue;
     }
     Console.WriteLine("> " + command);
-    var words = command.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+    var words = command.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
     if (words.Length == 0)
     {
         continue;
     }
-    GameObject Target(int i)
-    {
-        var go = words.Length > i ? GameScene.Find(words[i]) : null;
-        if (go == null)
-        {
-            Console.WriteLine("no such object: " + (words.Length > i ? words[i] : ""));
-        }
-        return go;
-    }
     switch (words[0])
     {
-        case "show":
-            Console.Write(GameScene.Show());
-            break;
-        case "tap":
-            if (Target(1) is GameObject tapped) { HostInput.Click(tapped); }
-            break;
-        case "drag":
-            if (Target(1) is GameObject from && Target(2) is GameObject to) { HostInput.Drag(from, to); }
-            break;
-        case "type":
-            if (Target(1) is GameObject field) { HostInput.Type(field, words.Length > 2 ? words[2] : ""); }
-            break;
         case "wait":
             waitUntil = now + double.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture);
-            break;
-        case "focus":
-            EngineHost.SetFocus(words.Length > 1 && words[1] == "on");
-            break;
-        case "web":
-            UniWebView.Current?.HostOpenUrl(words[1]);
-            break;
-        case "webclose":
-            UniWebView.Current?.HostClose();
-            break;
-        case "pick":
-            NativeGallery.HostPickedImagePath = words[1] == "none" ? null : words[1];
             break;
         case "quit":
             return;
         default:
-            Console.WriteLine("commands: show, tap PATH, drag PATH PATH, type PATH TEXT, wait SECONDS, focus on|off, web URL, webclose, pick FILE|none, quit");
+            Console.Write(GameScene.Command(command));
             break;
     }
 }

@@ -1,0 +1,93 @@
+// Runs the game as example/ hosts it, each run in a load context of its own (the statics of a fresh start),
+// against one in-process server stand-in, driving the player loop faster than real time.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Threading;
+using GameServer;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    public sealed class GameRun
+    {
+        public static readonly StandInServer Server = StartServer();
+        static readonly string[] Own = { "UnityEngine", "Assembly-CSharp", "example" };
+
+        readonly Func<string, string> _command;
+        readonly Action<float> _tick;
+        public readonly List<string> Log = new List<string>();
+        public string Profile { get; }
+        public Assembly Game { get; }
+
+        public GameRun(string profile = null)
+        {
+            Profile = profile ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            var context = new Context();
+            var host = context.LoadFromAssemblyName(new AssemblyName("UnityEngine")).GetType("UnityEngine.EngineHost");
+            host.GetProperty("PersistentDataPath").SetValue(null, Profile);
+            host.GetEvent("Log").AddEventHandler(null, new Action<string>(line => { lock (Log) { Log.Add(line); } }));
+            _tick = host.GetMethod("Tick").CreateDelegate<Action<float>>();
+            Game = context.LoadFromAssemblyName(new AssemblyName("Assembly-CSharp"));
+            var scene = context.LoadFromAssemblyName(new AssemblyName("example")).GetType("Example.GameScene");
+            _command = scene.GetMethod("Command").CreateDelegate<Func<string, string>>();
+            scene.GetMethod("Build").Invoke(null, null);
+        }
+
+        public void Run(float seconds)
+        {
+            for (float t = 0; t < seconds; t += 0.05f)
+            {
+                _tick(0.05f);
+                Thread.Sleep(2);
+            }
+        }
+
+        // Runs until the screen shows the text (or the time is up) and returns the screen.
+        public string RunUntil(string text, float seconds = 30)
+        {
+            for (float t = 0; t < seconds && !Show().Contains(text); t += 0.5f)
+            {
+                Run(0.5f);
+            }
+            return Show();
+        }
+
+        public string Show() => _command("show");
+
+        // A host command (tap, drag, type, focus, web, webclose, pick), then a second of play.
+        public void Do(string command)
+        {
+            Assert.Equal("", _command(command));
+            Run(1);
+        }
+
+        public static GameRun LoggedIn()
+        {
+            var run = new GameRun();
+            run.RunUntil("_btnLoginGuest");
+            run.Do("tap _tgReadContract");
+            run.Do("tap _btnLoginGuest");
+            run.RunUntil("MainUIs/");
+            return run;
+        }
+
+        static StandInServer StartServer()
+        {
+            var server = StandInServer.Start();
+            server.Log = _ => { };
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
+            return server;
+        }
+
+        sealed class Context : AssemblyLoadContext
+        {
+            protected override Assembly Load(AssemblyName name) =>
+                Array.IndexOf(Own, name.Name) >= 0 ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
+        }
+    }
+}
