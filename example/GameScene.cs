@@ -69,6 +69,18 @@ namespace Example
             }
         }
 
+        static string _lastTip;
+
+        // The text of a tip (TipsManager's) that has just come up, or null.
+        public static string NewTip()
+        {
+            var tip = Canvas.Find("Tips(Clone)");
+            string text = tip && tip.gameObject.activeSelf ? tip.Find("_txtTip")?.GetComponent<Text>()?.text : null;
+            bool isNew = text != null && text != _lastTip;
+            _lastTip = text;
+            return isNew ? text : null;
+        }
+
         // Object names from the canvas down; "(Clone)" is left out. The last active match wins (topmost).
         static GameObject Find(string path)
         {

@@ -37,6 +37,10 @@ while (true)
     double now = clock.Elapsed.TotalSeconds;
     EngineHost.Tick((float)Math.Min(now - last, 0.1));
     last = now;
+    if (GameScene.NewTip() is string tip)
+    {
+        Console.WriteLine("tip: " + tip);
+    }
     Thread.Sleep(15);
     if (now < waitUntil || !commands.TryTake(out var command))
     {
