@@ -478,7 +478,7 @@ public class ApplicationController : MonoBehaviour
             {
                 var uiw = UserInfoModel.Instance;
                 RewardGetUI2s rewardGet = UIManager.Instance.OpenUiForm<RewardGetUI2s>();
-                rewardGet.SetUIProperties(RewardUIType.OffLine_Coin, offlineEarning, UserInfoModel.Instance.UserLevel, true, OfflineDouble);
+                rewardGet.SetUIProperties(RewardUIType.OffLine_Coin, offlineEarning, UserInfoModel.Instance.CurDiamonds, true, OfflineDouble);
                 uiw.AddCoins(offlineEarning);
                 uiw.OfflineEarning = offlineEarning;
 

@@ -14,10 +14,10 @@ namespace GameServer
         private int _nextUid = 5570;
         private const int VideosPerDay = 30, FreePerDay = 10;
 
-        /// <summary>A maintenance notice shown by the heartbeat (null: none).</summary>
-        public string Maintenance { get; set; }
-        /// <summary>An announcement shown by the heartbeat (null: none).</summary>
-        public string Notice { get; set; }
+        /// <summary>A maintenance notice shown by the heartbeat (null: none); setting GAME_SERVER_MAINTENANCE.</summary>
+        public string Maintenance { get; set; } = Environment.GetEnvironmentVariable("GAME_SERVER_MAINTENANCE");
+        /// <summary>An announcement shown by the heartbeat (null: none); setting GAME_SERVER_NOTICE.</summary>
+        public string Notice { get; set; } = Environment.GetEnvironmentVariable("GAME_SERVER_NOTICE");
 
         /// <summary>Now on the game's clock: seconds since 1970-01-01 08:00 local wall time (Utils.DateUtils).</summary>
         private static long Now => (long)(DateTime.Now - new DateTime(1970, 1, 1, 8, 0, 0)).TotalSeconds;

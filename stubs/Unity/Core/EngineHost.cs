@@ -13,6 +13,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> s_coroutines = new();
         static readonly List<(Object obj, float at)> s_destroy = new();
         static string s_persistent;
+        static bool s_away;
 
         // Runs after Update and the coroutines of each frame, with the frame's delta time (tweens hook in here).
         public static event Action<float> LateTick;
@@ -45,6 +46,10 @@ namespace UnityEngine
 
         public static void Tick(float deltaTime)
         {
+            if (s_away)
+            {
+                return;
+            }
             Time.Advance(deltaTime);
             // Only what was posted before this frame: work posted now runs next frame.
             for (int n = s_posts.Count; n > 0 && s_posts.TryDequeue(out var a); n--)
@@ -69,9 +74,11 @@ namespace UnityEngine
             DestroyDue();
         }
 
-        // Sends OnApplicationFocus(focus) to every active script, as the player does when the app gains or loses focus.
+        // Sends OnApplicationFocus(focus) to every active script, as the player does when the app gains or loses focus;
+        // while the app is away (in the background) its player loop stands still, as on a phone.
         public static void SetFocus(bool focus)
         {
+            s_away = !focus;
             foreach (var mb in s_behaviours.ToArray())
             {
                 if (!mb._dead && mb.isActiveAndEnabled) { Life.Call(mb, "OnApplicationFocus", focus); }
@@ -103,6 +110,7 @@ namespace UnityEngine
             s_coroutines.Clear();
             s_destroy.Clear();
             s_posts.Clear();
+            s_away = false;
             LateTick = null;
             Time.Reset();
             Debug.unityLogger.logEnabled = true;
