@@ -84,6 +84,10 @@ public class CertUIs : BaseUIForm
         {
             StartCoroutine(NetworkUtils.DownloadImage(info.HeadUrl, SetUserHead, null));
         }
+        else if (info.UserHeadSpr != null)
+        {
+            _imgHead.sprite = info.UserHeadSpr;
+        }
 
         //更新昵称
         _txtNick.text = StringUtils.Format("昵称：{0}", info.UserNick);

@@ -876,10 +876,9 @@ public class MainUIs : BaseUIForm
             return;
         }
 
-        _lstAllItems[emptyPos].SetLevel(level);
-
         if (price <= UserInfoModel.Instance.CurCoins)
         {
+            _lstAllItems[emptyPos].SetLevel(level);
             Dictionary<string, string> data = new Dictionary<string, string>();
             data.Add("uid", UserInfoModel.Instance.UserId);
             data.Add("fish_id", level.ToString());
@@ -1106,6 +1105,7 @@ public class MainUIs : BaseUIForm
         if (_isInSale && !_lstAllItems[_selIndex].isBonusFish)
         {
             _sellBtn.transform.DOScale(1, 0.2f);
+            _isInDrag = false;
             SellPanel.OpenSellPanel(_lstAllItems[_selIndex].Level, FishSaleCallback);
         }
         else if (_isInDrag)
@@ -1224,7 +1224,7 @@ public class MainUIs : BaseUIForm
 
     void CombineFishFailed(UnityWebRequest uwr, int id1, int id2)
     {
-        _lstAllItems[id2].transform.position = _tmpItem.transform.position;
+        _lstAllItems[id1].transform.position = _tmpItem.transform.position;
         _combineLimit = false;
         RecordFishPos();
     }
@@ -1385,7 +1385,7 @@ public class MainUIs : BaseUIForm
         else
         {
             //恢复
-            _lstAllItems[id2].transform.position = _tmpItem.transform.position;
+            _lstAllItems[id1].transform.position = _tmpItem.transform.position;
             _combineLimit = false;
             RecordFishPos();
         }

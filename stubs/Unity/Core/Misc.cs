@@ -140,7 +140,7 @@ namespace UnityEngine
     {
         public static string deviceModel => "Stand-in Phone";
         public static string operatingSystem => "Android OS 10 / API-29 (stand-in)";
-        public static string deviceUniqueIdentifier => "standin-" + Environment.MachineName;
+        public static string deviceUniqueIdentifier => "standin-" + JavaSide.DeviceId;
     }
 
     // Kept as "key<TAB>type<TAB>value" lines in a file under persistentDataPath, written on every change.

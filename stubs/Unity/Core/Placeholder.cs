@@ -19,7 +19,8 @@
  * Keys starting with "@" describe the object itself: "@active": false, "@pos": [x, y] (anchoredPosition),
  * "@size": [w, h] (sizeDelta), "@anchorMin", "@anchorMax", "@pivot": [x, y], "@scale": [x, y, z],
  * "@name": "n", "@parent": "path from the root" (moves the object under another one),
- * "@children": [{...}, ...] (plain child objects, named "<name>_<i>" unless "@name" says, e.g. for GetChild(0)).
+ * "@children": [{...}, ...] (plain child objects, named "<name>_<i>" unless "@name" says, e.g. for GetChild(0)),
+ * "@add": "UnityEngine.UI.Image" (an engine component the object carries, e.g. for GetComponent on a GameObject field).
  * Example: {"CloseMode": 1, "_title": {"text": "Shop"}, "_items": [{}, {}, {"@active": false}]}
  */
 using System;
@@ -224,6 +225,7 @@ namespace UnityEngine
                     int i = 0;
                     foreach (var el in v.EnumerateArray()) { Make(typeof(GameObject), go.name + "_" + i++, go, el); }
                     break;
+                case "@add": go.AddSilently(typeof(Object).Assembly.GetType(v.GetString())); break;
                 case "@parent":
                     var path = v.GetString();
                     _late.Add(() => rt.SetParent((Transform)Resolve(path, typeof(Transform)), false));

@@ -66,7 +66,7 @@ namespace UnityEngine
         // GAME_CHANNEL: the channel the tools plug-in reports (a Channel name; J1001 shows the guest login).
         public static string Channel => Setting("GAME_CHANNEL", "J1001");
 
-        // GAME_DEVICE_ID: who signs in with WeChat/QQ on this phone; default: fixed for the persistent path.
+        // GAME_DEVICE_ID: this phone (its serial, who signs in with WeChat/QQ); default: fixed for the persistent path.
         public static string DeviceId => Setting("GAME_DEVICE_ID", Hash(EngineHost.PersistentDataPath, 16));
 
         private static string Setting(string name, string fallback)
