@@ -101,6 +101,10 @@ namespace Example
             var sb = new StringBuilder();
             foreach (var (p, t) in Walk(Canvas, ""))
             {
+                if (Hidden(t))
+                {
+                    continue;
+                }
                 string text = Text(t.gameObject);
                 var image = t.GetComponent<Image>();
                 string sprite = image && image.sprite ? image.sprite.name : "";
@@ -117,6 +121,20 @@ namespace Example
             return sb.ToString();
         }
 
+        // Drawn fully transparent by a CanvasGroup on it or above.
+        static bool Hidden(Transform t)
+        {
+            for (; t; t = t.parent)
+            {
+                var group = t.GetComponent<CanvasGroup>();
+                if (group && group.alpha == 0)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public static string Text(GameObject go)
         {
             var slider = go.GetComponent<Slider>();
@@ -131,8 +149,10 @@ namespace Example
             return tmp && tmp.enabled ? tmp.text : null;
         }
 
+        // Active objects with their paths; the second and later siblings of one name are "name#1", "name#2" ...
         static IEnumerable<(string, Transform)> Walk(Transform parent, string prefix)
         {
+            var seen = new Dictionary<string, int>();
             for (int i = 0; i < parent.childCount; i++)
             {
                 var child = parent.GetChild(i);
@@ -140,7 +160,9 @@ namespace Example
                 {
                     continue;
                 }
-                string path = prefix + child.name.Replace("(Clone)", "");
+                string name = child.name.Replace("(Clone)", "");
+                seen[name] = seen.TryGetValue(name, out int k) ? k + 1 : 0;
+                string path = prefix + name + (seen[name] > 0 ? "#" + seen[name] : "");
                 yield return (path, child);
                 foreach (var item in Walk(child, path + "/"))
                 {
@@ -148,5 +170,6 @@ namespace Example
                 }
             }
         }
+
     }
 }
