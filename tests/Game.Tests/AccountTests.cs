@@ -105,6 +105,7 @@ namespace Game.Tests
             run.Do("tap _btnLoginGuest");
             run.RunUntil("MainUIs/");
             run.Do("tap _setupBtn");
+            run.Do("tap SetupUIs/_btnAbout");
             run.Do("tap _panelAbout/_btnTk");
             Assert.Contains("ContractUIs/_objPanelContract", run.Show());
         }
