@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Reflection;
 using Xunit;
 
 namespace Game.Tests
@@ -14,8 +16,16 @@ namespace Game.Tests
             for (int i = 0; i < buys; i++)
             {
                 run.Do("tap _imdBuyBtn");
+                run.RunUntil($"_itemPanel/{i}/_imgFishNormal <yu1_a>");
             }
             return run;
+        }
+
+        // Drags one fish onto another and plays until the screen shows what should follow.
+        static string Drag(GameRun run, int from, string to, string then)
+        {
+            run.Do($"drag _itemPanel/{from} {to}");
+            return run.RunUntil(then, 10);
         }
 
         static void Calm(Action play)
@@ -58,17 +68,13 @@ namespace Game.Tests
         public void MergingToANewLevelPaysItsRewardTheDoubleAndTheCertificate() => Calm(() =>
         {
             var run = Player(4);
-            run.Do("drag _itemPanel/1 _itemPanel/0");
-            Assert.Contains("RewardGetUI2s/_txtDiamond \"钻石 +20 (可提现)\"", run.Show());
+            Assert.Contains("RewardGetUI2s/_txtDiamond \"钻石 +20 (可提现)\"", Drag(run, 1, "_itemPanel/0", "RewardGetUI2s/_btnClose"));
             run.Do("tap RewardGetUI2s/_btnClose");
-            run.Do("drag _itemPanel/3 _itemPanel/2");
-            var screen = run.Show();
+            var screen = Drag(run, 3, "_itemPanel/2", "_itemPanel/3/_imgFishNormal <yu2_a>");
             Assert.Contains("MainUIs/_itemPanel/1/_imgFishNormal <yu2_a>", screen);
-            Assert.Contains("MainUIs/_itemPanel/3/_imgFishNormal <yu2_a>", screen);
             Assert.DoesNotContain("RewardGetUI2s/", screen);
 
-            run.Do("drag _itemPanel/3 _itemPanel/1");
-            screen = run.Show();
+            screen = Drag(run, 3, "_itemPanel/1", "RewardGetUI2s/_btnClose");
             Assert.Contains("MainUIs/_itemPanel/3/_imgFishNormal <yu3_a>", screen);
             Assert.Contains("RewardGetUI2s/_txtDiamond \"钻石 +30 (可提现)\"", screen);
             run.Do("tap RewardGetUI2s/_btnGain");
@@ -83,10 +89,9 @@ namespace Game.Tests
         public void SellingByDragAddsTheFishValueAndEndsTheDrag()
         {
             var run = Player(1);
-            run.Do("drag _itemPanel/0 _sellBtn");
-            Assert.Contains("SellPanel/_txtSellFishInfo \"Lv1.小丑鱼\"", run.Show());
+            Assert.Contains("SellPanel/_txtSellFishInfo \"Lv1.小丑鱼\"", Drag(run, 0, "_sellBtn", "Lv1."));
             run.Do("tap SellPanel/_imgConfirmBtn");
-            Assert.Contains("_txtUserCoins \"450\"", run.Show());
+            Assert.Contains("_txtUserCoins \"450\"", run.RunUntil("_txtUserCoins \"450\"", 10));
 
             run.Do("drag _itemPanel/0 _startPanel");
             Assert.DoesNotContain(run.Log, line => line.Contains("鱼不存在"));
@@ -96,19 +101,97 @@ namespace Game.Tests
         public void ARacingFishPaysPerLapUntilCalledBack()
         {
             var run = Player(1);
-            run.Do("drag _itemPanel/0 _startPanel");
-            var screen = run.Show();
+            var screen = Drag(run, 0, "_startPanel", "_txtFishCount \"1/10\"");
             Assert.Contains("MainUIs/_txtFishCount \"1/10\"", screen);
             Assert.Contains("_txtUserGained \"1 /秒\"", screen);
             run.Run(12);
             Assert.Contains("_txtUserCoins \"410\"", run.Show());
 
             run.Do("tap _itemPanel/0");
+            run.RunUntil("_txtFishCount \"0/10\"", 10);
             run.Run(10);
             screen = run.Show();
             Assert.Contains("MainUIs/_txtFishCount \"0/10\"", screen);
             Assert.Contains("_txtUserGained \"0 /秒\"", screen);
             Assert.Contains("_txtUserCoins \"410\"", screen);
+        }
+
+        [Fact]
+        public void FreeCoinsByVideoWhenCoinsRunShort()
+        {
+            var run = Player(4);
+            run.Do("tap _freeGoldBtn");
+            var screen = run.RunUntil("已获得免费金币", 10);
+            Assert.Contains("_txtUserCoins \"157\"", screen);
+            Assert.Contains("MainUIs/_imdBuyBtn [tap]", screen);
+        }
+
+        [Fact]
+        public void SwappedFishKeepTheirNewPlaces() => Calm(() =>
+        {
+            var run = Player(3);
+            Drag(run, 1, "_itemPanel/0", "RewardGetUI2s/_btnClose");
+            run.Do("tap RewardGetUI2s/_btnClose");
+            run.Do("drag _itemPanel/1 _itemPanel/2");
+            run.Do("tap _imdBuyBtn");
+            run.RunUntil("_txtPrice \"131\"", 10);
+            run.Run(1);
+            var screen = run.Show();
+            Assert.Contains("MainUIs/_itemPanel/1/_imgFishNormal <yu2_a>", screen);
+            Assert.Contains("MainUIs/_itemPanel/2/_imgFishNormal <yu1_a>", screen);
+
+            // The fish bought into the freed place merges with the one swapped away from there.
+            Assert.Contains("MainUIs/_itemPanel/0/_imgFishNormal <yu2_a>", Drag(run, 0, "_itemPanel/2", "_itemPanel/0/_imgFishNormal <yu2_a>"));
+        });
+
+        [Fact]
+        public void SpeedUpByVideoDoublesTheRace() => Calm(() =>
+        {
+            var run = Player(4);
+            Drag(run, 1, "_itemPanel/0", "RewardGetUI2s/_btnClose");
+            run.Do("tap RewardGetUI2s/_btnClose");
+            Drag(run, 3, "_itemPanel/2", "_itemPanel/3/_imgFishNormal <yu2_a>");
+            Drag(run, 3, "_itemPanel/1", "RewardGetUI2s/_btnClose");
+            run.Do("tap RewardGetUI2s/_btnClose");
+            run.Do("tap MainUIs/_btnSkip");
+            Assert.Contains("_txtUserGained \"4 /秒\"", Drag(run, 3, "_startPanel", "4 /秒"));
+            run.Do("tap _speedBtn");
+            var screen = run.RunUntil("_speedBtnDo/_txtTime", 10);
+            Assert.Matches("MainUIs/_speedBtnDo/_txtTime \"1[0-9]{2}s\"", screen);
+            Assert.Contains("_txtUserGained \"8 /秒\"", screen);
+        });
+
+        [Fact]
+        public void InReviewTheSpeedButtonOpensAWeightedRandomEvent()
+        {
+            GameRun.Server.IsCheck = 1;
+            try
+            {
+                var run = GameRun.LoggedIn();
+                run.Do("tap _speedBtn");
+                Assert.Matches("EventUIs/_txtPrice \"(20|40|60|80)\"", run.RunUntil("EventUIs/_txtPrice", 10));
+            }
+            finally
+            {
+                GameRun.Server.IsCheck = 0;
+            }
+        }
+
+        [Fact]
+        public void EnteringAfterAnAbsenceOffersTheRaceEarningsAndTheirDouble()
+        {
+            var run = Player(1);
+            Drag(run, 0, "_startPanel", "1 /秒");
+            string uid = (string)run.Game.GetType("UserInfoModel").GetField("UserId").GetValue(run.Game.GetType("UserInfoModel").GetProperty("Instance").GetValue(null));
+            var player = ((IDictionary)typeof(GameServer.StandInServer).GetField("_players", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameRun.Server))[uid];
+            var seen = player.GetType().GetField("LastSeen");
+            seen.SetValue(player, (long)seen.GetValue(player) - 100);
+
+            var again = new GameRun(run.Profile);
+            var screen = again.RunUntil("离线收益");
+            Assert.Matches("RewardGetUI2s/_txtRDCount \"10[0-9]\"", screen);
+            again.Do("tap RewardGetUI2s/_btnGain");
+            Assert.Contains("Tips/_txtTip \"已获得翻倍奖励\"", again.RunUntil("已获得翻倍奖励", 10));
         }
     }
 }
