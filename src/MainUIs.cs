@@ -876,9 +876,10 @@ public class MainUIs : BaseUIForm
             return;
         }
 
+        _lstAllItems[emptyPos].SetLevel(level);
+
         if (price <= UserInfoModel.Instance.CurCoins)
         {
-            _lstAllItems[emptyPos].SetLevel(level);
             Dictionary<string, string> data = new Dictionary<string, string>();
             data.Add("uid", UserInfoModel.Instance.UserId);
             data.Add("fish_id", level.ToString());
