@@ -32,6 +32,7 @@ public class PersonAssetUIs : UIGF.BaseUIForm
     {
         base.Open();
         UGUIEventListener.Get(_banner).onClick = BannerClick;
+        UIUtils.DestroyChildren(_traContent);
         NetworkUtils.SendHttpPostRequest(NetPath.NET_PATH_DIGIT_LIST, NetworkUtils.GetParamSrc("uid",UserInfoModel.Instance.UserId), DigitCallback);
     }
 

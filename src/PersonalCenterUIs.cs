@@ -359,6 +359,7 @@ public class PersonalCenterUIs : BaseUIForm
             if (NetworkUtils.ValidateResponse(ref response))
             {
                 TipsManager.Instance.OpenTips("修改成功！");
+                UserInfoModel.Instance.UserSign = _ifSign.text;
             }
         }
         catch (Exception ex)

@@ -113,6 +113,9 @@ public class SetupUIs : BaseUIForm
     private void PickImageCallBack(string head)
     {
         var bytes= System.IO.File.ReadAllBytes(head);
+        var tex = new Texture2D(2, 2);
+        tex.LoadImage(bytes);
+        _imgHead.sprite = UserInfoModel.Instance.UserHeadSpr = Utils.MiscUtils.TextureToSprite(tex);
     }
 
     private void UpdateNickName(string newNick)

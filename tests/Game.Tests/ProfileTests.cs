@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Personal center, assets, settings, share, web pages and ads.</summary>
+    public class ProfileTests
+    {
+        static GameRun Player()
+        {
+            var run = GameRun.LoggedIn();
+            run.Do("tap WhaleUpUI/_btnClose_Base");
+            return run;
+        }
+
+        [Fact]
+        public void PersonalCenterShowsTheProfileAndKeepsOnlyAnAcceptableSignature()
+        {
+            var run = Player();
+            run.Do("tap _taskBtn");
+            run.RunUntil("RewardGetUI2s/");
+            run.Do("tap RewardGetUI2s/_btnClose");
+            run.Do("tap TaskUIs/_btnClose");
+            run.Do("tap _headBtn");
+            var screen = run.Show();
+            Assert.Contains("_txtLevel \"Lv.1  小池塘\"", screen);
+            Assert.Contains("_txtDiamonds \"10 = <color=#E03434>0 元</color>\"", screen);
+            Assert.Matches("_txtPrgress \"已完成 [0-9.]+%\"", screen);
+            Assert.Contains("_txtBX \"0\"", screen);
+            Assert.Contains("_ifSign \"场主很懒，什么都没有留下\"", screen);
+
+            run.Do("type _ifSign " + string.Concat(Enumerable.Repeat("很长", 21)));
+            run.Do("tap _btnModifySign");
+            Assert.Contains("宣言过长", run.Show());
+            run.Do("type _ifSign 我爱赌博");
+            run.Do("tap _btnModifySign");
+            Assert.Contains("屏蔽字符", run.Show());
+            run.Do("type _ifSign 你好世界");
+            run.Do("tap _btnModifySign");
+            Assert.Contains("修改成功！", run.Show());
+            run.Do("tap PersonalCenterUIs/_btnClose_Base");
+            run.Do("tap _headBtn");
+            Assert.Contains("_ifSign \"你好世界\"", run.Show());
+        }
+
+        [Fact]
+        public void AssetsListEachCoinOnceAndTheRecordsLeadToTheWallet()
+        {
+            var run = Player();
+            run.Do("tap _headBtn");
+            run.Do("tap _btnPersonAsset");
+            run.Do("tap PersonAssetUIs/_btnClose_Base");
+            run.Do("tap _btnPersonAsset");
+            var screen = run.Show();
+            Assert.Equal(3, Regex.Matches(screen, "_traContent/_prefItem(#[0-9])?/_txtname").Count);
+            Assert.Contains("_txtname \"BTC\"", screen);
+
+            run.Do("tap _traContent/_prefItem#1/_btnMore");
+            Assert.Contains("_pnlRecord/_txtBxCoins \"0\"", run.Show());
+            Assert.Contains(run.Log, l => l.Contains("digit_id=1&"));
+            run.Do("tap _btnBXWallet");
+            run.Do("tap _pop/_btnClose");
+            Assert.Contains(run.Log, l => l.StartsWith("Application.OpenURL: ") && l.EndsWith("/page/bixiang"));
+        }
+
+        [Fact]
+        public void SettingsKeepSwitchesAndNameAcrossStartsAndTakeAPickedHead()
+        {
+            var run = Player();
+            run.Do("tap _setupBtn");
+            run.Do("tap _rdMusic");
+            run.Do("tap _btnNick");
+            run.Do("type _ifNick 赌博大王");
+            Assert.Contains("昵称非法", run.Show());
+            run.Do("tap _btnNick");
+            run.Do("type _ifNick 小鱼儿");
+            run.Do("tap SetupUIs/_btnBind");
+            run.Do("tap _panelBind/_btnWx");
+            run.Do("tap _panelBind/_btnQQ");
+            var screen = run.Show();
+            Assert.Contains("SetupUIs/_txtNick \"小鱼儿\"", screen);
+            Assert.Contains("_panelBind/_txtWx \"已绑定\"", screen);
+            Assert.Contains("_panelBind/_txtQQ \"已绑定\"", screen);
+            Assert.DoesNotContain("_panelBind/_btnWx", screen);
+
+            string head = Path.Combine(run.Profile, "head.png");
+            File.WriteAllBytes(head, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAMAAAACCAIAAAASFvFNAAAAEElEQVR4nGP4z8AAQQxwFgBB0gX7h/C5SAAAAABJRU5ErkJggg=="));
+            run.Do("pick " + head);
+            run.Do("tap _btnUpHead");
+            object model = run.Game.GetType("UserInfoModel").GetProperty("Instance").GetValue(null);
+            object sprite = model.GetType().GetField("UserHeadSpr").GetValue(model);
+            object texture = sprite.GetType().GetProperty("texture").GetValue(sprite);
+            Assert.Equal(3, texture.GetType().GetProperty("width").GetValue(texture));
+
+            run = new GameRun(run.Profile);
+            run.RunUntil("MainUIs/");
+            run.Do("tap _setupBtn");
+            screen = run.Show();
+            Assert.Contains("_txtMusic \"关\"", screen);
+            Assert.Contains("_txtSound \"开\"", screen);
+            Assert.Contains("SetupUIs/_txtNick \"小鱼儿\"", screen);
+        }
+    }
+}
