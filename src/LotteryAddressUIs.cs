@@ -22,6 +22,8 @@ public class LotteryAddressUIs : BaseUIForm {
         IsInHonor = true;
         _webMain.Load(UIManager.Instance.GetExistsUiForm<LotteryUIs>()._activityUrl);
         _webMain.Show();
+        _webMain.OnMessageReceived += ReceiveMessage;
+        _webMain.AddUrlScheme(CloseSchema);
         _webMain.OnShouldClose +=Release;
     }
 
@@ -42,7 +44,6 @@ public class LotteryAddressUIs : BaseUIForm {
         _webMain.CleanCache();
         Destroy(_webMain.gameObject);
         Destroy(_webMain);
-        _webMain = null;
         Close();
         return true;
     }

@@ -240,6 +240,7 @@ public class LotteryUIs : BaseUIForm
                 {
                     Lottery(TypeBuff, count, isTShirt);
                 }
+                return;
             }
         }
         catch (Exception e)

@@ -70,7 +70,7 @@ public class MineItems : MonoBehaviour
     }
     void RefreshView()
     {
-        if (_model.LeftNumber > 0)
+        if (_model.LeftNumber > 0 || _model.StartTime > 0)
         {
             if (_model.StartTime <= 0)
             {

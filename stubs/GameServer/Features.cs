@@ -17,8 +17,11 @@ namespace GameServer
         private static readonly (double Price, int Coupon, int New, int Login)[] _cashes =
             { (0.3, 0, 1, 1), (1, 0, 1, 2), (2, 0, 1, 3), (5, 0, 0, 5), (10, 0, 0, 7), (20, 0, 0, 10) };
 
-        /// <summary>Chance that a spin wins the T-shirt prize (once per player).</summary>
-        public double TShirtChance { get; set; } = 0.02;
+        /// <summary>Chance that a spin wins the T-shirt prize (once per player); setting GAME_SERVER_TSHIRT.</summary>
+        public double TShirtChance { get; set; } = double.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_TSHIRT"), out var t) ? t : 0.02;
+
+        /// <summary>Dig duration in seconds for every mine; null: the mining table's Time.</summary>
+        public int? DigSeconds { get; set; }
 
         private void AddFeatureRoutes(Dictionary<string, Func<Call, JsonNode>> r)
         {
@@ -229,7 +232,7 @@ namespace GameServer
         private JsonObject MineInfo(Player p, JsonNode row)
         {
             var m = MineOf(p, row);
-            return new JsonObject { ["beginTime"] = m.Begin, ["leftNumber"] = m.Left, ["TimeInterval"] = I(row, "Time"), ["type"] = I(row, "Type"), ["reward"] = S(row, "Reward") };
+            return new JsonObject { ["beginTime"] = m.Begin, ["leftNumber"] = m.Left, ["TimeInterval"] = DigSeconds ?? I(row, "Time"), ["type"] = I(row, "Type"), ["reward"] = S(row, "Reward") };
         }
 
         private JsonNode MineRow(Call c) => Row("mining", "Id", c.Int("id")) ?? throw new Refusal(400, "矿区不存在");
@@ -252,7 +255,7 @@ namespace GameServer
             var p = c.P;
             var row = MineRow(c);
             var m = MineOf(p, row);
-            if (m.Begin == 0 || Now - m.Begin < I(row, "Time") - 5)
+            if (m.Begin == 0 || Now - m.Begin < (DigSeconds ?? I(row, "Time")) - 5)
             {
                 throw new Refusal(403, "矿石还没有采完");
             }
