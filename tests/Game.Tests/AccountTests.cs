@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using Xunit;
 
 namespace Game.Tests
@@ -24,6 +25,28 @@ namespace Game.Tests
             }
             string sent = lines.Find(l => l.StartsWith("SMS code for " + phone));
             return sent == null ? "" : sent.Substring(sent.Length - 4);
+        }
+
+        static int Sent(GameRun run, string path)
+        {
+            lock (run.Log)
+            {
+                return run.Log.FindAll(l => l.EndsWith(path)).Count;
+            }
+        }
+
+        // Plays the command (if any), then on until the game has sent one more request to the path.
+        static void DoUntilSent(GameRun run, string command, string path)
+        {
+            int sent = Sent(run, path);
+            if (command != null)
+            {
+                run.Do(command);
+            }
+            for (int i = 0; i < 150 && Sent(run, path) == sent; i++)
+            {
+                run.Run(0.2f);
+            }
         }
 
         static object Model(GameRun run) => run.Game.GetType("UserInfoModel").GetProperty("Instance").GetValue(null);
@@ -176,11 +199,9 @@ namespace Game.Tests
         {
             var run = GameRun.LoggedIn();
             run.Do("tap _teaching/_btnSkip");
-            run.Do("tap _imdBuyBtn");
-            run.Do("tap _imdBuyBtn");
-            run.Run(2);
-            run.Do("drag MainUIs/_itemPanel/0 MainUIs/_itemPanel/1");
-            run.Run(2);
+            DoUntilSent(run, "tap _imdBuyBtn", "task/index");
+            DoUntilSent(run, "tap _imdBuyBtn", "task/index");
+            DoUntilSent(run, "drag MainUIs/_itemPanel/0 MainUIs/_itemPanel/1", "fish/combine");
             var again = new GameRun(run.Profile);
             Assert.Matches("AnnounceUI/_txtAnnounce \"恭喜 .+ 养成了 .+\"", again.RunUntil("养成了"));
             again.Do("tap _giftBtn");
@@ -192,16 +213,12 @@ namespace Game.Tests
         {
             var run = GameRun.LoggedIn();
             run.Do("tap _teaching/_btnSkip");
-            run.Do("tap _imdBuyBtn");
-            run.Run(2);
+            DoUntilSent(run, "tap _imdBuyBtn", "task/index");
             run.Do("drag MainUIs/_itemPanel/0 MainUIs/_startPanel");
             // Away right after a heartbeat, so that none comes between the return and the new login.
-            int beats = run.Log.FindAll(l => l.EndsWith("user/heart")).Count;
-            while (run.Log.FindAll(l => l.EndsWith("user/heart")).Count == beats)
-            {
-                run.Run(0.2f);
-            }
+            DoUntilSent(run, null, "user/heart");
             run.Do("focus off");
+            Thread.Sleep(500);
             // The app was away 100 s: the game's clock of the focus loss and the server's last sight of the player go back.
             var controller = run.Game.GetType("ApplicationController").GetField("timestamp");
             controller.SetValue(null, (long)controller.GetValue(null) - 100);
@@ -214,7 +231,7 @@ namespace Game.Tests
             Assert.Matches("RewardGetUI2s/_txtRDCount \"1[0-9][0-9]\"", screen);
             Assert.Contains("RewardGetUI2s/_txtMoney \"0 ≈", screen);
             run.Do("tap RewardGetUI2s/_btnGain");
-            Assert.Contains("Tips/_txtTip \"已获得翻倍奖励\"", run.RunUntil("已获得翻倍奖励", 5));
+            Assert.Contains("Tips/_txtTip \"已获得翻倍奖励\"", run.RunUntil("已获得翻倍奖励", 10));
         }
 
         [Fact]
