@@ -2,6 +2,7 @@
 // against one in-process server stand-in, driving the player loop faster than real time.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Loader;
@@ -20,6 +21,7 @@ namespace Game.Tests
 
         readonly Func<string, string> _command;
         readonly Action<float> _tick;
+        readonly Func<int> _pendingRequests;
         public readonly List<string> Log = new List<string>();
         public string Profile { get; }
         public Assembly Game { get; }
@@ -32,17 +34,23 @@ namespace Game.Tests
             host.GetProperty("PersistentDataPath").SetValue(null, Profile);
             host.GetEvent("Log").AddEventHandler(null, new Action<string>(line => { lock (Log) { Log.Add(line); } }));
             _tick = host.GetMethod("Tick").CreateDelegate<Action<float>>();
+            _pendingRequests = host.GetProperty("PendingRequests").GetMethod.CreateDelegate<Func<int>>();
             Game = context.LoadFromAssemblyName(new AssemblyName("Assembly-CSharp"));
             var scene = context.LoadFromAssemblyName(new AssemblyName("example")).GetType("Example.GameScene");
             _command = scene.GetMethod("Command").CreateDelegate<Func<string, string>>();
             scene.GetMethod("Build").Invoke(null, null);
         }
 
+        // Game time stands while a request waits for the server (up to 20 s of real time), as a phone's reply is
+        // quick next to the game's seconds.
         public void Run(float seconds)
         {
-            for (float t = 0; t < seconds; t += 0.05f)
+            var held = Stopwatch.StartNew();
+            for (float t = 0; t < seconds;)
             {
-                _tick(0.05f);
+                bool hold = _pendingRequests() > 0 && held.Elapsed.TotalSeconds < 20;
+                _tick(hold ? 0 : 0.05f);
+                t += hold ? 0 : 0.05f;
                 Thread.Sleep(2);
             }
         }

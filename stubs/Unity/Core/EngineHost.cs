@@ -13,6 +13,10 @@ namespace UnityEngine
         internal static readonly List<Coroutine> s_coroutines = new();
         static readonly List<(Object obj, float at)> s_destroy = new();
         static string s_persistent;
+        internal static int s_requests;
+
+        // Web requests sent whose replies the game has not yet been handed (a host may hold game time for them).
+        public static int PendingRequests => s_requests;
         static bool s_away;
 
         // Runs after Update and the coroutines of each frame, with the frame's delta time (tweens hook in here).

@@ -99,6 +99,7 @@ namespace UnityEngine.Networking
         {
             if (_op is not null) { throw new InvalidOperationException("UnityWebRequest has already been sent; its field cannot be altered"); }
             _op = new UnityWebRequestAsyncOperation();
+            Interlocked.Increment(ref EngineHost.s_requests);
             Task.Run(Send);
             return _op;
         }
@@ -155,6 +156,7 @@ namespace UnityEngine.Networking
                 isNetworkError = code == 0;
                 if (downloadHandler is not null) { downloadHandler._data = data; }
                 _op.isDone = true;
+                Interlocked.Decrement(ref EngineHost.s_requests);
             });
         }
 
