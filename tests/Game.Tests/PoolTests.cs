@@ -57,7 +57,7 @@ namespace Game.Tests
             run.Do("tap _imdBuyBtn");
             run.Do("tap _imdBuyBtn");
             run.Do("tap _imdBuyBtn");
-            screen = run.Show();
+            screen = run.RunUntil("_itemPanel/3/_imgFishNormal <yu1_a>");
             Assert.Contains("MainUIs/_itemPanel/3/_imgFishNormal <yu1_a>", screen);
             Assert.Contains("_txtUserCoins \"57\"", screen);
             Assert.DoesNotContain("MainUIs/_imdBuyBtn", screen);
