@@ -127,6 +127,7 @@ public class ShareUIs : BaseUIForm
     public override void Open()
     {
         base.Open();
+        _txtContent.text = UserInfoModel.Instance.ShareTips;
         string url = UserInfoModel.Instance.LstShareImage[0];
         string md5 = FileUtils.GetMd5Hash(url);
         string filePath = ConstantUtils.TemproryCacheTexturePath + md5 + ".png";
@@ -141,7 +142,6 @@ public class ShareUIs : BaseUIForm
             }
         }
         StartCoroutine(NetworkUtils.DownloadImage(url, SetShareImage, fileName));
-        _txtContent.text = UserInfoModel.Instance.ShareTips;
     }
 
     private void SetHeadImage(Sprite spr)

@@ -103,5 +103,30 @@ namespace Game.Tests
             Assert.Contains("_txtSound \"开\"", screen);
             Assert.Contains("SetupUIs/_txtNick \"小鱼儿\"", screen);
         }
+        [Fact]
+        public void ShareSendsTheScreenshotToEachAppAndShowsTheInviteTextWithACachedPicture()
+        {
+            var run = Player();
+            foreach (string button in new[] { "_btnWX", "_btnPYQ", "_btnQQ" })
+            {
+                run.Do("tap _inviteBtn");
+                run.Do("tap InviteUIs/_btnInvite");
+                Assert.Contains("ShareUIs/_txtContent \"我在养鱼赚零花钱", run.Show());
+                run.Do("tap ShareUIs/_btnShare");
+                run.Do("tap _objShareScene/" + button);
+                run.Do("tap ShareUIs/_btnClose");
+            }
+            string shot = Path.Combine(run.Profile, "PrintScreen", "share.jpg");
+            Assert.Contains("java: com.telveto.jujing.ShareTools.WechatShareImage(" + shot + ", 0)", run.Log);
+            Assert.Contains("java: com.telveto.jujing.ShareTools.WechatShareImage(" + shot + ", 1)", run.Log);
+            Assert.Contains("java: com.telveto.jujing.ShareTools.QQShareImage(" + shot + ")", run.Log);
+            Assert.True(File.Exists(shot));
+
+            run = new GameRun(run.Profile);
+            run.RunUntil("MainUIs/");
+            run.Do("tap _inviteBtn");
+            run.Do("tap InviteUIs/_btnInvite");
+            Assert.Contains("ShareUIs/_txtContent \"我在养鱼赚零花钱", run.Show());
+        }
     }
 }
