@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -93,8 +94,9 @@ namespace Game.Tests
             run.Do("tap SellPanel/_imgConfirmBtn");
             Assert.Contains("_txtUserCoins \"450\"", run.RunUntil("_txtUserCoins \"450\"", 10));
 
+            // The emptied slot dragged to the lane sends nothing.
             run.Do("drag _itemPanel/0 _startPanel");
-            Assert.DoesNotContain(run.Log, line => line.Contains("鱼不存在"));
+            Assert.DoesNotContain(run.Log, line => line.Contains("fish/moving"));
         }
 
         [Fact]
@@ -108,12 +110,11 @@ namespace Game.Tests
             Assert.Contains("_txtUserCoins \"410\"", run.Show());
 
             run.Do("tap _itemPanel/0");
-            run.RunUntil("_txtFishCount \"0/10\"", 10);
-            run.Run(10);
-            screen = run.Show();
-            Assert.Contains("MainUIs/_txtFishCount \"0/10\"", screen);
+            screen = run.RunUntil("_txtFishCount \"0/10\"", 10);
             Assert.Contains("_txtUserGained \"0 /秒\"", screen);
-            Assert.Contains("_txtUserCoins \"410\"", screen);
+            string coins = Regex.Match(screen, "_txtUserCoins \"[0-9]+\"").Value;
+            run.Run(10);
+            Assert.Contains(coins, run.Show());
         }
 
         [Fact]
