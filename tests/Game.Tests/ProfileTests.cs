@@ -128,5 +128,32 @@ namespace Game.Tests
             run.Do("tap InviteUIs/_btnInvite");
             Assert.Contains("ShareUIs/_txtContent \"我在养鱼赚零花钱", run.Show());
         }
+        [Fact]
+        public void RedEnvelopeAndBxValuePagesCloseByTheirSchemesAndOpenAgain()
+        {
+            var run = Player();
+            run.Do("tap _getBtn");
+            Assert.Contains(run.Log, l => l.StartsWith("web view: ") && l.EndsWith("/page/redenvelop"));
+            Assert.Contains("RedEnvelopUIs/", run.Show());
+            run.Do("web closeschema://close");
+            Assert.DoesNotContain("RedEnvelopUIs/", run.Show());
+            run.Do("tap _getBtn");
+            run.Do("web shareschema://share");
+            var screen = run.Show();
+            Assert.DoesNotContain("RedEnvelopUIs/", screen);
+            Assert.Contains("ShareUIs/_btnShare", screen);
+            run.Do("tap ShareUIs/_btnClose");
+
+            run.Do("tap _headBtn");
+            run.Do("tap _btnPersonAsset");
+            run.Do("tap _traContent/_prefItem/_btnProblem");
+            Assert.Contains("web view: https://static.game.example/html/bxvalue.html?bxvalue=1&xxx", run.Log);
+            run.Do("webclose");
+            Assert.DoesNotContain("BxValueUI/", run.Show());
+            run.Do("tap _traContent/_prefItem/_btnProblem");
+            Assert.Contains("BxValueUI/", run.Show());
+            run.Do("web closeschema://close");
+            Assert.DoesNotContain("BxValueUI/", run.Show());
+        }
     }
 }
