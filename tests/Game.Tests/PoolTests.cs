@@ -194,5 +194,21 @@ namespace Game.Tests
             again.Do("tap RewardGetUI2s/_btnGain");
             Assert.Contains("Tips/_txtTip \"已获得翻倍奖励\"", again.RunUntil("已获得翻倍奖励", 10));
         }
+
+        [Fact]
+        public void ARefusedMergePutsTheDraggedFishBack() => Calm(() =>
+        {
+            var run = Player(3);
+            // The same player on a second phone sells the first fish.
+            var other = new GameRun(run.Profile);
+            other.RunUntil("_itemPanel/0/_imgFishNormal <yu1_a>");
+            Drag(other, 0, "_sellBtn", "Lv1.");
+            other.Do("tap SellPanel/_imgConfirmBtn");
+            other.RunUntil("_txtUserCoins \"229\"", 10);
+
+            run.Do("drag _itemPanel/1 _itemPanel/0");
+            Assert.Contains("MainUIs/_itemPanel/1/_imgFishNormal <yu1_a>", run.Show());
+            Assert.Contains("MainUIs/_itemPanel/2/_imgFishNormal <yu2_a>", Drag(run, 2, "_itemPanel/1", "RewardGetUI2s/_btnClose"));
+        });
     }
 }
