@@ -60,7 +60,7 @@ public class AppItemss : MonoBehaviour
             _txtNick.text = StringUtils.Format("{0}", MiscUtils.ReduceStringToLength(nick, 10));
         }
         
-        _txtDate.text = DateUtils.GetDateTimeByTimeStamp(date).ToString("yyyy-MM-dd hh:mm:ss");
+        _txtDate.text = DateUtils.GetDateTimeByTimeStamp(date).ToString("yyyy-MM-dd HH:mm:ss");
         _txtLevel.text = StringUtils.Format("等级   <size=28>{0}</size>", level);
         int shi = 0;
         int.TryParse(stage,out shi);

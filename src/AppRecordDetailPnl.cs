@@ -42,6 +42,7 @@ public class AppRecordDetailPnl : MonoBehaviour
         var data = new Dictionary<string, string>();
         data.Add("uid", UserInfoModel.Instance.UserId);
         data.Add("page", _curPageNum.ToString());
+        data.Add("date", _date.Replace('.', '-'));
         NetworkUtils.SendHttpPostRequest("https://service.example/api/pupil/earningDetail", NetworkUtils.GetParamSrc(data), RequestInfoCallback, true, null, 20);
         _curPageNum++;
     }

@@ -455,11 +455,8 @@ namespace GameServer
         private JsonNode EarningDetail(Call c)
         {
             var p = c.P;
-            if (c.Opt("date").Length > 0)
-            {
-                p.DetailDate = c.Opt("date");
-            }
-            var rows = p.PupilEarnings.Where(e => e.Date == p.DetailDate).GroupBy(e => e.From).OrderByDescending(g => g.Sum(e => e.Amount));
+            string date = c.Opt("date").Length > 0 ? c.Opt("date") : Day();
+            var rows = p.PupilEarnings.Where(e => e.Date == date).GroupBy(e => e.From).OrderByDescending(g => g.Sum(e => e.Amount));
             return new JsonArray(Page(c, rows).Select(g =>
             {
                 var x = Find(g.Key);

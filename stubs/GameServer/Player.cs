@@ -72,7 +72,6 @@ namespace GameServer
         public string Day, SignDay;
         public int LoginDays, SignDays, Chests, Events, FreeUsed, Videos, Spins, SignReward, TodayDiamond;
         public bool SignDoubled, WithdrewToday, TShirt;
-        public string DetailDate;
         public Dictionary<int, int> Progress = new Dictionary<int, int>();
         public Dictionary<int, int> TaskStatus = new Dictionary<int, int>();
         public Dictionary<int, Mine> Mines = new Dictionary<int, Mine>();

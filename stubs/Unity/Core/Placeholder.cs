@@ -20,7 +20,8 @@
  * "@size": [w, h] (sizeDelta), "@anchorMin", "@anchorMax", "@pivot": [x, y], "@scale": [x, y, z],
  * "@name": "n", "@parent": "path from the root" (moves the object under another one),
  * "@children": [{...}, ...] (plain child objects, named "<name>_<i>" unless "@name" says, e.g. for GetChild(0)),
- * "@add": "UnityEngine.UI.Image" (an engine component the object carries, e.g. for GetComponent on a GameObject field).
+ * "@add": "UnityEngine.UI.Image" (an engine component the object carries, e.g. for GetComponent on a GameObject field;
+ * a game component, e.g. "InviteAppPnls", also takes the object's other keys as its fields).
  * Example: {"CloseMode": 1, "_title": {"text": "Shop"}, "_items": [{}, {}, {"@active": false}]}
  */
 using System;
@@ -66,8 +67,16 @@ namespace UnityEngine
 
         static bool IsEngine(Type t) => t.Assembly == typeof(Object).Assembly;
 
+        // An engine type by full name, else a game type (from the prefab's own component's assembly).
+        Type Added(string name) => typeof(Object).Assembly.GetType(name) ?? (_path.Count > 0 ? _path.ToArray()[^1].Assembly.GetType(name) : null);
+
         void Apply(GameObject go, object target, JsonElement? spec)
         {
+            // A game component that "@add" puts on a plain object takes that object's keys as its fields.
+            if (target is null && spec is { ValueKind: JsonValueKind.Object } a && a.TryGetProperty("@add", out var add) && Added(add.GetString()) is { } at && !IsEngine(at))
+            {
+                target = go.AddSilently(at);
+            }
             var names = new HashSet<string>();
             if (target is not null)
             {
@@ -225,7 +234,7 @@ namespace UnityEngine
                     int i = 0;
                     foreach (var el in v.EnumerateArray()) { Make(typeof(GameObject), go.name + "_" + i++, go, el); }
                     break;
-                case "@add": go.AddSilently(typeof(Object).Assembly.GetType(v.GetString())); break;
+                case "@add": if (go.GetComponent(Added(v.GetString())) is null) { go.AddSilently(Added(v.GetString())); } break;
                 case "@parent":
                     var path = v.GetString();
                     _late.Add(() => rt.SetParent((Transform)Resolve(path, typeof(Transform)), false));
