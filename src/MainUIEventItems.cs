@@ -54,7 +54,7 @@ public class MainUIEventItems : MonoBehaviour
     public void OpenEventCallback()
     {
         UserInfoModel model = UserInfoModel.Instance;
-        if (model.GetRestChestCount() > 0)
+        if (model.GetRestEventCount() > 0)
         {
             ui._eventTimeRuning = true;
         }

@@ -1994,7 +1994,7 @@ public class MainUIs : BaseUIForm
             PlayDataManager.UnopenChestCount = 0;
             string lastTime = PlayDataManager.LastOnlineTimeStamp;
             long curTime = DateUtils.GetCurTimeStamp();
-            long disTimes = (Convert.ToInt64(lastTime) - curTime) / _chestInterval;
+            long disTimes = (curTime - Convert.ToInt64(lastTime)) / _chestInterval;
             disTimes += count;
             if (disTimes > 2)
             {

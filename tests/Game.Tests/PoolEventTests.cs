@@ -1,0 +1,110 @@
+using System;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>What happens around the fish pool: chests, drifting events, gift boxes, bonus fish, the mystery upgrade, the tutorial.</summary>
+    public class PoolEventTests
+    {
+        // Plays with the server's chances of a bonus fish, a mystery upgrade and a gift box per merge, then restores them.
+        static void Chances(double bonus, double meeting, double gift, Action play)
+        {
+            var server = GameRun.Server;
+            double b = server.BonusChance, m = server.MeetingChance, g = server.GiftChance;
+            server.BonusChance = bonus;
+            server.MeetingChance = meeting;
+            server.GiftChance = gift;
+            try
+            {
+                play();
+            }
+            finally
+            {
+                server.BonusChance = b;
+                server.MeetingChance = m;
+                server.GiftChance = g;
+            }
+        }
+
+        // A fresh player with four fish of level 1 (in slots 0-3) and the tutorial skipped.
+        static GameRun FourFish()
+        {
+            var run = GameRun.LoggedIn();
+            run.Do("tap _teaching/_btnSkip");
+            for (int i = 0; i < 4; i++)
+            {
+                run.Do("tap _imdBuyBtn");
+                run.RunUntil($"_itemPanel/{i}/_imgFishNormal <yu1_a>");
+            }
+            return run;
+        }
+
+        static string Drag(GameRun run, int from, int to, string then)
+        {
+            run.Do($"drag _itemPanel/{from} _itemPanel/{to}");
+            return run.RunUntil(then, 10);
+        }
+
+        // Level 3 reached (drifting events unlocked), popups closed: 150 diamonds (unlocks 20 + 30, certificate 100).
+        static GameRun AtLevel3()
+        {
+            var run = FourFish();
+            Drag(run, 1, 0, "RewardGetUI2s/_btnClose");
+            run.Do("tap RewardGetUI2s/_btnClose");
+            Drag(run, 3, 2, "_itemPanel/3/_imgFishNormal <yu2_a>");
+            Drag(run, 3, 1, "RewardGetUI2s/_btnClose");
+            run.Do("tap RewardGetUI2s/_btnClose");
+            run.RunUntil("CertUIs/_btnClose_Base");
+            run.Do("tap CertUIs/_btnClose_Base");
+            return run;
+        }
+
+        static string Diamonds(int n) => $"_txtUserDiamond \"{n}\"";
+
+        [Fact]
+        public void AChestFliesByOpensToItsRewardAndDoublesByVideo()
+        {
+            var run = GameRun.LoggedIn();
+            run.RunUntil("_chestPanel/_prefChest", 70);
+            run.Do("tap _chestPanel/_prefChest");
+            var screen = run.RunUntil("ChestRewardUI/_btnDouble");
+            Assert.DoesNotContain("_chestPanel/_prefChest", screen);
+            // A diamond chest adds its diamonds; a crystal or coin chest shows its amount and adds none.
+            var diamonds = Regex.Match(screen, "ChestRewardUI/_txtDiamondReward \"钻石 \\+(\\d+) \\(可提现\\)\"");
+            int n = diamonds.Success ? int.Parse(diamonds.Groups[1].Value) : 0;
+            Assert.True(n > 0 || Regex.IsMatch(screen, "ChestRewardUI/_txtRewardCount \"[0-9.]+\""), screen);
+            Assert.Contains(Diamonds(n), screen);
+
+            run.Do("tap ChestRewardUI/_btnDouble");
+            screen = run.RunUntil("已获得翻倍奖励");
+            Assert.Contains("Tips/_txtTip \"已获得翻倍奖励\"", screen);
+            Assert.Contains(Diamonds(2 * n), screen);
+            Assert.DoesNotContain("ChestRewardUI/", screen);
+        }
+
+        [Fact]
+        public void DriftingEventsClearFreeByVideoOrForDiamondsAndSpeedTheFishUp() => Chances(0, 0, 0, () =>
+        {
+            var run = AtLevel3();
+            Assert.DoesNotContain("_speedBtnDo/_txtTime", run.Show());
+            run.RunUntil("EventMgr/_traEventPanl/_prefItem [tap]", 70);
+            run.Do("tap EventMgr/_traEventPanl/_prefItem");
+            run.Do("tap EventUIs/_btnFree");
+            var screen = run.RunUntil("_speedBtnDo/_txtTime");
+            Assert.Matches("MainUIs/_speedBtnDo/_txtTime \"[1-9][0-9]+s\"", screen);
+            Assert.Contains(Diamonds(150), screen);
+            Assert.DoesNotContain("EventUIs/", screen);
+
+            run.RunUntil("EventMgr/_traEventPanl/_prefItem [tap]", 70);
+            run.Do("tap EventMgr/_traEventPanl/_prefItem");
+            screen = run.Show();
+            int price = int.Parse(Regex.Match(screen, "EventUIs/_txtPrice \"(\\d+)\"").Groups[1].Value);
+            run.Do("tap EventUIs/_btnClear");
+            screen = run.Show();
+            Assert.Contains(Diamonds(150 - price), screen);
+            Assert.DoesNotContain("EventUIs/", screen);
+            Assert.DoesNotContain("EventMgr/_traEventPanl/_prefItem", screen);
+        });
+    }
+}
