@@ -12,7 +12,14 @@ namespace GameServer
         private readonly Dictionary<string, Player> _players = new Dictionary<string, Player>();
         private readonly Dictionary<string, string> _smsCodes = new Dictionary<string, string>();
         private int _nextUid = 5570;
-        private const int VideosPerDay = 30, FreePerDay = 10;
+        private const int FreePerDay = 10;
+
+        /// <summary>Rewarded videos a player may watch a day (user/ad leftTimes); setting GAME_SERVER_VIDEOS.</summary>
+        public int VideosPerDay { get; set; } = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_VIDEOS"), out var n) ? n : 30;
+        /// <summary>Seconds between two rewarded videos (getUserInfo video min/max); setting GAME_SERVER_VIDEO_GAP.</summary>
+        public int VideoGap { get; set; } = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_VIDEO_GAP"), out var g) ? g : 0;
+        /// <summary>Chance in % of a full-screen ad after the task panel or a lottery prize (getUserInfo fullScreenAd).</summary>
+        public int FullScreenChance { get; set; } = 30;
 
         /// <summary>A maintenance notice shown by the heartbeat (null: none); setting GAME_SERVER_MAINTENANCE.</summary>
         public string Maintenance { get; set; } = Environment.GetEnvironmentVariable("GAME_SERVER_MAINTENANCE");
@@ -225,11 +232,11 @@ namespace GameServer
                 ["bonusFishEarning"] = Math.Round(p.BonusCash, 2),
                 ["bonusShow"] = 1,
                 ["bixiangUpdateUrl"] = BaseUrl + "/page/bixiang",
-                ["video"] = new JsonObject { ["max"] = 0, ["min"] = 0 },
+                ["video"] = new JsonObject { ["max"] = VideoGap, ["min"] = VideoGap },
                 ["leftTimes"] = VideosPerDay - p.Videos,
                 ["redEnvelop"] = new JsonObject { ["isShow"] = 1, ["url"] = BaseUrl + "/page/redenvelop" },
                 ["ad"] = new JsonObject { ["title"] = "广告加载中，请稍候", ["timeout"] = 5 },
-                ["fullScreenAd"] = new JsonObject { ["task"] = 30, ["lottery"] = 30 },
+                ["fullScreenAd"] = new JsonObject { ["task"] = FullScreenChance, ["lottery"] = FullScreenChance },
                 ["gifts"] = new JsonArray(p.Gifts.Select(g => (JsonNode)new JsonObject { ["giftId"] = g.Id, ["type"] = g.Type, ["giftNum"] = g.Num }).ToArray()),
                 ["uTimes"] = 20,
                 ["channelRevenueToday"] = p.Channel ? Earned(p, Day()) : 0,

@@ -155,5 +155,52 @@ namespace Game.Tests
             run.Do("web closeschema://close");
             Assert.DoesNotContain("BxValueUI/", run.Show());
         }
+        [Fact]
+        public void RewardedVideosKeepTheirGapAndDailyQuotaBesideTheBannerFloatAndFullScreenAds()
+        {
+            try
+            {
+                GameRun.Server.VideoGap = 60;
+                GameRun.Server.FullScreenChance = 100;
+                var run = DoubledSignIn();
+                Assert.Contains(run.Log, l => l.Contains("AdManager.LoadBXMFloatview("));
+                Assert.Contains(run.Log, l => l.Contains("AdManager.loadBannerAd("));
+                Assert.Contains(run.Log, l => l.Contains("AdManager.ShowRewardVideo()"));
+                Assert.Matches("Tips/_txtTip \"不能频繁观看哦，请[0-9]+秒后再试\"", SecondDouble(run));
+                run.Do("tap RewardGetUI2s/_btnClose");
+                run.Do("tap TaskUIs/_btnClose");
+                Assert.Contains(run.Log, l => l.Contains("AdManager.ShowFullScreeVideo_CSJ()"));
+
+                GameRun.Server.VideoGap = 0;
+                GameRun.Server.VideosPerDay = 1;
+                var screen = SecondDouble(DoubledSignIn());
+                Assert.Contains("Tips/_txtTip \"视频次数不足，每日12点、24点重置次数\"", screen);
+                Assert.Contains("_txtVideoTimes \"剩余视频次数：0", screen);
+            }
+            finally
+            {
+                GameRun.Server.VideoGap = 0;
+                GameRun.Server.VideosPerDay = 30;
+                GameRun.Server.FullScreenChance = 30;
+            }
+        }
+
+        static GameRun DoubledSignIn()
+        {
+            var run = Player();
+            run.Do("tap _taskBtn");
+            run.RunUntil("RewardGetUI2s/");
+            run.Do("tap RewardGetUI2s/_btnGain");
+            Assert.Contains("已获得翻倍奖励", run.RunUntil("已获得翻倍奖励"));
+            return run;
+        }
+
+        static string SecondDouble(GameRun run)
+        {
+            run.Do("tap _traTaskPnl/_prefTaskItem/_btnOperate");
+            run.RunUntil("RewardGetUI2s/");
+            run.Do("tap RewardGetUI2s/_btnGain");
+            return run.Show();
+        }
     }
 }
