@@ -108,6 +108,10 @@ namespace Example
                 string text = Text(t.gameObject);
                 var image = t.GetComponent<Image>();
                 string sprite = image && image.sprite ? image.sprite.name : "";
+                if (image && image.sprite && sprite == "")
+                {
+                    sprite = "picture";
+                }
                 bool tap = HostInput.IsTappable(t.gameObject) && !HostInput.IsTappable(t.parent.gameObject);
                 if (text != null || sprite != "" || tap)
                 {
@@ -121,13 +125,13 @@ namespace Example
             return sb.ToString();
         }
 
-        // Drawn fully transparent by a CanvasGroup on it or above.
+        // Drawn fully transparent by a CanvasGroup, or shrunk to nothing, on it or above.
         static bool Hidden(Transform t)
         {
             for (; t; t = t.parent)
             {
                 var group = t.GetComponent<CanvasGroup>();
-                if (group && group.alpha == 0)
+                if (group && group.alpha == 0 || t.localScale.x == 0 || t.localScale.y == 0)
                 {
                     return true;
                 }
