@@ -105,6 +105,7 @@ public class ApplicationController : MonoBehaviour
         AssetManager.Instance.Init();
         AssetManager.Instance.ResourcesInitCompleted = ResLoadCompleted;
         UIManager.Instance.Init();
+        NetworkUtils.SendHttpPostRequest(NetConstant.CS_Activity, NetworkUtils.GetParamSrc("uid", UserInfoModel.Instance.UserId), ActivityCallback, false);
         ThirdPartySdkManager.Instance.UmengCollect(Anlytics.loading);
 
         if (!PlayerPrefs.HasKey("firststart"))

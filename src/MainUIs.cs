@@ -301,7 +301,11 @@ public class MainUIs : BaseUIForm
 
         var userInfo = UserInfoModel.Instance;
 
-        if (userInfo.OfflineEarning > 0)
+        if (UserInfoModel.IsOpenActivity)
+        {
+            UIManager.Instance.OpenUiForm<ActivityUI>();
+        }
+        else if (userInfo.OfflineEarning > 0)
         {
             UIManager.Instance.OpenUiForm<RewardGetUI2s>().SetUIProperties(RewardUIType.OffLine_Coin, userInfo.OfflineEarning, userInfo.CurDiamonds, true, OfflineDouble, false, 0, () =>
             {

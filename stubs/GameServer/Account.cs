@@ -20,6 +20,8 @@ namespace GameServer
         public int VideoGap { get; set; } = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_VIDEO_GAP"), out var g) ? g : 0;
         /// <summary>Chance in % of a full-screen ad after the task panel or a lottery prize (getUserInfo fullScreenAd).</summary>
         public int FullScreenChance { get; set; } = 30;
+        /// <summary>Whether the register activity page opens over the main screen (user/activity); setting GAME_SERVER_ACTIVITY=1.</summary>
+        public bool RegisterActivity { get; set; } = Environment.GetEnvironmentVariable("GAME_SERVER_ACTIVITY") == "1";
 
         /// <summary>A maintenance notice shown by the heartbeat (null: none); setting GAME_SERVER_MAINTENANCE.</summary>
         public string Maintenance { get; set; } = Environment.GetEnvironmentVariable("GAME_SERVER_MAINTENANCE");
@@ -76,6 +78,7 @@ namespace GameServer
                 ["user/qq"] = c => Bind(c, p => { p.QqOpenid = c.Str("openid"); p.QqNickname = c.Opt("qq_nickname"); }),
                 ["user/alipay"] = c => Bind(c, p => { p.AliAccount = c.Str("ali_account"); p.AliNickname = c.Str("ali_nickname"); }),
                 ["user/nickname"] = c => Bind(c, p => p.Nickname = c.Str("nickname")),
+                ["user/activity"] = c => new JsonObject { ["register"] = new JsonObject { ["isOpen"] = F(RegisterActivity), ["shareImgUrl"] = BaseUrl + "/img/activity.png", ["shareBtnImgUrl"] = BaseUrl + "/img/activitybtn.png" } },
                 ["user/signature"] = c => Bind(c, p => p.Signature = c.Opt("signature").Length <= 40 ? c.Opt("signature") : throw new Refusal(400, "签名不能超过40个字")),
             };
             AddPoolRoutes(routes);

@@ -129,6 +129,26 @@ namespace Game.Tests
             Assert.Contains("ShareUIs/_txtContent \"我在养鱼赚零花钱", run.Show());
         }
         [Fact]
+        public void TheRegisterActivityOpensOverTheMainScreenAndItsJoinLeadsToTheShare()
+        {
+            try
+            {
+                GameRun.Server.RegisterActivity = true;
+                var run = GameRun.LoggedIn();
+                Assert.Contains("ActivityUI/_imgBg <picture>", run.RunUntil("ActivityUI/_imgBg <picture>"));
+                run.Do("tap ActivityUI/_btnJoin");
+                Assert.Contains("ShareUIs/_btnShare", run.Show());
+                run.Do("tap ShareUIs/_btnClose");
+                Assert.DoesNotContain("ActivityUI/", run.Show());
+            }
+            finally
+            {
+                GameRun.Server.RegisterActivity = false;
+            }
+            Assert.DoesNotContain("ActivityUI/", GameRun.LoggedIn().Show());
+        }
+
+        [Fact]
         public void RedEnvelopeAndBxValuePagesCloseByTheirSchemesAndOpenAgain()
         {
             var run = Player();
