@@ -10,7 +10,10 @@ namespace GameServer
 {
     public sealed partial class StandInServer
     {
-        private const int PoolSize = 15, MaxMoving = 10, ChestInterval = 60, ChestsPerDay = 6, EventsPerDay = 10, BonusSeconds = 300;
+        private const int PoolSize = 15, MaxMoving = 10, ChestInterval = 60, ChestsPerDay = 6, EventsPerDay = 10;
+
+        /// <summary>Seconds until a bonus fish is ready to claim.</summary>
+        public int BonusSeconds { get; set; } = 300;
 
         /// <summary>Chance that a merge (below level 100) also yields a bonus fish; a merge to 100 always does.</summary>
         public double BonusChance { get; set; } = 0.05;
@@ -177,7 +180,7 @@ namespace GameServer
             if (bonus < 0 && p.Pool.Count + p.Gifts.Count < PoolSize && _random.NextDouble() < GiftChance)
             {
                 var gift = new Gift { Id = "g" + (++p.NextGift), Type = _random.Next(1, 3) };
-                gift.Num = gift.Type == 1 ? Math.Max(1, p.Upper - 4) : 20;
+                gift.Num = gift.Type == 1 ? Math.Max(1, p.Upper - 4) : 188;
                 p.Gifts.Add(gift);
                 data["gifts"] = new JsonObject { ["giftId"] = gift.Id, ["type"] = gift.Type, ["giftNum"] = gift.Num };
             }

@@ -106,5 +106,70 @@ namespace Game.Tests
             Assert.DoesNotContain("EventUIs/", screen);
             Assert.DoesNotContain("EventMgr/_traEventPanl/_prefItem", screen);
         });
+            [Fact]
+        public void AGiftBoxOnThePoolOpensForAFishOrForDiamondsByVideo() => Chances(0, 0, 1, () =>
+        {
+            var run = FourFish();
+            Drag(run, 1, 0, "_itemPanel/_prefGiftBox [tap]");
+            run.Do("tap RewardGetUI2s/_btnClose");
+            run.Do("tap _itemPanel/_prefGiftBox");
+            var screen = run.Show();
+            if (screen.Contains("_itemPanel/_prefGiftBox"))
+            {
+                // A diamond box opens on the first tap and pays after a video.
+                run.Do("tap _itemPanel/_prefGiftBox");
+                Assert.Contains("ChestRewardUI/_txtDiamondReward \"钻石 +188 (可提现)\"", run.Show());
+                run.Do("tap ChestRewardUI/_btnVideo");
+                screen = run.RunUntil(Diamonds(20 + 188));
+                Assert.Contains(Diamonds(20 + 188), screen);
+                Assert.DoesNotContain("_itemPanel/_prefGiftBox", screen);
+            }
+            else
+            {
+                // A fish box leaves a level-1 fish in the freed slot, which merges like any other.
+                Assert.Contains("MainUIs/_itemPanel/0/_imgFishNormal <yu2_a>", Drag(run, 0, 2, "_itemPanel/0/_imgFishNormal <yu2_a>"));
+            }
+        });
+
+        [Fact]
+        public void TheWhalesRedFishCountsDownThenPaysItsDiamonds()
+        {
+            var server = GameRun.Server;
+            int seconds = server.BonusSeconds;
+            server.BonusSeconds = 5;
+            try
+            {
+                var run = GameRun.LoggedIn();
+                run.RunUntil("WhaleUpUI/_btnAdventrue");
+                run.Do("tap WhaleUpUI/_btnAdventrue");
+                Assert.Matches("MainUIs/_itemPanel/0/_txtDigitTime \"00:00:0[1-4]\"", run.Show());
+                var screen = run.RunUntil("RewardGetUI2s/_txtTitle", 15);
+                Assert.Contains("RewardGetUI2s/_txtTitle \"获得限时分红鲸收益\"", screen);
+                int n = int.Parse(Regex.Match(screen, "RewardGetUI2s/_txtDiamondCount \"\\+ (\\d+)\"").Groups[1].Value);
+                Assert.InRange(n, 100, 1000);
+                Assert.Contains(Diamonds(n), screen);
+            }
+            finally
+            {
+                server.BonusSeconds = seconds;
+            }
+        }
+
+        [Fact]
+        public void AMysteryUpgradeAfterAMergeRaisesTheFishOneLevelByVideo() => Chances(0, 1, 0, () =>
+        {
+            var run = FourFish();
+            Drag(run, 1, 0, "RewardGetUI2s/_btnClose");
+            run.Do("tap RewardGetUI2s/_btnClose");
+            var screen = Drag(run, 3, 2, "MisteryUIs/_btnWatch");
+            Assert.Contains("MisteryUIs/_txtNowFish \"Lv. 2\"", screen);
+            Assert.Contains("MisteryUIs/_txtUpFish \"Lv. 3\"", screen);
+            Assert.Contains("MainUIs/_itemPanel/3/_imgFishNormal <yu2_a>", screen);
+            run.Do("tap MisteryUIs/_btnWatch");
+            screen = run.Show();
+            Assert.Contains("Tips/_txtTip \"升级成功!\"", screen);
+            Assert.Contains("MainUIs/_itemPanel/3/_imgFishNormal <yu3_a>", screen);
+            Assert.DoesNotContain("MisteryUIs/", screen);
+        });
     }
 }
