@@ -171,5 +171,63 @@ namespace Game.Tests
             Assert.Contains("MainUIs/_itemPanel/3/_imgFishNormal <yu3_a>", screen);
             Assert.DoesNotContain("MisteryUIs/", screen);
         });
+            [Fact]
+        public void TheTutorialLeadsThroughBuyMergeRaceAndProfile()
+        {
+            var run = GameRun.LoggedIn();
+            Assert.Contains("MainUIs/_teaching/_objStepA", run.Show());
+            run.Do("tap _imdBuyBtn");
+            run.RunUntil("_teaching/_objStepB");
+            run.Do("tap _imdBuyBtn");
+            run.RunUntil("_itemPanel/1/_imgFishNormal <yu1_a>");
+            // Step B lets only the shown fish be dragged.
+            run.Do("drag _itemPanel/0 _itemPanel/1");
+            var screen = run.Show();
+            Assert.Contains("MainUIs/_teaching/_objStepB", screen);
+            Assert.DoesNotContain("<yu2_a>", screen);
+            Assert.Contains("MainUIs/_itemPanel/1/_imgFishNormal <yu2_a>", Drag(run, 1, 0, "_teaching/_objStepC"));
+            run.Do("tap RewardGetUI2s/_btnClose");
+            run.Do("drag _itemPanel/1 _startPanel");
+            screen = run.RunUntil("_teaching/_objStepD");
+            Assert.Contains("MainUIs/_txtFishCount \"1/10\"", screen);
+            Assert.DoesNotContain("_objStepC", screen);
+            run.Do("tap MainUserInfo/_headBtn");
+            Assert.DoesNotContain("_teaching/", run.Show());
+        }
+
+        [Fact]
+        public void NewLevelsHintAtTheSpeedUpAndAtMiningUntilTapped() => Chances(0, 0, 0, () =>
+        {
+            var run = AtLevel3();
+            var screen = run.Show();
+            Assert.Contains("MainUIs/_speedBtn [tap]", screen);
+            Assert.Contains("MainUIs/_teachB", screen);
+            Assert.Contains("MainUIs/_btnSkip [tap]", screen);
+            run.Do("tap _speedBtn");
+            screen = run.Show();
+            Assert.DoesNotContain("_teachB", screen);
+            Assert.DoesNotContain("MainUIs/_btnSkip", screen);
+
+            // Level 4 from four more fish (one bought with free coins): the mining button comes with its hint.
+            for (int i = 0; i < 3; i++)
+            {
+                run.Do("tap _imdBuyBtn");
+            }
+            run.Do("tap _freeGoldBtn");
+            run.RunUntil("MainUIs/_imdBuyBtn");
+            run.Do("tap _imdBuyBtn");
+            Drag(run, 1, 0, "_itemPanel/1/_imgFishNormal <yu2_a>");
+            Drag(run, 4, 2, "_itemPanel/4/_imgFishNormal <yu2_a>");
+            Drag(run, 4, 1, "_itemPanel/4/_imgFishNormal <yu3_a>");
+            Drag(run, 4, 3, "RewardGetUI2s/_btnClose");
+            run.Do("tap RewardGetUI2s/_btnClose");
+            screen = run.Show();
+            Assert.Contains("MainUIs/_teachA", screen);
+            Assert.Contains("MainUserInfo/_workBtn [tap]", screen);
+            run.Do("tap MainUserInfo/_workBtn");
+            screen = run.Show();
+            Assert.Contains("MineUIs/", screen);
+            Assert.DoesNotContain("_teachA", screen);
+        });
     }
 }
