@@ -1176,6 +1176,7 @@ public class MainUIs : BaseUIForm
                         }
                         else
                         {
+                            _combineLimit = false;
                             go.transform.position = _tmpItem.transform.position;
                         }
                     }
