@@ -7,11 +7,14 @@ namespace Game.Tests
     /// <summary>What happens around the fish pool: chests, drifting events, gift boxes, bonus fish, the mystery upgrade, the tutorial.</summary>
     public class PoolEventTests
     {
-        // Plays with the server's chances of a bonus fish, a mystery upgrade and a gift box per merge, then restores them.
+        // Plays with the server's chances of a bonus fish, a mystery upgrade and a gift box per merge (bonus fish ripe
+        // in 5 s), then restores them.
         static void Chances(double bonus, double meeting, double gift, Action play)
         {
             var server = GameRun.Server;
             double b = server.BonusChance, m = server.MeetingChance, g = server.GiftChance;
+            int seconds = server.BonusSeconds;
+            server.BonusSeconds = 5;
             server.BonusChance = bonus;
             server.MeetingChance = meeting;
             server.GiftChance = gift;
@@ -24,6 +27,7 @@ namespace Game.Tests
                 server.BonusChance = b;
                 server.MeetingChance = m;
                 server.GiftChance = g;
+                server.BonusSeconds = seconds;
             }
         }
 
@@ -132,28 +136,18 @@ namespace Game.Tests
         });
 
         [Fact]
-        public void TheWhalesRedFishCountsDownThenPaysItsDiamonds()
+        public void TheWhalesRedFishCountsDownThenPaysItsDiamonds() => Chances(0, 0, 0, () =>
         {
-            var server = GameRun.Server;
-            int seconds = server.BonusSeconds;
-            server.BonusSeconds = 5;
-            try
-            {
-                var run = GameRun.LoggedIn();
-                run.RunUntil("WhaleUpUI/_btnAdventrue");
-                run.Do("tap WhaleUpUI/_btnAdventrue");
-                Assert.Matches("MainUIs/_itemPanel/0/_txtDigitTime \"00:00:0[1-4]\"", run.Show());
-                var screen = run.RunUntil("RewardGetUI2s/_txtTitle", 15);
-                Assert.Contains("RewardGetUI2s/_txtTitle \"获得限时分红鲸收益\"", screen);
-                int n = int.Parse(Regex.Match(screen, "RewardGetUI2s/_txtDiamondCount \"\\+ (\\d+)\"").Groups[1].Value);
-                Assert.InRange(n, 100, 1000);
-                Assert.Contains(Diamonds(n), screen);
-            }
-            finally
-            {
-                server.BonusSeconds = seconds;
-            }
-        }
+            var run = GameRun.LoggedIn();
+            run.RunUntil("WhaleUpUI/_btnAdventrue");
+            run.Do("tap WhaleUpUI/_btnAdventrue");
+            Assert.Matches("MainUIs/_itemPanel/0/_txtDigitTime \"00:00:0[1-4]\"", run.Show());
+            var screen = run.RunUntil("RewardGetUI2s/_txtTitle", 15);
+            Assert.Contains("RewardGetUI2s/_txtTitle \"获得限时分红鲸收益\"", screen);
+            int n = int.Parse(Regex.Match(screen, "RewardGetUI2s/_txtDiamondCount \"\\+ (\\d+)\"").Groups[1].Value);
+            Assert.InRange(n, 100, 1000);
+            Assert.Contains(Diamonds(n), screen);
+        });
 
         [Fact]
         public void AMysteryUpgradeAfterAMergeRaisesTheFishOneLevelByVideo() => Chances(0, 1, 0, () =>
@@ -228,6 +222,20 @@ namespace Game.Tests
             screen = run.Show();
             Assert.Contains("MineUIs/", screen);
             Assert.DoesNotContain("_teachA", screen);
+        });
+            [Fact]
+        public void AMergeThatBringsABonusFishPaysItAfterItsCountdown() => Chances(1, 0, 0, () =>
+        {
+            var run = FourFish();
+            var screen = Drag(run, 1, 0, "RewardGetUI2s/_txtFishTime");
+            Assert.Matches("RewardGetUI2s/_txtFishTime \"(BTC|BNB)?限时分红鲸 00:00:0[1-5]\"", screen);
+            Assert.Matches("MainUIs/_itemPanel/0/_txtDigitTime \"00:00:0[1-5]\"", screen);
+            run.Do("tap RewardGetUI2s/_btnClose");
+            screen = run.RunUntil("限时分红鲸收益", 15);
+            // A diamond bonus adds its diamonds; a BTC or BNB bonus shows the coin it earned.
+            int n = int.Parse(Regex.Match(screen, "RewardGetUI2s/_txtDiamondCount \"\\+ (\\d+)\"").Groups[1].Value);
+            Assert.Contains(Diamonds(n), screen);
+            Assert.True(n >= 100 || screen.Contains("RewardGetUI2s/_txtDigitCoinCount_bouns \"+ 0.00"), screen);
         });
     }
 }
