@@ -1,7 +1,5 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using Xunit;
 
@@ -222,10 +220,7 @@ namespace Game.Tests
             // The app was away 100 s: the game's clock of the focus loss and the server's last sight of the player go back.
             var controller = run.Game.GetType("ApplicationController").GetField("timestamp");
             controller.SetValue(null, (long)controller.GetValue(null) - 100);
-            string uid = (string)run.Game.GetType("UserInfoModel").GetField("UserId").GetValue(Model(run));
-            var player = ((IDictionary)typeof(GameServer.StandInServer).GetField("_players", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameRun.Server))[uid];
-            var seen = player.GetType().GetField("LastSeen");
-            seen.SetValue(player, (long)seen.GetValue(player) - 100);
+            run.AwayOnServer(100);
             run.Do("focus on");
             var screen = run.RunUntil("离线收益");
             Assert.Matches("RewardGetUI2s/_txtRDCount \"1[0-9][0-9]\"", screen);

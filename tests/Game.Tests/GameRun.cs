@@ -1,6 +1,7 @@
 // Runs the game as example/ hosts it, each run in a load context of its own (the statics of a fresh start),
 // against one in-process server stand-in, driving the player loop faster than real time.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -72,6 +73,16 @@ namespace Game.Tests
         {
             Assert.Equal("", _command(command));
             Run(1);
+        }
+
+        // The server last saw this run's player that much earlier: an absence, without waiting it out.
+        public void AwayOnServer(long seconds)
+        {
+            var model = Game.GetType("UserInfoModel");
+            string uid = (string)model.GetField("UserId").GetValue(model.GetProperty("Instance").GetValue(null));
+            var player = ((IDictionary)typeof(StandInServer).GetField("_players", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Server))[uid];
+            var seen = player.GetType().GetField("LastSeen");
+            seen.SetValue(player, (long)seen.GetValue(player) - seconds);
         }
 
         public static GameRun LoggedIn()

@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -183,10 +181,7 @@ namespace Game.Tests
         {
             var run = Player(1);
             Drag(run, 0, "_startPanel", "1 /秒");
-            string uid = (string)run.Game.GetType("UserInfoModel").GetField("UserId").GetValue(run.Game.GetType("UserInfoModel").GetProperty("Instance").GetValue(null));
-            var player = ((IDictionary)typeof(GameServer.StandInServer).GetField("_players", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameRun.Server))[uid];
-            var seen = player.GetType().GetField("LastSeen");
-            seen.SetValue(player, (long)seen.GetValue(player) - 100);
+            run.AwayOnServer(100);
 
             var again = new GameRun(run.Profile);
             var screen = again.RunUntil("离线收益");
