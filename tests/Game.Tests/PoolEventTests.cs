@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -85,6 +86,18 @@ namespace Game.Tests
             Assert.Contains("Tips/_txtTip \"已获得翻倍奖励\"", screen);
             Assert.Contains(Diamonds(2 * n), screen);
             Assert.DoesNotContain("ChestRewardUI/", screen);
+        }
+
+        [Fact]
+        public void AChestLeftUnopenedIsThereOnTheNextStartAfterAnAbsence()
+        {
+            var first = GameRun.LoggedIn();
+            first.RunUntil("_chestPanel/_prefChest", 70);
+            // The last visit the game noted was 90 s ago: a chest interval (60 s) has passed since.
+            long seen = (long)(DateTime.Now - new DateTime(1970, 1, 1, 8, 0, 0)).TotalSeconds - 90;
+            File.AppendAllLines(Path.Combine(first.Profile, "PlayerPrefs.txt"), new[] { "LastOnline\ts\t" + seen });
+            var screen = new GameRun(first.Profile).RunUntil("MainUIs/");
+            Assert.Contains("MainUIs/_chestPanel/_prefChest [tap]", screen);
         }
 
         [Fact]
