@@ -75,12 +75,18 @@ namespace Game.Tests
             Run(1);
         }
 
-        // The server last saw this run's player that much earlier: an absence, without waiting it out.
-        public void AwayOnServer(long seconds)
+        // This run's player as the server stand-in keeps it.
+        public object ServerPlayer()
         {
             var model = Game.GetType("UserInfoModel");
             string uid = (string)model.GetField("UserId").GetValue(model.GetProperty("Instance").GetValue(null));
-            var player = ((IDictionary)typeof(StandInServer).GetField("_players", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Server))[uid];
+            return ((IDictionary)typeof(StandInServer).GetField("_players", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Server))[uid];
+        }
+
+        // The server last saw this run's player that much earlier: an absence, without waiting it out.
+        public void AwayOnServer(long seconds)
+        {
+            var player = ServerPlayer();
             var seen = player.GetType().GetField("LastSeen");
             seen.SetValue(player, (long)seen.GetValue(player) - seconds);
         }

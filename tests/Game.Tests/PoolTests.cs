@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -204,6 +205,25 @@ namespace Game.Tests
             run.Do("drag _itemPanel/1 _itemPanel/0");
             Assert.Contains("MainUIs/_itemPanel/1/_imgFishNormal <yu1_a>", run.Show());
             Assert.Contains("MainUIs/_itemPanel/2/_imgFishNormal <yu2_a>", Drag(run, 2, "_itemPanel/1", "RewardGetUI2s/_btnClose"));
+        });
+
+        [Fact]
+        public void TwoTopLevelFishDoNotMergeAndLaterMergesStillDo() => Calm(() =>
+        {
+            var run = Player(4);
+            var player = run.ServerPlayer();
+            var pool = (IList)player.GetType().GetField("Pool").GetValue(player);
+            for (int i = 0; i < 2; i++)
+            {
+                pool[i].GetType().GetField("Level").SetValue(pool[i], 100);
+            }
+            player.GetType().GetField("Upper").SetValue(player, 100);
+            var again = new GameRun(run.Profile);
+            again.RunUntil("_itemPanel/1/_imgFishNormal <yu100_a>");
+
+            again.Do("drag _itemPanel/0 _itemPanel/1");
+            Assert.Contains("MainUIs/_itemPanel/0/_imgFishNormal <yu100_a>", again.Show());
+            Assert.Matches("_itemPanel/[23]/_imgFishNormal <yu2_a>", Drag(again, 3, "_itemPanel/2", "<yu2_a>"));
         });
     }
 }
