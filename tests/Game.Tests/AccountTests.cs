@@ -47,8 +47,6 @@ namespace Game.Tests
             }
         }
 
-        static object Model(GameRun run) => run.Game.GetType("UserInfoModel").GetProperty("Instance").GetValue(null);
-
         [Fact]
         public void PhoneLoginRefusesAMalformedNumberAndLogsInByTheSmsCode()
         {
@@ -177,7 +175,7 @@ namespace Game.Tests
                 GameRun.Server.Notice = null;
                 var info = run.Game.GetType("UserInfoModel");
                 var coins = run.Game.GetType("ComputeStringInt").GetConstructor(new[] { typeof(string) }).Invoke(new object[] { "300" });
-                info.GetMethod("AddCoins").Invoke(Model(run), new[] { coins });
+                info.GetMethod("AddCoins").Invoke(run.UserInfo, new[] { coins });
                 GameRun.Server.Maintenance = "服务器维护中";
                 screen = run.RunUntil("服务器维护中", 25);
                 Assert.Contains("AnnounceUI/_txtButton \"退出\"", screen);

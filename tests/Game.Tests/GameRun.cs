@@ -75,11 +75,13 @@ namespace Game.Tests
             Run(1);
         }
 
+        // The game's own model of the logged-in player (UserInfoModel.Instance).
+        public object UserInfo => Game.GetType("UserInfoModel").GetProperty("Instance").GetValue(null);
+
         // This run's player as the server stand-in keeps it.
         public object ServerPlayer()
         {
-            var model = Game.GetType("UserInfoModel");
-            string uid = (string)model.GetField("UserId").GetValue(model.GetProperty("Instance").GetValue(null));
+            string uid = (string)UserInfo.GetType().GetField("UserId").GetValue(UserInfo);
             return ((IDictionary)typeof(StandInServer).GetField("_players", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Server))[uid];
         }
 

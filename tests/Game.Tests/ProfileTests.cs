@@ -112,7 +112,7 @@ namespace Game.Tests
             File.WriteAllBytes(head, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAMAAAACCAIAAAASFvFNAAAAEElEQVR4nGP4z8AAQQxwFgBB0gX7h/C5SAAAAABJRU5ErkJggg=="));
             run.Do("pick " + head);
             run.Do("tap _btnUpHead");
-            object model = run.Game.GetType("UserInfoModel").GetProperty("Instance").GetValue(null);
+            object model = run.UserInfo;
             object sprite = model.GetType().GetField("UserHeadSpr").GetValue(model);
             object texture = sprite.GetType().GetProperty("texture").GetValue(sprite);
             Assert.Equal(3, texture.GetType().GetProperty("width").GetValue(texture));
