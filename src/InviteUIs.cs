@@ -173,7 +173,7 @@ public class InviteUIs : BaseUIForm
         _txtQdHighst.text      = StringUtils.Format("{0}<size=20> 元</size>", Math.Round(_totalChannelCount / 10000F, 2));
         _txtQdExtra.text       = StringUtils.Format("{0}<size=20> 元</size>", Math.Round(_todayChannelCount / 10000F, 2));
         _txtQdHighst_title.text = _isUpgradeChannel ? "累计渠道收益" : "升为渠道后最高领取";
-        _btnUpgrade.SetActive(_stage <= 10);
+        _btnUpgrade.SetActive(!_isUpgradeChannel);
         _imgUpgrade.color = (_stage > 10 ? _canUpgradeColor : Color.gray);
         if (!string.IsNullOrEmpty(_masterUrl))
         {

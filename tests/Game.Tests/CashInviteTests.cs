@@ -125,5 +125,26 @@ namespace Game.Tests
             run.Do("tap _btnRule");
             Assert.Contains("InviteTipUIs/_btnClose_Base", run.Show());
         }
+
+        [Fact]
+        public void UpgradeOpensTheChannelHelpBelowStageElevenAndFromThereAsksToBecomeAChannel()
+        {
+            var run = GameRun.LoggedIn();
+            run.Do("tap _inviteBtn");
+            run.Do("tap _btnUpgrade");
+            Assert.Contains("_popRules/_txtTitle \"渠道收益\"", run.Show());
+            run.Do("tap _popRules/_btnClose");
+            run.Do("tap InviteUIs/_btnClose_Base");
+            var player = run.ServerPlayer();
+            player.GetType().GetField("Stage").SetValue(player, 11);
+            run.Do("tap _inviteBtn");
+            run.Do("tap _btnUpgrade");
+            Assert.Contains("Tips/_txtTip \"已发出申请，请等待审批\"", run.Show());
+            run.Do("tap InviteUIs/_btnClose_Base");
+            run.Do("tap _inviteBtn");
+            var screen = run.Show();
+            Assert.Contains("InviteUIs/_txtQdHighst_title \"累计渠道收益\"", screen);
+            Assert.DoesNotContain("_btnUpgrade", screen);
+        }
     }
 }
