@@ -133,9 +133,9 @@ namespace GameServer
             }
             var row = FishRow(level);
             bool unlock = level > p.Upper && level < 100;
-            // A bonus fish (-1: none) brings diamonds (0) or a digit asset (1 BTC, 2 BNB).
+            // A bonus fish (-1: none; never in review mode, where the game ignores it) brings diamonds (0) or a digit asset (1 BTC, 2 BNB).
             int bonus = -1;
-            if ((level == 100 || _random.NextDouble() < BonusChance) && p.BonusLevel == 0 && p.DigitId == 0)
+            if (IsCheck == 0 && (level == 100 || _random.NextDouble() < BonusChance) && p.BonusLevel == 0 && p.DigitId == 0)
             {
                 bonus = _random.Next(3);
             }

@@ -105,6 +105,7 @@ namespace Game.Tests
             var screen = run.RunUntil("MainUIs/");
             Assert.Contains("MainUIs/_imdBuyBtn [tap]", screen);
             Assert.DoesNotContain("WXBindPhoneUI/", screen);
+            Assert.Contains("MainUserInfo/_imgUserHead <picture>", run.RunUntil("_imgUserHead <picture>", 5));
         }
 
         [Fact]
@@ -113,11 +114,11 @@ namespace Game.Tests
             var run = new GameRun();
             run.RunUntil("_btnContract");
             run.Do("tap _btnContract");
-            Assert.Contains("ContractUIs/_objPanelContract", run.Show());
+            Assert.Contains("ContractUIs/_objPanelContract \"用户协议\"", run.Show());
             Assert.DoesNotContain("ContractUIs/_objPanelPrivacy", run.Show());
             run.Do("tap ContractUIs/_btnClose_Base");
             run.Do("tap _btnPrivacy");
-            Assert.Contains("ContractUIs/_objPanelPrivacy", run.Show());
+            Assert.Contains("ContractUIs/_objPanelPrivacy \"隐私政策\"", run.Show());
             Assert.DoesNotContain("ContractUIs/_objPanelContract", run.Show());
             run.Do("tap ContractUIs/_btnClose_Base");
             run.Do("tap _tgReadContract");

@@ -91,7 +91,9 @@ namespace Game.Tests
             var run = Player(1);
             Assert.Contains("SellPanel/_txtSellFishInfo \"Lv1.小丑鱼\"", Drag(run, 0, "_sellBtn", "Lv1."));
             run.Do("tap SellPanel/_imgConfirmBtn");
-            Assert.Contains("_txtUserCoins \"450\"", run.RunUntil("_txtUserCoins \"450\"", 10));
+            var screen = run.RunUntil("_txtUserCoins \"450\"", 10);
+            Assert.Contains("_txtUserCoins \"450\"", screen);
+            Assert.DoesNotContain("MainUIs/_itemPanel/0/", screen);
 
             // The emptied slot dragged to the lane sends nothing.
             run.Do("drag _itemPanel/0 _startPanel");
@@ -162,18 +164,27 @@ namespace Game.Tests
         });
 
         [Fact]
-        public void InReviewTheSpeedButtonOpensAWeightedRandomEvent()
+        public void InReviewTheSpeedButtonOpensAWeightedRandomEventAndMergesBringNoBonusFish()
         {
             GameRun.Server.IsCheck = 1;
+            GameRun.Server.BonusChance = 1;
             try
             {
                 var run = GameRun.LoggedIn();
                 run.Do("tap _speedBtn");
                 Assert.Matches("EventUIs/_txtPrice \"(20|40|60|80)\"", run.RunUntil("EventUIs/_txtPrice", 10));
+                run.Do("tap EventUIs/_btnClose_Base");
+                run.Do("tap _imdBuyBtn");
+                run.Do("tap _imdBuyBtn");
+                Drag(run, 1, "_itemPanel/0", "<yu2_a>");
+                var player = run.ServerPlayer();
+                Assert.Equal(0, player.GetType().GetField("BonusLevel").GetValue(player));
+                Assert.Equal(0, player.GetType().GetField("DigitId").GetValue(player));
             }
             finally
             {
                 GameRun.Server.IsCheck = 0;
+                GameRun.Server.BonusChance = 0.05;
             }
         }
 

@@ -16,6 +16,7 @@ namespace Game.Tests
             var screen = run.RunUntil("已获得翻倍奖励");
             Assert.Contains("_txtUserDiamond \"20\"", screen);
             Assert.DoesNotContain("_traSignPanel/_prefSignItem/_btnDouble", screen);
+            Assert.DoesNotContain("TaskUIs/_prefSignItem", screen);
 
             run = GameRun.LoggedIn();
             run.Do("tap _taskBtn");

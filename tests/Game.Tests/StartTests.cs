@@ -18,7 +18,7 @@ namespace Game.Tests
         {
             var screen = GameRun.LoggedIn().Show();
             Assert.Contains("MainUIs/_imdBuyBtn [tap]", screen);
-            Assert.Contains("MainUIs/_itemPanel/14 [tap]", screen);
+            Assert.DoesNotContain("MainUIs/_itemPanel/", screen);
             Assert.Matches("MainUserInfo/_txtUserCoins \"[0-9.]+[A-Za-z]*\"", screen);
         }
 

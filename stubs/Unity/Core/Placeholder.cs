@@ -20,8 +20,8 @@
  * "@size": [w, h] (sizeDelta), "@anchorMin", "@anchorMax", "@pivot": [x, y], "@scale": [x, y, z],
  * "@name": "n", "@parent": "path from the root" (moves the object under another one),
  * "@children": [{...}, ...] (plain child objects, named "<name>_<i>" unless "@name" says, e.g. for GetChild(0)),
- * "@add": "UnityEngine.UI.Image" (an engine component the object carries, e.g. for GetComponent on a GameObject field;
- * a game component, e.g. "InviteAppPnls", also takes the object's other keys as its fields).
+ * "@add": "UnityEngine.UI.Image" (a component the object carries, e.g. for GetComponent on a GameObject field; on a
+ * plain object it also takes the object's other keys as its fields: {"@add": "UnityEngine.UI.Text", "text": "Hi"}).
  * Example: {"CloseMode": 1, "_title": {"text": "Shop"}, "_items": [{}, {}, {"@active": false}]}
  */
 using System;
@@ -72,8 +72,8 @@ namespace UnityEngine
 
         void Apply(GameObject go, object target, JsonElement? spec)
         {
-            // A game component that "@add" puts on a plain object takes that object's keys as its fields.
-            if (target is null && spec is { ValueKind: JsonValueKind.Object } a && a.TryGetProperty("@add", out var add) && Added(add.GetString()) is { } at && !IsEngine(at))
+            // A component that "@add" puts on a plain object takes that object's keys as its fields.
+            if (target is null && spec is { ValueKind: JsonValueKind.Object } a && a.TryGetProperty("@add", out var add) && Added(add.GetString()) is { } at)
             {
                 target = go.AddSilently(at);
             }

@@ -44,7 +44,7 @@ namespace UnityEngine
             {
                 ["openid"] = openId,
                 ["nickname"] = label + "用户" + openId.Substring(0, 4),
-                [pictureKey] = $"https://avatar.{kind}.example/{openId}.png"
+                [pictureKey] = $"https://avatar.{kind}.example/img/{openId}.png"
             };
             if (kind == "wx")
             {
