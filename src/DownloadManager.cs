@@ -1,14 +1,12 @@
 /*
  * Downloads a file (the update package) on a worker thread and writes it to the given path,
  * reporting progress (0..1, against the server's length, else BundleInfo.Length) and completion
- * on the main thread. When GAME_SERVER_URL is set, the request goes to that base URL with the
- * URL's own path and query, as every web request of the game does.
+ * on the main thread, through the SynchronizationContext of the thread that started the download.
  */
 using System;
 using System.IO;
 using System.Net.Http;
 using System.Threading;
-using UnityEngine;
 
 public class DownloadManager
 {
@@ -25,14 +23,15 @@ public class DownloadManager
 
     public void DownloadFileUseThread(BundleInfo info, Action<float> progress, Action done)
     {
-        new Thread(() => Download(info, progress, done)) { IsBackground = true }.Start();
+        SynchronizationContext main = SynchronizationContext.Current;
+        new Thread(() => Download(info, progress, done, main)) { IsBackground = true }.Start();
     }
 
-    private static void Download(BundleInfo info, Action<float> progress, Action done)
+    private static void Download(BundleInfo info, Action<float> progress, Action done, SynchronizationContext main)
     {
         try
         {
-            using (HttpResponseMessage response = _client.Send(new HttpRequestMessage(HttpMethod.Get, ServerUrl(info.Url)), HttpCompletionOption.ResponseHeadersRead))
+            using (HttpResponseMessage response = _client.Send(new HttpRequestMessage(HttpMethod.Get, info.Url), HttpCompletionOption.ResponseHeadersRead))
             {
                 response.EnsureSuccessStatusCode();
                 long total = response.Content.Headers.ContentLength ?? info.Length;
@@ -48,21 +47,15 @@ public class DownloadManager
                         output.Write(buffer, 0, count);
                         read += count;
                         float value = total > 0 ? Math.Min(1f, (float)read / total) : 0;
-                        EngineHost.Post(() => progress?.Invoke(value));
+                        main.Post(_ => progress?.Invoke(value), null);
                     }
                 }
             }
-            EngineHost.Post(() => done?.Invoke());
+            main.Post(_ => done?.Invoke(), null);
         }
         catch (Exception e)
         {
-            EngineHost.Post(() => LogUtils.LogError("下载失败：" + info.Url + ", " + e.Message));
+            main.Post(_ => LogUtils.LogError("下载失败：" + info.Url + ", " + e.Message), null);
         }
-    }
-
-    private static string ServerUrl(string url)
-    {
-        string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
-        return string.IsNullOrEmpty(server) ? url : server.TrimEnd('/') + new Uri(url).PathAndQuery;
     }
 }

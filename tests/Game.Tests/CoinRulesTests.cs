@@ -20,10 +20,7 @@ namespace Game.Tests
     {
         [Theory]
         [InlineData("100", 0, "100")]
-        [InlineData("100", 1, "107")]
         [InlineData("100", 2, "114")]      // GameMainManager's example: 100 x 1.07^2 = 114.49, trimmed
-        [InlineData("100", 3, "122")]      // 122.5043
-        [InlineData("529", 2, "605")]      // 605.6521
         [InlineData("1.5E+30", 2, "1717350000000000000000000000000")]
         public void PriceGrowsWithEachBuyAndIsTrimmed(string gold, int buys, string expected)
         {

@@ -14,8 +14,6 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
         static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
 
-        internal static void Reset() => s_cache.Clear();
-
         // "Assets/..." addresses are relative to the repo root, where Assets is Application.dataPath.
         internal static string FileOf(string address)
         {

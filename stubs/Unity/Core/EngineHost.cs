@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -48,8 +49,17 @@ namespace UnityEngine
         // Thread-safe: runs the action on the main thread at the start of the next Tick.
         public static void Post(Action action) => s_posts.Enqueue(action);
 
+        // The main thread's SynchronizationContext, as Unity gives it: what is posted to it runs as Post's actions do.
+        sealed class MainLoopContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => EngineHost.Post(() => d(state));
+        }
+
+        static readonly MainLoopContext s_context = new();
+
         public static void Tick(float deltaTime)
         {
+            SynchronizationContext.SetSynchronizationContext(s_context);
             if (s_away)
             {
                 return;
@@ -87,41 +97,6 @@ namespace UnityEngine
             {
                 if (!mb._dead && mb.isActiveAndEnabled) { Life.Call(mb, "OnApplicationFocus", focus); }
             }
-        }
-
-        // Builds a scene object carrying componentType, filled like a prefab placeholder (see Placeholder.cs) with the
-        // view file at viewFile (a path; null for none), put under parent and woken. Returns the component.
-        public static Component CreateObject(Type componentType, string viewFile = null, Transform parent = null)
-        {
-            System.Text.Json.JsonElement? spec = null;
-            if (viewFile is not null)
-            {
-                using var doc = System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(viewFile));
-                spec = doc.RootElement.Clone();
-            }
-            return Placeholder.Build(componentType, componentType.Name, spec, false, parent).GetComponent(componentType);
-        }
-
-        // Destroys every object and clears the engine's state (tests start from nothing).
-        public static void Reset()
-        {
-            foreach (var g in s_objects.ToArray())
-            {
-                if (g && g.transform._parent is null) { DestroyNow(g); }
-            }
-            s_objects.Clear();
-            s_behaviours.Clear();
-            s_coroutines.Clear();
-            s_destroy.Clear();
-            s_posts.Clear();
-            s_away = false;
-            LateTick = null;
-            Time.Reset();
-            Debug.unityLogger.logEnabled = true;
-            Application.OpenedUrls.Clear();
-            Application.QuitRequested = false;
-            PlayerPrefs.Reload();
-            Assets.Reset();
         }
 
         internal static void Register(GameObject g) => s_objects.Add(g);
@@ -208,12 +183,6 @@ namespace UnityEngine
             frameCount++;
             deltaTime = dt;
             time += dt;
-        }
-
-        internal static void Reset()
-        {
-            deltaTime = time = 0;
-            frameCount = 0;
         }
     }
 }

@@ -232,11 +232,10 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture?.name ?? "" };
+            return new Sprite { texture = texture, rect = rect, name = texture?.name ?? "" };
         }
 
         // A blank placeholder (sprites of atlases and prefabs).
@@ -287,16 +286,14 @@ namespace UnityEngine
         public float volume { get; set; } = 1;
         public bool loop { get; set; }
         public bool mute { get; set; }
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
+        public void Play() { }
         // Nothing sounds here; a one-shot leaves no state.
         public void PlayOneShot(AudioClip clip) { }
     }
 
     public sealed class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
+        public void Play() { }
     }
 }
 

@@ -111,13 +111,9 @@ namespace UnityEngine
         public static string productName => "FishGame";
         public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        // URLs the game asked the system to open, in order (the host shows them).
-        public static List<string> OpenedUrls { get; } = new List<string>();
-        public static bool QuitRequested { get; internal set; }
 
         public static void OpenURL(string url)
         {
-            OpenedUrls.Add(url);
             Debug.Log("Application.OpenURL: " + url);
         }
 
@@ -125,7 +121,6 @@ namespace UnityEngine
 
         public static void Quit(int exitCode)
         {
-            QuitRequested = true;
             Debug.Log("Application.Quit(" + exitCode + ")");
         }
     }

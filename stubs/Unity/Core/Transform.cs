@@ -1,10 +1,9 @@
 // Stands in for Unity's Transform, RectTransform, RectTransformUtility and Camera (screen point = world point).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
@@ -24,9 +23,6 @@ namespace UnityEngine
 
         public int childCount => _children.Count;
         public Transform GetChild(int index) => _children[index];
-        public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
-
-        public void SetParent(Transform p) => SetParent(p, true);
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -101,12 +97,6 @@ namespace UnityEngine
             set { _anchored = (Vector2)value - AnchorRef(); _z = value.z; }
         }
 
-        public Quaternion localRotation
-        {
-            get => _localRotation;
-            set => _localRotation = Quaternion.Normalized(value);
-        }
-
         public Vector3 localScale
         {
             get => _localScale;
@@ -157,7 +147,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
         public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
     }
 

@@ -89,30 +89,14 @@ public class UniWebView : MonoBehaviour
     }
 }
 
-// A link to a registered scheme: scheme://path?key=value&...
+// A link to a registered scheme: scheme://...
 public struct UniWebViewMessage
 {
     public UniWebViewMessage(string rawMessage)
     {
-        RawMessage = rawMessage;
         int colon = rawMessage.IndexOf("://", StringComparison.Ordinal);
         Scheme = colon < 0 ? "" : rawMessage.Substring(0, colon);
-        string rest = colon < 0 ? rawMessage : rawMessage.Substring(colon + 3);
-        int q = rest.IndexOf('?');
-        Path = Uri.UnescapeDataString(q < 0 ? rest : rest.Substring(0, q));
-        Args = new Dictionary<string, string>();
-        if (q >= 0)
-        {
-            foreach (var pair in rest.Substring(q + 1).Split('&', StringSplitOptions.RemoveEmptyEntries))
-            {
-                int eq = pair.IndexOf('=');
-                Args[Uri.UnescapeDataString(eq < 0 ? pair : pair.Substring(0, eq))] = eq < 0 ? "" : Uri.UnescapeDataString(pair.Substring(eq + 1));
-            }
-        }
     }
 
-    public string RawMessage { get; }
     public string Scheme { get; }
-    public string Path { get; }
-    public Dictionary<string, string> Args { get; }
 }
