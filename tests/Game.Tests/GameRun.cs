@@ -93,6 +93,48 @@ namespace Game.Tests
             seen.SetValue(player, (long)seen.GetValue(player) - seconds);
         }
 
+        // Skips the tutorial, then buys that many fish of level 1 into slots 0, 1, ...
+        public GameRun SkipTutorialAndBuy(int fish)
+        {
+            Do("tap _teaching/_btnSkip");
+            for (int i = 0; i < fish; i++)
+            {
+                Do("tap _imdBuyBtn");
+                RunUntil($"_itemPanel/{i}/_imgFishNormal <yu1_a>");
+            }
+            return this;
+        }
+
+        // Drags the fish in a pool slot onto a place and plays until the screen shows what should follow.
+        public string Drag(int from, string to, string then)
+        {
+            Do($"drag _itemPanel/{from} {to}");
+            return RunUntil(then, 10);
+        }
+
+        // Plays with the server's chances of a bonus fish, a mystery upgrade and a gift box per merge (bonus fish ripe
+        // in 5 s), then restores them.
+        public static void Chances(double bonus, double meeting, double gift, Action play)
+        {
+            double b = Server.BonusChance, m = Server.MeetingChance, g = Server.GiftChance;
+            int seconds = Server.BonusSeconds;
+            Server.BonusSeconds = 5;
+            Server.BonusChance = bonus;
+            Server.MeetingChance = meeting;
+            Server.GiftChance = gift;
+            try
+            {
+                play();
+            }
+            finally
+            {
+                Server.BonusChance = b;
+                Server.MeetingChance = m;
+                Server.GiftChance = g;
+                Server.BonusSeconds = seconds;
+            }
+        }
+
         public static GameRun LoggedIn()
         {
             var run = new GameRun();

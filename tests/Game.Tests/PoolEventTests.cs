@@ -8,57 +8,14 @@ namespace Game.Tests
     /// <summary>What happens around the fish pool: chests, drifting events, gift boxes, bonus fish, the mystery upgrade, the tutorial.</summary>
     public class PoolEventTests
     {
-        // Plays with the server's chances of a bonus fish, a mystery upgrade and a gift box per merge (bonus fish ripe
-        // in 5 s), then restores them.
-        static void Chances(double bonus, double meeting, double gift, Action play)
-        {
-            var server = GameRun.Server;
-            double b = server.BonusChance, m = server.MeetingChance, g = server.GiftChance;
-            int seconds = server.BonusSeconds;
-            server.BonusSeconds = 5;
-            server.BonusChance = bonus;
-            server.MeetingChance = meeting;
-            server.GiftChance = gift;
-            try
-            {
-                play();
-            }
-            finally
-            {
-                server.BonusChance = b;
-                server.MeetingChance = m;
-                server.GiftChance = g;
-                server.BonusSeconds = seconds;
-            }
-        }
-
-        // A fresh player with four fish of level 1 (in slots 0-3) and the tutorial skipped.
-        static GameRun FourFish()
-        {
-            var run = GameRun.LoggedIn();
-            run.Do("tap _teaching/_btnSkip");
-            for (int i = 0; i < 4; i++)
-            {
-                run.Do("tap _imdBuyBtn");
-                run.RunUntil($"_itemPanel/{i}/_imgFishNormal <yu1_a>");
-            }
-            return run;
-        }
-
-        static string Drag(GameRun run, int from, int to, string then)
-        {
-            run.Do($"drag _itemPanel/{from} _itemPanel/{to}");
-            return run.RunUntil(then, 10);
-        }
-
         // Level 3 reached (drifting events unlocked), popups closed: 150 diamonds (unlocks 20 + 30, certificate 100).
         static GameRun AtLevel3()
         {
-            var run = FourFish();
-            Drag(run, 1, 0, "RewardGetUI2s/_btnClose");
+            var run = GameRun.LoggedIn().SkipTutorialAndBuy(4);
+            run.Drag(1, "_itemPanel/0", "RewardGetUI2s/_btnClose");
             run.Do("tap RewardGetUI2s/_btnClose");
-            Drag(run, 3, 2, "_itemPanel/3/_imgFishNormal <yu2_a>");
-            Drag(run, 3, 1, "RewardGetUI2s/_btnClose");
+            run.Drag(3, "_itemPanel/2", "_itemPanel/3/_imgFishNormal <yu2_a>");
+            run.Drag(3, "_itemPanel/1", "RewardGetUI2s/_btnClose");
             run.Do("tap RewardGetUI2s/_btnClose");
             run.RunUntil("CertUIs/_btnClose_Base");
             run.Do("tap CertUIs/_btnClose_Base");
@@ -101,7 +58,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DriftingEventsClearFreeByVideoOrForDiamondsAndSpeedTheFishUp() => Chances(0, 0, 0, () =>
+        public void DriftingEventsClearFreeByVideoOrForDiamondsAndSpeedTheFishUp() => GameRun.Chances(0, 0, 0, () =>
         {
             var run = AtLevel3();
             Assert.DoesNotContain("_speedBtnDo/_txtTime", run.Show());
@@ -124,10 +81,10 @@ namespace Game.Tests
             Assert.DoesNotContain("EventMgr/_traEventPanl/_prefItem", screen);
         });
             [Fact]
-        public void AGiftBoxOnThePoolOpensForAFishOrForDiamondsByVideo() => Chances(0, 0, 1, () =>
+        public void AGiftBoxOnThePoolOpensForAFishOrForDiamondsByVideo() => GameRun.Chances(0, 0, 1, () =>
         {
-            var run = FourFish();
-            Drag(run, 1, 0, "_itemPanel/_prefGiftBox [tap]");
+            var run = GameRun.LoggedIn().SkipTutorialAndBuy(4);
+            run.Drag(1, "_itemPanel/0", "_itemPanel/_prefGiftBox [tap]");
             run.Do("tap RewardGetUI2s/_btnClose");
             run.Do("tap _itemPanel/_prefGiftBox");
             var screen = run.Show();
@@ -144,12 +101,12 @@ namespace Game.Tests
             else
             {
                 // A fish box leaves a level-1 fish in the freed slot, which merges like any other.
-                Assert.Contains("MainUIs/_itemPanel/0/_imgFishNormal <yu2_a>", Drag(run, 0, 2, "_itemPanel/0/_imgFishNormal <yu2_a>"));
+                Assert.Contains("MainUIs/_itemPanel/0/_imgFishNormal <yu2_a>", run.Drag(0, "_itemPanel/2", "_itemPanel/0/_imgFishNormal <yu2_a>"));
             }
         });
 
         [Fact]
-        public void TheWhalesRedFishCountsDownThenPaysItsDiamonds() => Chances(0, 0, 0, () =>
+        public void TheWhalesRedFishCountsDownThenPaysItsDiamonds() => GameRun.Chances(0, 0, 0, () =>
         {
             var run = GameRun.LoggedIn();
             run.RunUntil("WhaleUpUI/_btnAdventrue");
@@ -163,12 +120,12 @@ namespace Game.Tests
         });
 
         [Fact]
-        public void AMysteryUpgradeAfterAMergeRaisesTheFishOneLevelByVideo() => Chances(0, 1, 0, () =>
+        public void AMysteryUpgradeAfterAMergeRaisesTheFishOneLevelByVideo() => GameRun.Chances(0, 1, 0, () =>
         {
-            var run = FourFish();
-            Drag(run, 1, 0, "RewardGetUI2s/_btnClose");
+            var run = GameRun.LoggedIn().SkipTutorialAndBuy(4);
+            run.Drag(1, "_itemPanel/0", "RewardGetUI2s/_btnClose");
             run.Do("tap RewardGetUI2s/_btnClose");
-            var screen = Drag(run, 3, 2, "MisteryUIs/_btnWatch");
+            var screen = run.Drag(3, "_itemPanel/2", "MisteryUIs/_btnWatch");
             Assert.Contains("MisteryUIs/_txtNowFish \"Lv. 2\"", screen);
             Assert.Contains("MisteryUIs/_txtUpFish \"Lv. 3\"", screen);
             Assert.Contains("MainUIs/_itemPanel/3/_imgFishNormal <yu2_a>", screen);
@@ -192,7 +149,7 @@ namespace Game.Tests
             var screen = run.Show();
             Assert.Contains("MainUIs/_teaching/_objStepB", screen);
             Assert.DoesNotContain("<yu2_a>", screen);
-            Assert.Contains("MainUIs/_itemPanel/1/_imgFishNormal <yu2_a>", Drag(run, 1, 0, "_teaching/_objStepC"));
+            Assert.Contains("MainUIs/_itemPanel/1/_imgFishNormal <yu2_a>", run.Drag(1, "_itemPanel/0", "_teaching/_objStepC"));
             run.Do("tap RewardGetUI2s/_btnClose");
             run.Do("drag _itemPanel/1 _startPanel");
             screen = run.RunUntil("_teaching/_objStepD");
@@ -203,7 +160,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NewLevelsHintAtTheSpeedUpAndAtMiningUntilTapped() => Chances(0, 0, 0, () =>
+        public void NewLevelsHintAtTheSpeedUpAndAtMiningUntilTapped() => GameRun.Chances(0, 0, 0, () =>
         {
             var run = AtLevel3();
             var screen = run.Show();
@@ -223,10 +180,10 @@ namespace Game.Tests
             run.Do("tap _freeGoldBtn");
             run.RunUntil("MainUIs/_imdBuyBtn");
             run.Do("tap _imdBuyBtn");
-            Drag(run, 1, 0, "_itemPanel/1/_imgFishNormal <yu2_a>");
-            Drag(run, 4, 2, "_itemPanel/4/_imgFishNormal <yu2_a>");
-            Drag(run, 4, 1, "_itemPanel/4/_imgFishNormal <yu3_a>");
-            Drag(run, 4, 3, "RewardGetUI2s/_btnClose");
+            run.Drag(1, "_itemPanel/0", "_itemPanel/1/_imgFishNormal <yu2_a>");
+            run.Drag(4, "_itemPanel/2", "_itemPanel/4/_imgFishNormal <yu2_a>");
+            run.Drag(4, "_itemPanel/1", "_itemPanel/4/_imgFishNormal <yu3_a>");
+            run.Drag(4, "_itemPanel/3", "RewardGetUI2s/_btnClose");
             run.Do("tap RewardGetUI2s/_btnClose");
             screen = run.Show();
             Assert.Contains("MainUIs/_teachA", screen);
@@ -237,10 +194,10 @@ namespace Game.Tests
             Assert.DoesNotContain("_teachA", screen);
         });
             [Fact]
-        public void AMergeThatBringsABonusFishPaysItAfterItsCountdown() => Chances(1, 0, 0, () =>
+        public void AMergeThatBringsABonusFishPaysItAfterItsCountdown() => GameRun.Chances(1, 0, 0, () =>
         {
-            var run = FourFish();
-            var screen = Drag(run, 1, 0, "RewardGetUI2s/_txtFishTime");
+            var run = GameRun.LoggedIn().SkipTutorialAndBuy(4);
+            var screen = run.Drag(1, "_itemPanel/0", "RewardGetUI2s/_txtFishTime");
             Assert.Matches("RewardGetUI2s/_txtFishTime \"(BTC|BNB)?限时分红鲸 00:00:0[1-5]\"", screen);
             Assert.Matches("MainUIs/_itemPanel/0/_txtDigitTime \"00:00:0[1-5]\"", screen);
             run.Do("tap RewardGetUI2s/_btnClose");

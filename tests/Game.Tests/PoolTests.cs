@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -8,47 +7,10 @@ namespace Game.Tests
     /// <summary>The fish pool (MainUIs): buying, merging, selling and racing fish, as a player drives them.</summary>
     public class PoolTests
     {
-        // A fresh player (500 coins) with its tutorial skipped; merges bring no random bonus, meeting or gift.
-        static GameRun Player(int buys)
-        {
-            var run = GameRun.LoggedIn();
-            run.Do("tap _teaching/_btnSkip");
-            for (int i = 0; i < buys; i++)
-            {
-                run.Do("tap _imdBuyBtn");
-                run.RunUntil($"_itemPanel/{i}/_imgFishNormal <yu1_a>");
-            }
-            return run;
-        }
-
-        // Drags one fish onto another and plays until the screen shows what should follow.
-        static string Drag(GameRun run, int from, string to, string then)
-        {
-            run.Do($"drag _itemPanel/{from} {to}");
-            return run.RunUntil(then, 10);
-        }
-
-        static void Calm(Action play)
-        {
-            var server = GameRun.Server;
-            double bonus = server.BonusChance, meeting = server.MeetingChance, gift = server.GiftChance;
-            server.BonusChance = server.MeetingChance = server.GiftChance = 0;
-            try
-            {
-                play();
-            }
-            finally
-            {
-                server.BonusChance = bonus;
-                server.MeetingChance = meeting;
-                server.GiftChance = gift;
-            }
-        }
-
         [Fact]
         public void ImmediateBuyPaysTheRisingPriceUntilCoinsRunShort()
         {
-            var run = Player(1);
+            var run = GameRun.LoggedIn().SkipTutorialAndBuy(1);
             var screen = run.Show();
             Assert.Contains("MainUIs/_itemPanel/0/_imgFishNormal <yu1_a>", screen);
             Assert.Contains("_txtUserCoins \"400\"", screen);
@@ -65,16 +27,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MergingToANewLevelPaysItsRewardTheDoubleAndTheCertificate() => Calm(() =>
+        public void MergingToANewLevelPaysItsRewardTheDoubleAndTheCertificate() => GameRun.Chances(0, 0, 0, () =>
         {
-            var run = Player(4);
-            Assert.Contains("RewardGetUI2s/_txtDiamond \"钻石 +20 (可提现)\"", Drag(run, 1, "_itemPanel/0", "RewardGetUI2s/_btnClose"));
+            var run = GameRun.LoggedIn().SkipTutorialAndBuy(4);
+            Assert.Contains("RewardGetUI2s/_txtDiamond \"钻石 +20 (可提现)\"", run.Drag(1, "_itemPanel/0", "RewardGetUI2s/_btnClose"));
             run.Do("tap RewardGetUI2s/_btnClose");
-            var screen = Drag(run, 3, "_itemPanel/2", "_itemPanel/3/_imgFishNormal <yu2_a>");
+            var screen = run.Drag(3, "_itemPanel/2", "_itemPanel/3/_imgFishNormal <yu2_a>");
             Assert.Contains("MainUIs/_itemPanel/1/_imgFishNormal <yu2_a>", screen);
             Assert.DoesNotContain("RewardGetUI2s/", screen);
 
-            screen = Drag(run, 3, "_itemPanel/1", "RewardGetUI2s/_btnClose");
+            screen = run.Drag(3, "_itemPanel/1", "RewardGetUI2s/_btnClose");
             Assert.Contains("MainUIs/_itemPanel/3/_imgFishNormal <yu3_a>", screen);
             Assert.Contains("RewardGetUI2s/_txtDiamond \"钻石 +30 (可提现)\"", screen);
             run.Do("tap RewardGetUI2s/_btnGain");
@@ -88,8 +50,8 @@ namespace Game.Tests
         [Fact]
         public void SellingByDragAddsTheFishValueAndEndsTheDrag()
         {
-            var run = Player(1);
-            Assert.Contains("SellPanel/_txtSellFishInfo \"Lv1.小丑鱼\"", Drag(run, 0, "_sellBtn", "Lv1."));
+            var run = GameRun.LoggedIn().SkipTutorialAndBuy(1);
+            Assert.Contains("SellPanel/_txtSellFishInfo \"Lv1.小丑鱼\"", run.Drag(0, "_sellBtn", "Lv1."));
             run.Do("tap SellPanel/_imgConfirmBtn");
             var screen = run.RunUntil("_txtUserCoins \"450\"", 10);
             Assert.Contains("_txtUserCoins \"450\"", screen);
@@ -103,8 +65,8 @@ namespace Game.Tests
         [Fact]
         public void ARacingFishPaysPerLapUntilCalledBack()
         {
-            var run = Player(1);
-            var screen = Drag(run, 0, "_startPanel", "_txtFishCount \"1/10\"");
+            var run = GameRun.LoggedIn().SkipTutorialAndBuy(1);
+            var screen = run.Drag(0, "_startPanel", "_txtFishCount \"1/10\"");
             Assert.Contains("MainUIs/_txtFishCount \"1/10\"", screen);
             Assert.Contains("_txtUserGained \"1 /秒\"", screen);
             run.Run(12);
@@ -121,7 +83,7 @@ namespace Game.Tests
         [Fact]
         public void FreeCoinsByVideoWhenCoinsRunShort()
         {
-            var run = Player(4);
+            var run = GameRun.LoggedIn().SkipTutorialAndBuy(4);
             run.Do("tap _freeGoldBtn");
             var screen = run.RunUntil("已获得免费金币", 10);
             Assert.Contains("_txtUserCoins \"157\"", screen);
@@ -129,10 +91,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SwappedFishKeepTheirNewPlaces() => Calm(() =>
+        public void SwappedFishKeepTheirNewPlaces() => GameRun.Chances(0, 0, 0, () =>
         {
-            var run = Player(3);
-            Drag(run, 1, "_itemPanel/0", "RewardGetUI2s/_btnClose");
+            var run = GameRun.LoggedIn().SkipTutorialAndBuy(3);
+            run.Drag(1, "_itemPanel/0", "RewardGetUI2s/_btnClose");
             run.Do("tap RewardGetUI2s/_btnClose");
             run.Do("drag _itemPanel/1 _itemPanel/2");
             run.Do("tap _imdBuyBtn");
@@ -143,20 +105,20 @@ namespace Game.Tests
             Assert.Contains("MainUIs/_itemPanel/2/_imgFishNormal <yu1_a>", screen);
 
             // The fish bought into the freed place merges with the one swapped away from there.
-            Assert.Contains("MainUIs/_itemPanel/0/_imgFishNormal <yu2_a>", Drag(run, 0, "_itemPanel/2", "_itemPanel/0/_imgFishNormal <yu2_a>"));
+            Assert.Contains("MainUIs/_itemPanel/0/_imgFishNormal <yu2_a>", run.Drag(0, "_itemPanel/2", "_itemPanel/0/_imgFishNormal <yu2_a>"));
         });
 
         [Fact]
-        public void SpeedUpByVideoDoublesTheRace() => Calm(() =>
+        public void SpeedUpByVideoDoublesTheRace() => GameRun.Chances(0, 0, 0, () =>
         {
-            var run = Player(4);
-            Drag(run, 1, "_itemPanel/0", "RewardGetUI2s/_btnClose");
+            var run = GameRun.LoggedIn().SkipTutorialAndBuy(4);
+            run.Drag(1, "_itemPanel/0", "RewardGetUI2s/_btnClose");
             run.Do("tap RewardGetUI2s/_btnClose");
-            Drag(run, 3, "_itemPanel/2", "_itemPanel/3/_imgFishNormal <yu2_a>");
-            Drag(run, 3, "_itemPanel/1", "RewardGetUI2s/_btnClose");
+            run.Drag(3, "_itemPanel/2", "_itemPanel/3/_imgFishNormal <yu2_a>");
+            run.Drag(3, "_itemPanel/1", "RewardGetUI2s/_btnClose");
             run.Do("tap RewardGetUI2s/_btnClose");
             run.Do("tap MainUIs/_btnSkip");
-            Assert.Contains("_txtUserGained \"4 /秒\"", Drag(run, 3, "_startPanel", "4 /秒"));
+            Assert.Contains("_txtUserGained \"4 /秒\"", run.Drag(3, "_startPanel", "4 /秒"));
             run.Do("tap _speedBtn");
             var screen = run.RunUntil("_speedBtnDo/_txtTime", 10);
             Assert.Matches("MainUIs/_speedBtnDo/_txtTime \"1[0-9]{2}s\"", screen);
@@ -164,10 +126,9 @@ namespace Game.Tests
         });
 
         [Fact]
-        public void InReviewTheSpeedButtonOpensAWeightedRandomEventAndMergesBringNoBonusFish()
+        public void InReviewTheSpeedButtonOpensAWeightedRandomEventAndMergesBringNoBonusFish() => GameRun.Chances(1, 0, 0, () =>
         {
             GameRun.Server.IsCheck = 1;
-            GameRun.Server.BonusChance = 1;
             try
             {
                 var run = GameRun.LoggedIn();
@@ -176,7 +137,7 @@ namespace Game.Tests
                 run.Do("tap EventUIs/_btnClose_Base");
                 run.Do("tap _imdBuyBtn");
                 run.Do("tap _imdBuyBtn");
-                Drag(run, 1, "_itemPanel/0", "<yu2_a>");
+                run.Drag(1, "_itemPanel/0", "<yu2_a>");
                 var player = run.ServerPlayer();
                 Assert.Equal(0, player.GetType().GetField("BonusLevel").GetValue(player));
                 Assert.Equal(0, player.GetType().GetField("DigitId").GetValue(player));
@@ -184,15 +145,14 @@ namespace Game.Tests
             finally
             {
                 GameRun.Server.IsCheck = 0;
-                GameRun.Server.BonusChance = 0.05;
             }
-        }
+        });
 
         [Fact]
         public void EnteringAfterAnAbsenceOffersTheRaceEarningsAndTheirDouble()
         {
-            var run = Player(1);
-            Drag(run, 0, "_startPanel", "1 /秒");
+            var run = GameRun.LoggedIn().SkipTutorialAndBuy(1);
+            run.Drag(0, "_startPanel", "1 /秒");
             run.AwayOnServer(100);
 
             var again = new GameRun(run.Profile);
@@ -203,25 +163,25 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ARefusedMergePutsTheDraggedFishBack() => Calm(() =>
+        public void ARefusedMergePutsTheDraggedFishBack() => GameRun.Chances(0, 0, 0, () =>
         {
-            var run = Player(3);
+            var run = GameRun.LoggedIn().SkipTutorialAndBuy(3);
             // The same player on a second phone sells the first fish.
             var other = new GameRun(run.Profile);
             other.RunUntil("_itemPanel/0/_imgFishNormal <yu1_a>");
-            Drag(other, 0, "_sellBtn", "Lv1.");
+            other.Drag(0, "_sellBtn", "Lv1.");
             other.Do("tap SellPanel/_imgConfirmBtn");
             other.RunUntil("_txtUserCoins \"229\"", 10);
 
             run.Do("drag _itemPanel/1 _itemPanel/0");
             Assert.Contains("MainUIs/_itemPanel/1/_imgFishNormal <yu1_a>", run.Show());
-            Assert.Contains("MainUIs/_itemPanel/2/_imgFishNormal <yu2_a>", Drag(run, 2, "_itemPanel/1", "RewardGetUI2s/_btnClose"));
+            Assert.Contains("MainUIs/_itemPanel/2/_imgFishNormal <yu2_a>", run.Drag(2, "_itemPanel/1", "RewardGetUI2s/_btnClose"));
         });
 
         [Fact]
-        public void TwoTopLevelFishDoNotMergeAndLaterMergesStillDo() => Calm(() =>
+        public void TwoTopLevelFishDoNotMergeAndLaterMergesStillDo() => GameRun.Chances(0, 0, 0, () =>
         {
-            var run = Player(4);
+            var run = GameRun.LoggedIn().SkipTutorialAndBuy(4);
             var player = run.ServerPlayer();
             var pool = (IList)player.GetType().GetField("Pool").GetValue(player);
             for (int i = 0; i < 2; i++)
@@ -234,7 +194,7 @@ namespace Game.Tests
 
             again.Do("drag _itemPanel/0 _itemPanel/1");
             Assert.Contains("MainUIs/_itemPanel/0/_imgFishNormal <yu100_a>", again.Show());
-            Assert.Matches("_itemPanel/[23]/_imgFishNormal <yu2_a>", Drag(again, 3, "_itemPanel/2", "<yu2_a>"));
+            Assert.Matches("_itemPanel/[23]/_imgFishNormal <yu2_a>", again.Drag(3, "_itemPanel/2", "<yu2_a>"));
         });
     }
 }

@@ -47,46 +47,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AssetsListEachCoinOnceAndTheRecordsLeadToTheWallet()
+        public void AssetsListEachCoinOnceAndTheRecordsLeadToTheWallet() => GameRun.Chances(0, 0, 0, () =>
         {
-            var server = GameRun.Server;
-            double bonus = server.BonusChance, meeting = server.MeetingChance, gift = server.GiftChance;
-            server.BonusChance = server.MeetingChance = server.GiftChance = 0;
-            try
-            {
-                var run = Player();
-                run.Do("tap _teaching/_btnSkip");
-                for (int i = 0; i < 2; i++)
-                {
-                    run.Do("tap _imdBuyBtn");
-                    run.RunUntil($"_itemPanel/{i}/_imgFishNormal <yu1_a>");
-                }
-                run.Do("drag _itemPanel/1 _itemPanel/0");
-                run.RunUntil("RewardGetUI2s/_btnClose", 10);
-                run.Do("tap RewardGetUI2s/_btnClose");
-                run.Do("tap _headBtn");
-                run.Do("tap _btnPersonAsset");
-                run.Do("tap PersonAssetUIs/_btnClose_Base");
-                run.Do("tap _btnPersonAsset");
-                var screen = run.Show();
-                Assert.Equal(3, Regex.Matches(screen, "_traContent/_prefItem(#[0-9])?/_txtname").Count);
-                Assert.Contains("_traContent/_prefItem/_txtCount \"2\"", screen);
+            var run = Player().SkipTutorialAndBuy(2);
+            run.Drag(1, "_itemPanel/0", "RewardGetUI2s/_btnClose");
+            run.Do("tap RewardGetUI2s/_btnClose");
+            run.Do("tap _headBtn");
+            run.Do("tap _btnPersonAsset");
+            run.Do("tap PersonAssetUIs/_btnClose_Base");
+            run.Do("tap _btnPersonAsset");
+            var screen = run.Show();
+            Assert.Equal(3, Regex.Matches(screen, "_traContent/_prefItem(#[0-9])?/_txtname").Count);
+            Assert.Contains("_traContent/_prefItem/_txtCount \"2\"", screen);
 
-                run.Do("tap _traContent/_prefItem/_btnMore");
-                screen = run.Show();
-                Assert.Contains("_pnlRecord/_txtBxCoins \"2\"", screen);
-                Assert.Contains("_pnlRecord/_traContent/_prefItem/_txtTitle \"解锁新鱼\"", screen);
-                run.Do("tap _btnBXWallet");
-                run.Do("tap _pop/_btnClose");
-                Assert.Contains(run.Log, l => l.StartsWith("Application.OpenURL: ") && l.EndsWith("/page/bixiang"));
-            }
-            finally
-            {
-                server.BonusChance = bonus;
-                server.MeetingChance = meeting;
-                server.GiftChance = gift;
-            }
-        }
+            run.Do("tap _traContent/_prefItem/_btnMore");
+            screen = run.Show();
+            Assert.Contains("_pnlRecord/_txtBxCoins \"2\"", screen);
+            Assert.Contains("_pnlRecord/_traContent/_prefItem/_txtTitle \"解锁新鱼\"", screen);
+            run.Do("tap _btnBXWallet");
+            run.Do("tap _pop/_btnClose");
+            Assert.Contains(run.Log, l => l.StartsWith("Application.OpenURL: ") && l.EndsWith("/page/bixiang"));
+        });
 
         [Fact]
         public void SettingsKeepSwitchesAndNameAcrossStartsAndTakeAPickedHead()
