@@ -35,6 +35,7 @@ public class BindPhoneUIs : BaseUIForm
     
     private bool _isCodeCD;
     string _code;
+    string _codePhone;
     public override void Init()
     {
         base.Init();
@@ -90,6 +91,7 @@ public class BindPhoneUIs : BaseUIForm
             {
                 _isCodeCD = true;
                 StartCoroutine(SetCodeCoolDown());
+                _codePhone = _ifPhone.text;
                 Dictionary<string, string> data = new Dictionary<string, string>();
                 data.Add("phone", _ifPhone.text);
                 NetworkUtils.SendHttpPostRequest("https://api.game.example/api/sms/index"
@@ -124,7 +126,7 @@ public class BindPhoneUIs : BaseUIForm
 
     void BindOrLoginClick(GameObject go)
     {
-        if (string.IsNullOrEmpty(_ifCode.text) || _ifCode.text != _code)
+        if (string.IsNullOrEmpty(_ifCode.text) || _ifCode.text != _code || _ifPhone.text != _codePhone)
         {
             return;
         }

@@ -22,7 +22,7 @@ public class InviteTipUIs : BaseUIForm
         base.Open();
         IsInHonor = true;
 
-        var url = "http://service.example/api/user/revenue/api/user/revenue";
+        var url = "https://service.example/api/user/revenue";
 
         _webMain.Load(url, false, null);
         _webMain.Show(false, UniWebViewTransitionEdge.None, 0.4f, null);

@@ -24,6 +24,7 @@ public class WXBindPhoneUI : UIGF.BaseUIForm
     private Action _loginCallback;
     private bool _isCodeCD = false;
     public string _code;
+    private string _codePhone;
 
     public override void Init()
     {
@@ -54,6 +55,7 @@ public class WXBindPhoneUI : UIGF.BaseUIForm
             if (!_isCodeCD) {
                 _isCodeCD = true;
                 StartCoroutine(SetCodeCoolDown());
+                _codePhone = _ifPhone.text;
                 Dictionary<string, string> jsonData = new Dictionary<string, string>();
                 jsonData.Add("phone", _ifPhone.text);
                 Utils.NetworkUtils.SendHttpPostRequest("https://game-api.example/api/sms/index", Utils.NetworkUtils.GetParamSrc(jsonData), PhoneCodeCallback, true, null, 20);
@@ -78,7 +80,7 @@ public class WXBindPhoneUI : UIGF.BaseUIForm
     }
 
     void BindOrLoginClick(GameObject go) {
-        if (!string.IsNullOrEmpty(_ifCode.text) && _ifCode.text == _code && !string.IsNullOrEmpty(_ifPhone.text)) {
+        if (!string.IsNullOrEmpty(_ifCode.text) && _ifCode.text == _code && !string.IsNullOrEmpty(_ifPhone.text) && _ifPhone.text == _codePhone) {
             UserInfoModel.Instance.Phone = _ifPhone.text;
             _loginCallback?.Invoke();
         }

@@ -104,7 +104,7 @@ namespace GameServer
                 type = "text/html; charset=utf-8";
                 return Encoding.UTF8.GetBytes(Html("邀请", Invited(form)));
             }
-            else if (path.StartsWith("/page/") || path.EndsWith(".html") || path == "/api/user/revenue/api/user/revenue")
+            else if (path.StartsWith("/page/") || path.EndsWith(".html") || path == "/api/user/revenue")
             {
                 type = "text/html; charset=utf-8";
                 return Encoding.UTF8.GetBytes(Html(path.Substring(path.LastIndexOf('/') + 1), "<a href=\"closeschema://close\">关闭</a>"));

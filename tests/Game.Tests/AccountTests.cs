@@ -81,7 +81,12 @@ namespace Game.Tests
             run.Do("type _traPanel/_ifCode 0000");
             run.Do("tap BindPhoneUIs/_traPanel/_btnBind");
             Assert.Contains("_panelBind/_btnPhone [tap]", run.Show());
+            run.Do("type _traPanel/_ifPhone 13800000403");
             run.Do("type _traPanel/_ifCode " + code);
+            int binds = Sent(run, "user/phone");
+            run.Do("tap BindPhoneUIs/_traPanel/_btnBind");
+            Assert.Equal(binds, Sent(run, "user/phone"));
+            run.Do("type _traPanel/_ifPhone 13800000402");
             run.Do("tap BindPhoneUIs/_traPanel/_btnBind");
             var screen = run.Show();
             Assert.Contains("_panelBind/_txtPhone", screen);
@@ -100,7 +105,12 @@ namespace Game.Tests
             run.Do("type WXBindPhoneUI/_ifCode 0000");
             run.Do("tap WXBindPhoneUI/_btnBind");
             Assert.Contains("Tips/_txtTip \"请输入正确的验证码\"", run.Show());
+            run.Do("type WXBindPhoneUI/_ifPhone 13800000502");
             run.Do("type WXBindPhoneUI/_ifCode " + code);
+            int logins = Sent(run, "user/login");
+            run.Do("tap WXBindPhoneUI/_btnBind");
+            Assert.Equal(logins, Sent(run, "user/login"));
+            run.Do("type WXBindPhoneUI/_ifPhone 13800000501");
             run.Do("tap WXBindPhoneUI/_btnBind");
             var screen = run.RunUntil("MainUIs/");
             Assert.Contains("MainUIs/_imdBuyBtn [tap]", screen);

@@ -120,6 +120,7 @@ namespace Game.Tests
             run.Do("tap _btnWH2");
             Assert.Contains("_popRules/_txtContent \"第一阶段：满1元后自动转入钱包\"", run.Show());
             run.Do("tap _btnRule");
+            Assert.Contains("web view: https://service.example/api/user/revenue", run.Log);
             run.Do("web closeschema://close");
             Assert.DoesNotContain("InviteTipUIs/", run.Show());
             run.Do("tap _btnRule");

@@ -43,6 +43,7 @@ namespace Game.Tests
             screen = run.RunUntil("CertUIs/");
             Assert.Contains("CertUIs/_txtLevel \"Lv.1  小池塘\"", screen);
             Assert.Contains("CertUIs/_txtCoins \"500\"", screen);
+            Assert.Contains("CertUIs/_imgHead <picture>", screen);
             Assert.Contains("_txtUserDiamond \"180\"", screen);
             Assert.Contains("_txtUserCoins \"557\"", screen);
         });
