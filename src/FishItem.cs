@@ -811,8 +811,8 @@ public class UserInfoModel
         IsShowHonor_iOS = honorJD.TryGetBool("iOSIsShow");
 
         JsonData vdInterval = jd["timeInterval"];
-        FreeVdIntervalMax = vdInterval.TryGetInt("min");
-        FreeVdIntervalMin = vdInterval.TryGetInt("max");
+        FreeVdIntervalMin = vdInterval.TryGetInt("min");
+        FreeVdIntervalMax = vdInterval.TryGetInt("max");
 
 
         JsonData freeVideoJD = jd["free"];

@@ -46,7 +46,7 @@ public class MainUIGiftBox : MonoBehaviour
         dict.Add("uid", UserInfoModel.Instance.UserId);
         dict.Add("giftId", _giftData.Id);
         MiscUtils.LogDictionary(dict);
-        NetworkUtils.SendHttpPostRequest("http://game-api.example/api/fish/addGift", NetworkUtils.GetParamSrc(dict), RequestGetGiftCall, true, null, 20);
+        NetworkUtils.SendHttpPostRequest("https://game-api.example/api/fish/addGift", NetworkUtils.GetParamSrc(dict), RequestGetGiftCall, true, null, 20);
     }
 
     private void RequestGetGiftCall(UnityWebRequest uwr)

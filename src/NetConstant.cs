@@ -18,11 +18,11 @@ public class NetConstant
 	public const string CS_Heart = "https://game-api.example/api/user/heart"; //在线心跳
 	public const string CS_Video = "https://game-api.example/api/user/ad"; //播放广告视频次数
 
-	public const string CS_Whale = "http://game-api.example/api/Synchro/firstGet"; //领白鲸
-	public const string CS_GetBonusFish = "http://game-api.example/api/Synchro/giveRedFish"; //领红包鱼
-	public const string CS_GetGiftbox = "http://game-api.example/api/fish/addGift"; //领礼物盒
+	public const string CS_Whale = "https://game-api.example/api/Synchro/firstGet"; //领白鲸
+	public const string CS_GetBonusFish = "https://game-api.example/api/Synchro/giveRedFish"; //领红包鱼
+	public const string CS_GetGiftbox = "https://game-api.example/api/fish/addGift"; //领礼物盒
 
-	public const string CS_PMD = "http://game-api.example/api/user/medal"; //appstore消息列表
+	public const string CS_PMD = "https://game-api.example/api/user/medal"; //appstore消息列表
 
 	public const string CS_BuyFishFree = "https://game-api.example/api/fish/add"; //免费购买一只小鱼
 	public const string CS_BuyFish = "https://game-api.example/api/fish/buy"; //购买一只小鱼
@@ -96,10 +96,10 @@ public class NetConstant
 	public const string CS_MyDigit = "https://game-api.example/api/digit/lists"; //我的数字资产的列表
 	public const string CS_DigitDetail = "https://game-api.example/api/digit/details"; //数字货币记录中的某个收益记录的详细数据
 
-	public const string CS_InviteTips = "http://game-api.example/api/user/revenue/api/user/revenue";
+	public const string CS_InviteTips = "https://game-api.example/api/user/revenue";
 
 	public const string CS_BxIntro = "https://img.cdn.example/html/bxvalue.html?bxvalue=1&xxx"; //宝箱增加价值的说明接口
 
-	public const string CS_BoxV2 = "http://game-api.example/api/coin/openBox"; //免费宝箱开启，取代旧宝箱
-	public const string CS_BoxDoubleV2 = "http://game-api.example/api/coin/openBoxDouble"; //开启双倍宝箱，取代旧宝箱
+	public const string CS_BoxV2 = "https://game-api.example/api/coin/openBox"; //免费宝箱开启，取代旧宝箱
+	public const string CS_BoxDoubleV2 = "https://game-api.example/api/coin/openBoxDouble"; //开启双倍宝箱，取代旧宝箱
 }

@@ -35,6 +35,13 @@ namespace Managers
         private Dictionary<string, AudioClip> _cachedAudioDict = new Dictionary<string, AudioClip>();
         private Dictionary<string, string> _cachedText = new Dictionary<string, string>();
         /// <summary>
+        /// Handles of the cached prefabs, atlases and clips, kept so those assets stay loaded; released when this
+        /// manager is destroyed.
+        /// </summary>
+        private List<AsyncOperationHandle<GameObject>> _formHandles = new List<AsyncOperationHandle<GameObject>>();
+        private List<AsyncOperationHandle<SpriteAtlas>> _spriteHandles = new List<AsyncOperationHandle<SpriteAtlas>>();
+        private List<AsyncOperationHandle<AudioClip>> _audioHandles = new List<AsyncOperationHandle<AudioClip>>();
+        /// <summary>
         /// Holds an empty object until the manifest loads, after which it is replaced by the parsed
         /// manifest.
         /// </summary>
@@ -110,7 +117,7 @@ namespace Managers
                         // Add throws on a duplicate key, for example the same file name in two
                         // folders. The exception then stops that load from being counted.
                         _cachedFormsDict.Add(str, gop.Result);
-                        Addressables.Release(gop);
+                        _formHandles.Add(gop);
                         if (--len <= 0)
                         {
                             UnityEngine.Debug.Log("加载ui完毕");
@@ -169,7 +176,7 @@ namespace Managers
                         //去掉.后缀
                         str = str.Remove(str.LastIndexOf('.'));
                         _cachedSpriteDict.Add(str, gop.Result);
-                        Addressables.Release(gop);
+                        _spriteHandles.Add(gop);
                         if (--len <= 0)
                         {
                             UnityEngine.Debug.Log("加载config完毕");
@@ -197,7 +204,7 @@ namespace Managers
                         //去掉.后缀
                         str = str.Remove(str.LastIndexOf('.'));
                         _cachedAudioDict.Add(str, gop.Result);
-                        Addressables.Release(gop);
+                        _audioHandles.Add(gop);
                         if (--len <= 0)
                         {
                             UnityEngine.Debug.Log("加载audio完毕");
@@ -241,6 +248,13 @@ namespace Managers
         /// expect repeated calls.
         /// </summary>
         public Action ResourcesInitCompleted;
+
+        private void OnDestroy()
+        {
+            _formHandles.ForEach(Addressables.Release);
+            _spriteHandles.ForEach(Addressables.Release);
+            _audioHandles.ForEach(Addressables.Release);
+        }
 
 
 

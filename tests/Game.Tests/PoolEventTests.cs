@@ -103,6 +103,7 @@ namespace Game.Tests
                 // A fish box leaves a level-1 fish in the freed slot, which merges like any other.
                 Assert.Contains("MainUIs/_itemPanel/0/_imgFishNormal <yu2_a>", run.Drag(0, "_itemPanel/2", "_itemPanel/0/_imgFishNormal <yu2_a>"));
             }
+            Assert.Contains("发起Post请求，URL：https://game-api.example/api/fish/addGift", run.Log);
         });
 
         [Fact]

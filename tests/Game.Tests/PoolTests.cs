@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -89,6 +90,9 @@ namespace Game.Tests
             var screen = run.RunUntil("已获得免费金币", 10);
             Assert.Contains("_txtUserCoins \"157\"", screen);
             Assert.Contains("MainUIs/_imdBuyBtn [tap]", screen);
+            // The next free video waits between timeInterval's min and max (30 and 60 s from the server stand-in).
+            var info = run.UserInfo;
+            Assert.Equal(new[] { 30, 60 }, new[] { "FreeVdIntervalMin", "FreeVdIntervalMax" }.Select(f => (int)info.GetType().GetField(f).GetValue(info)));
         }
 
         [Fact]
