@@ -17,7 +17,7 @@ public class AppCashDetailItem : MonoBehaviour
     public void Init(string nickname, string avatar, string phone, float amount, int mlevel,int fishLevel)
     {
         _txtNick.text = StringUtils.Format(_formatNick,MiscUtils.ReduceStringToLength(nickname, 10), fishLevel, mlevel == 1 ? "徒弟" : "徒孙");
-        _txtPhone.text = StringUtils.Format("{0}****{1}", phone.Substring(0, 3), phone.Substring(7));
+        _txtPhone.text = string.IsNullOrEmpty(phone) ? "" : StringUtils.Format("{0}****{1}", phone.Substring(0, 3), phone.Substring(7));
         _txtCash.text = StringUtils.Format("￥{0}", amount / 10000f);
         StartCoroutine(Utils.NetworkUtils.DownloadImage(avatar, SetHead, null));
     }

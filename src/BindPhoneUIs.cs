@@ -193,6 +193,7 @@ public class BindPhoneUIs : BaseUIForm
         }
         else
         {
+            _isCodeCD = true;
             _txtCounter.text = ((long)(remainTime)).ToString() + "s";
             do
             {

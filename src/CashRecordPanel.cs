@@ -50,6 +50,7 @@ public class CashRecordPanel : MonoBehaviour {
     public void Open()
     {
         UIUtils.DestroyChildren(_traContent);
+        _lstItems.Clear();
 
         _curPageNum = 1;
         RequestRecord();

@@ -46,7 +46,7 @@ public class FHRecordUIs : BaseUIForm
             if (respValidate)
             {
                 respJson = respJson["data"];
-                _objNull.SetActive(respJson.Count == 0);
+                _objNull.SetActive(respJson.Count == 0 && _lstRecs.Count == 0);
                 foreach (LitJson.JsonData data in respJson)
                 {
                     int id = data.TryGetInt("id");
@@ -75,6 +75,7 @@ public class FHRecordUIs : BaseUIForm
         catch (System.Exception ex)
         {
             LogUtils.LogError(ex.Message);
+            GetPageCallback();
         }
     }
 

@@ -154,7 +154,7 @@ public class InviteUIs : BaseUIForm
 
     private void RefreshView()
     {
-        ProfitModel model = _lstModels[_stage - 1];
+        ProfitModel model = _lstModels[Math.Clamp(_stage - 1, 0, _lstModels.Count - 1)];
 
         _txtAppCount.text       = StringUtils.Format("徒弟数量 {0} 人", _m1Count + _m2Count);
         _txtStageTotal.text     = StringUtils.Format("{0}<size=20> 元</size>", Math.Round(_stageEaring / 10000F, 2));

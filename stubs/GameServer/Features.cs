@@ -462,7 +462,7 @@ namespace GameServer
                 var x = Find(g.Key);
                 return (JsonNode)new JsonObject
                 {
-                    ["phone"] = IsPhone(x.Phone) ? x.Phone : "1" + x.Uid.PadLeft(10, '0'), ["avatar"] = x.Avatar, ["nickname"] = x.Nickname,
+                    ["phone"] = x.Phone, ["avatar"] = x.Avatar, ["nickname"] = x.Nickname,
                     ["amount"] = g.Sum(e => e.Amount), ["level"] = g.First().Level, ["fishLevel"] = x.Upper,
                 };
             }).ToArray());

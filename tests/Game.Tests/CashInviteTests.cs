@@ -38,9 +38,14 @@ namespace Game.Tests
             Assert.Contains("_pnlProgress/_txtProgress2 \"已完成1.01%", run.Show());
             run.Do("tap _btnMore");
             Assert.Contains("_pnlIntro/_txtRule \"合成高等级的鱼", run.Show());
+            var player = run.ServerPlayer();
+            player.GetType().GetField("BonusCount").SetValue(player, 1);
             run.Do("tap _btnRecord");
             run.Do("drag FHRecordUIs/_pageRect1 FHRecordUIs/_btnClose_Base");
-            Assert.Contains("FHRecordUIs/_btnClose_Base", run.Show());
+            screen = run.Show();
+            Assert.Contains("FHRecordUIs/_btnClose_Base", screen);
+            Assert.Contains("FHRecordUIs/_trContent/_prefItem/_txtCount", screen);
+            Assert.DoesNotContain("FHRecordUIs/_objNull", screen);
             lock (run.Log)
             {
                 Assert.Equal(2, run.Log.FindAll(l => l.EndsWith("/api/bonus/lists")).Count);
@@ -116,7 +121,9 @@ namespace Game.Tests
             run.Do("tap _btnCashRecord");
             Assert.Contains("_pnlRecord/_traContent1/_prefItem/_txtCash \"￥0.0011\"", run.Show());
             run.Do("tap _pnlRecord/_traContent1/_prefItem/_btnDetail");
-            Assert.Contains($"DetailPanel/_traContent1/_prefItem/_txtNick \"游客{first} <size=20><color=#656265>(Lv.1 徒弟)", run.Show());
+            screen = run.Show();
+            Assert.Contains($"DetailPanel/_traContent1/_prefItem/_txtNick \"游客{first} <size=20><color=#656265>(Lv.1 徒弟)", screen);
+            Assert.Matches("DetailPanel/_traContent1/_prefItem/_txtCash \"￥[0-9.]+\"", screen);
             run.Do("tap _btnWH2");
             Assert.Contains("_popRules/_txtContent \"第一阶段：满1元后自动转入钱包\"", run.Show());
             run.Do("tap _btnRule");
@@ -131,12 +138,14 @@ namespace Game.Tests
         public void UpgradeOpensTheChannelHelpBelowStageElevenAndFromThereAsksToBecomeAChannel()
         {
             var run = GameRun.LoggedIn();
+            var player = run.ServerPlayer();
+            player.GetType().GetField("Stage").SetValue(player, 0);
             run.Do("tap _inviteBtn");
+            Assert.Contains("InviteUIs/_txtStage \"第一阶段x1.1倍加速\"", run.Show());
             run.Do("tap _btnUpgrade");
             Assert.Contains("_popRules/_txtTitle \"渠道收益\"", run.Show());
             run.Do("tap _popRules/_btnClose");
             run.Do("tap InviteUIs/_btnClose_Base");
-            var player = run.ServerPlayer();
             player.GetType().GetField("Stage").SetValue(player, 11);
             run.Do("tap _inviteBtn");
             run.Do("tap _btnUpgrade");
