@@ -28,6 +28,7 @@ public class Ambition
 			while (i < whileLoopCycleCount)
 			{
 				Random.Range(0, 100);
+				i++;
 			}
 		}
 		if (openWhile)
@@ -36,6 +37,7 @@ public class Ambition
 			while (i < whileLoopCycleCount)
 			{
 				Debug.Log("HELLO WORLD");
+				i++;
 			}
 		}
 		if (openIfElse)
@@ -59,6 +61,7 @@ public class Ambition
 			while (i < whileLoopCycleCount)
 			{
 				Debug.Log("HELLO WORLD");
+				i++;
 			}
 		}
 		if (openIfElse)
@@ -82,7 +85,7 @@ public class Ambition
 			// A do-while body runs once before its condition is first tested.
 			do
 			{
-
+				i++;
 			} while (i < whileLoopCycleCount);
 		}
 

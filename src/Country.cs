@@ -65,6 +65,7 @@ public class Country
 			while (i < whileLoopCycleCount)
 			{
 				Debug.Log("HELLO WORLD");
+				i++;
 			}
 		}
 		if (openWhile)
@@ -72,7 +73,7 @@ public class Country
 			int i = 0;
 			do
 			{
-
+				i++;
 			} while (i < whileLoopCycleCount);
 		}
 		if (openForLoop)

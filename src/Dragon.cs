@@ -35,6 +35,7 @@ public class Dragon
 			while (i < whileLoopCycleCount)
 			{
 				Debug.Log("HELLO WORLD");
+				i++;
 			}
 		}
 		if (openIfElse)
@@ -48,10 +49,10 @@ public class Dragon
 		if (openWhile)
 		{
 			int i = 0;
-			// The empty do-while body executes once before the test.
+			// The do-while body executes once before the test.
 			do
 			{
-
+				i++;
 			} while (i < whileLoopCycleCount);
 		}
 		if (openWhile)
@@ -59,7 +60,7 @@ public class Dragon
 			int i = 0;
 			do
 			{
-
+				i++;
 			} while (i < whileLoopCycleCount);
 		}
 		if (openWhile)
@@ -68,6 +69,7 @@ public class Dragon
 			while (i < whileLoopCycleCount)
 			{
 				Debug.Log("HELLO WORLD");
+				i++;
 			}
 		}
 		if (openIfElse)
@@ -80,6 +82,7 @@ public class Dragon
 			while (i < whileLoopCycleCount)
 			{
 				Debug.Log("HELLO WORLD");
+				i++;
 			}
 		}
 		if (openWhile)
@@ -87,7 +90,7 @@ public class Dragon
 			int i = 0;
 			do
 			{
-
+				i++;
 			} while (i < whileLoopCycleCount);
 		}
 

@@ -23,6 +23,7 @@ public class Electricity
 			while (i < whileLoopCycleCount1)
 			{
 				Debug.Log("HELLO WORLD");
+				i++;
 			}
 		}
 		if (openIfElse1)
@@ -43,7 +44,7 @@ public class Electricity
 			int i = 0;
 			do
 			{
-
+				i++;
 			} while (i < whileLoopCycleCount1);
 		}
 		if (openWhile1)
@@ -52,6 +53,7 @@ public class Electricity
 			while (i < whileLoopCycleCount1)
 			{
 				Debug.Log("HELLO WORLD");
+				i++;
 			}
 		}
 		if (openIfElse1)

@@ -45,7 +45,7 @@ public class FocusUp
 			int i = 0;
 			do
 			{
-
+				i++;
 			} while (i < whileLoopCycleCount1);
 		}
 		if (openForLoop1)
@@ -69,6 +69,7 @@ public class FocusUp
 			while (i < whileLoopCycleCount1)
 			{
 				Debug.Log("HELLO WORLD");
+				i++;
 			}
 		}
 		if (openForLoop1)
@@ -84,6 +85,7 @@ public class FocusUp
 			while (i < whileLoopCycleCount1)
 			{
 				Random.Range(0, 100);
+				i++;
 			}
 		}
 

@@ -37,6 +37,7 @@ public class Grow
 			while (i < whileLoopCycleCount1)
 			{
 				Random.Range(0, 100);
+				i++;
 			}
 		}
 		// Both branches make the same Random.Range call, so the flag does not change this step.
@@ -54,6 +55,7 @@ public class Grow
 			while (i < whileLoopCycleCount1)
 			{
 				Random.Range(0, 100);
+				i++;
 			}
 		}
 		if (openWhile1)
@@ -62,6 +64,7 @@ public class Grow
 			while (i < whileLoopCycleCount1)
 			{
 				Debug.Log("HELLO WORLD");
+				i++;
 			}
 		}
 		if (openForLoop1)
@@ -77,7 +80,7 @@ public class Grow
 			int i = 0;
 			do
 			{
-
+				i++;
 			} while (i < whileLoopCycleCount1);
 		}
 		if (openIfElse1)

@@ -36,6 +36,7 @@ public class Hell
 			while (i < whileLoopCycleCount1)
 			{
 				Random.Range(0, 100);
+				i++;
 			}
 		}
 		if (openWhile1)
@@ -44,7 +45,7 @@ public class Hell
 			// The do-while body runs once before the check.
 			do
 			{
-
+				i++;
 			} while (i < whileLoopCycleCount1);
 		}
 		if (openWhile1)
@@ -53,6 +54,7 @@ public class Hell
 			while (i < whileLoopCycleCount1)
 			{
 				Debug.Log("HELLO WORLD");
+				i++;
 			}
 		}
 		if (openForLoop1)

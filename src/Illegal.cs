@@ -43,7 +43,7 @@ public class Illegal
 			int i = 0;
 			do
 			{
-
+				i++;
 			} while (i < whileLoopCycleCount1);
 		}
 		if (openWhile1)
@@ -51,7 +51,7 @@ public class Illegal
 			int i = 0;
 			do
 			{
-
+				i++;
 			} while (i < whileLoopCycleCount1);
 		}
 		if (openForLoop1)
@@ -67,7 +67,7 @@ public class Illegal
 			int i = 0;
 			do
 			{
-
+				i++;
 			} while (i < whileLoopCycleCount1);
 		}
 		// Logs only when openIfElse1 is false.
@@ -81,6 +81,7 @@ public class Illegal
 			while (i < whileLoopCycleCount1)
 			{
 				Random.Range(0, 100);
+				i++;
 			}
 		}
 		if (openWhile1)
@@ -89,6 +90,7 @@ public class Illegal
 			while (i < whileLoopCycleCount1)
 			{
 				Debug.Log("HELLO WORLD");
+				i++;
 			}
 		}
 

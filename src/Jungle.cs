@@ -51,7 +51,7 @@ public class Jungle
 			int i = 0;
 			do
 			{
-
+				i++;
 			} while (i < whileLoopCycleCount1);
 		}
 		if (openForLoop1)

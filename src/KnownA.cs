@@ -33,7 +33,7 @@ public class KnownA
 			int i = 0;
 			do
 			{
-
+				i++;
 			} while (i < whileLoopCycleCount1);
 		}
 		if (openForLoop1)
@@ -58,6 +58,7 @@ public class KnownA
 			while (i < whileLoopCycleCount1)
 			{
 				Random.Range(0, 100);
+				i++;
 			}
 		}
 		if (openWhile1)
@@ -66,6 +67,7 @@ public class KnownA
 			while (i < whileLoopCycleCount1)
 			{
 				Debug.Log("HELLO WORLD");
+				i++;
 			}
 		}
 		if (openWhile1)
@@ -74,6 +76,7 @@ public class KnownA
 			while (i < whileLoopCycleCount1)
 			{
 				Random.Range(0, 100);
+				i++;
 			}
 		}
 		if (openWhile1)
@@ -82,6 +85,7 @@ public class KnownA
 			while (i < whileLoopCycleCount1)
 			{
 				Debug.Log("HELLO WORLD");
+				i++;
 			}
 		}
 		if (openForLoop1)
