@@ -541,7 +541,7 @@ public class ADManager : MonoBehaviour
                 _csjAdLoad = true;
                 if (_autoPlay && nbObj != null)
                 {
-                    if (_dictPlayed[_PlatCSJ])
+                    if (_dictPlayed.ContainsKey(_PlatCSJ) && _dictPlayed[_PlatCSJ])
                     {
                         return;
                     }
@@ -559,7 +559,7 @@ public class ADManager : MonoBehaviour
 
                 if (_autoPlay && nbObj != null)
                 {
-                    if (_dictPlayed[_PlatCSJ])
+                    if (_dictPlayed.ContainsKey(_PlatCSJ) && _dictPlayed[_PlatCSJ])
                     {
                         return;
                     }
@@ -837,7 +837,7 @@ public class ADManager : MonoBehaviour
     {
         if (_autoPlay)
         {
-            if (_dictPlayed[_PlatMTG])
+            if (_dictPlayed.ContainsKey(_PlatMTG) && _dictPlayed[_PlatMTG])
             {
                 return;
             }
@@ -902,7 +902,7 @@ public class ADManager : MonoBehaviour
     {
         if (_autoPlay)
         {
-            if (_dictPlayed[_PlatKS])
+            if (_dictPlayed.ContainsKey(_PlatKS) && _dictPlayed[_PlatKS])
             {
                 return;
             }
@@ -969,6 +969,11 @@ public class ADManager : MonoBehaviour
             waitsec--;
         } while (!(_isFSVideoLoad || _isFSVideoLoadFailed) && waitsec > 0);
         TipsManager.Instance.CloseLoading();
+        if (!_isFSVideoLoad)
+        {
+            _fullScreenAction?.Invoke();
+            _fullScreenAction = null;
+        }
     }
 
     /// <summary>

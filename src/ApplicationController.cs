@@ -93,8 +93,8 @@ public class ApplicationController : MonoBehaviour
         MainCanvasWidth = _mainCanvasTra.rect.width;
         DesignWidth = _canvasScaler.referenceResolution.x;
         DesignHeight = _canvasScaler.referenceResolution.y;
-        CanvasScaleX = MainCanvasHeight / DesignHeight;
-        CanvasScaleY = MainCanvasWidth / DesignWidth;
+        CanvasScaleX = MainCanvasWidth / DesignWidth;
+        CanvasScaleY = MainCanvasHeight / DesignHeight;
         ShowStartUI();
         StartUICheckVersion();
     }
@@ -227,11 +227,12 @@ public class ApplicationController : MonoBehaviour
             LoadingObj.transform.SetAsLastSibling();
             LoadingObj.SetActive(true);
         }
-        if ((!NetworkUtils.IsNetworkConnecting()))
+        while ((!NetworkUtils.IsNetworkConnecting()))
             yield return null;
         if (LoadingObj != null)
         {
-            LoadingObj.transform.DOKill();
+            LoadingObj.transform.GetChild(0).DOKill();
+            Destroy(LoadingObj);
         }
 
         startUI.LoadComplete();
@@ -435,8 +436,8 @@ public class ApplicationController : MonoBehaviour
 
         if (!string.IsNullOrEmpty(ver) && ver != PlayDataManager.ConfigVer)
         {
-            PlayDataManager.ConfigVer = ver;
             UpdateConf();
+            UserInfoModel.Instance.ConfigVersion = ver;
         }
         else
         {

@@ -40,7 +40,7 @@ public class CustomImage : Image
             var point = new Vector2(allPoints[i].x * width, allPoints[i].y * height);
 
             tempVertex.position = point;
-            tempVertex.uv0 = new Vector2(point.x * uvUnitX, point.y * uvUnitY);
+            tempVertex.uv0 = new Vector2(point.x * uvUnitX + uvCenter.x, point.y * uvUnitY + uvCenter.y);
             vh.AddVert(tempVertex);
         }
 

@@ -6,7 +6,7 @@ public static class JsonExtension {
         if (self == null || !self.ContainsKey(key))
             return defaultValue;
 
-        if (self[key] != null)
+        if (self[key] != null && self[key].ToString() != "")
             return self[key].ToString();
 
         return defaultValue;

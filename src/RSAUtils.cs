@@ -63,7 +63,7 @@ public  class RSAUtils
             int offSet = 0;
             while (true)
             {
-                total_encdata.AddRange(encryptEngine.ProcessBlock(data, offSet, inputBlockSize));
+                total_encdata.AddRange(encryptEngine.ProcessBlock(data, offSet, Math.Min(inputBlockSize, data.Length - offSet)));
                 offSet += inputBlockSize;
                 if (offSet >= data.Length)
                     break;
@@ -72,7 +72,7 @@ public  class RSAUtils
             }
             return Convert.ToBase64String(total_encdata.ToArray());
         }
-        catch (Exception e) { return e.Message; }
+        catch (Exception) { return null; }
     }
     /// <summary>
     /// 解密
@@ -100,7 +100,7 @@ public  class RSAUtils
             }
             return Encoding.UTF8.GetString(total_encdata.ToArray());
         }
-        catch (Exception e) { return e.Message; }
+        catch (Exception) { return null; }
     }
 
     /// <summary>

@@ -1,6 +1,6 @@
 /*
  * Re-sends pointer events on this object to every other object that a fresh raycast hits at the
- * same pointer position, so elements underneath also react. A click goes out as a pointer down, a
+ * same pointer position, so elements underneath also react. A click goes out as a pointer up, a
  * press as a pointer down, and a release as a submit and then a click.
  */
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ using UnityEngine.EventSystems;
     {
         public void OnPointerClick(PointerEventData eventData)
         {
-            this.PassEvent(eventData, ExecuteEvents.pointerDownHandler);
+            this.PassEvent(eventData, ExecuteEvents.pointerUpHandler);
         }
 
         public void OnPointerDown(PointerEventData eventData)

@@ -270,6 +270,7 @@ public class StartUIs : MonoBehaviour
             ConfigCount--;
             if (ConfigCount == 0)
             {
+                PlayDataManager.ConfigVer = UserInfoModel.Instance.ConfigVersion;
                 _sldLoading.value = 100f;
                 StartCoroutine(StartLogin());      
             }
@@ -545,7 +546,7 @@ public class StartUIs : MonoBehaviour
                 if (PlayDataManager.ConfigVer != jd.TryGetString("ver"))
                 {
                     RequestConfigUrl();
-                    PlayDataManager.ConfigVer =jd.TryGetString("ver");
+                    UserInfoModel.Instance.ConfigVersion =jd.TryGetString("ver");
                 }
                 else
                 {

@@ -44,7 +44,7 @@ public class UGUIEventListener : EventTrigger
         if (IsClickAnimate)
         {
             // A duration of zero applies the press scale at once.
-            transform.DOScale(ScaleA, 0);
+            transform.DOScale(new Vector3(ScaleA.x, ScaleA.y, 1), 0);
         }
     }
 
@@ -56,7 +56,7 @@ public class UGUIEventListener : EventTrigger
         onPointerUp?.Invoke(gameObject);
         if (IsClickAnimate)
         {
-            transform.DOScale(Vector2.one, 0.1f);
+            transform.DOScale(Vector3.one, 0.1f);
         }
     }
 

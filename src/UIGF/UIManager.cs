@@ -3,8 +3,8 @@
  * request by cloning the prefab that AssetManager cached under the lowercased name. Init must run
  * first so the canvas transform is known, because clones are parented to it and GetLastUI scans
  * its children. OpenUiForm reuses or creates a screen, shows it, and closes the floating ad unless
- * the screen is the main screen. Closing paths drop the dictionary entry and, after a short delay,
- * reopen that ad when the main screen is on top again.
+ * the screen is the main screen. Closing paths drop the dictionary entry unless the screen only
+ * hides and, after a short delay, reopen that ad when the main screen is on top again.
  */
 using System;
 using System.Collections.Generic;
@@ -139,7 +139,10 @@ namespace UIGF
             
 
             //3. 从缓存中移除当前关闭窗体
-            _cachedFormsDict.Remove(uiFormsName);
+            if (!baseUiForm || baseUiForm.CloseMode != UiCloseMode.Hide)
+            {
+                _cachedFormsDict.Remove(uiFormsName);
+            }
 
             UIUtils.DelayExeAction(0.1f, () =>
             {

@@ -535,7 +535,7 @@ namespace Utils
 
             try
             {
-                string str = Encoding.UTF8.GetString(uwr.downloadHandler.data, 3, uwr.downloadHandler.data.Length - 3);
+                string str = Encoding.UTF8.GetString(uwr.downloadHandler.data).TrimStart('\uFEFF');
 
                 callback?.Invoke(str, name);
             }

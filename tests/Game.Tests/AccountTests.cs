@@ -243,6 +243,7 @@ namespace Game.Tests
         {
             var run = GameRun.LoggedIn();
             run.Do("tap _setupBtn");
+            Assert.Equal(1f, (float)run.Find("_setupBtn").transform.localScale.z);
             run.Do("tap SetupUIs/_btnExit");
             var screen = run.RunUntil("_btnLoginGuest");
             Assert.Contains("StartUI/_objLogin/_btnLoginGuest [tap]", screen);

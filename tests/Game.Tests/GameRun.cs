@@ -75,6 +75,10 @@ namespace Game.Tests
             Run(1);
         }
 
+        // A type of the engine stand-in as this run loaded it, and an active object by name (GameObject.Find).
+        public Type Engine(string name) => Game.GetType("ApplicationController").BaseType.Assembly.GetType(name);
+        public dynamic Find(string name) => Engine("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { name });
+
         // The game's own model of the logged-in player (UserInfoModel.Instance).
         public object UserInfo => Game.GetType("UserInfoModel").GetProperty("Instance").GetValue(null);
 

@@ -63,6 +63,10 @@ namespace Game.Tests
             screen = run.Show();
             Assert.Contains("LotteryUIs/_txtTimes \"5\"", screen);
             Assert.DoesNotContain("TaskUIs/", screen);
+            run.Do("tap LotteryUIs/_btnClose_Base");
+            run.Do("tap _taskBtn");
+            var canvas = run.Find("TaskUIs").transform.parent;
+            Assert.Single(Enumerable.Range(0, (int)canvas.childCount), i => (string)canvas.GetChild(i).name == "TaskUIs");
         }
 
         [Fact]
