@@ -46,7 +46,7 @@ public class MainUIGiftBox : MonoBehaviour
         dict.Add("uid", UserInfoModel.Instance.UserId);
         dict.Add("giftId", _giftData.Id);
         MiscUtils.LogDictionary(dict);
-        NetworkUtils.SendHttpPostRequest("https://game-api.example/api/fish/addGift", NetworkUtils.GetParamSrc(dict), RequestGetGiftCall, true, null, 20);
+        NetworkUtils.SendHttpPostRequest("https://game-api.example/api/fish/addGift", NetworkUtils.GetParamSrc(dict), RequestGetGiftCall, true, RequestGetGiftCall, 20);
     }
 
     private void RequestGetGiftCall(UnityWebRequest uwr)
@@ -93,6 +93,11 @@ public class MainUIGiftBox : MonoBehaviour
             }
             gameObject.SetActive(false);
             Destroy(gameObject);
+        }
+        else if (_giftData.Type == 1)
+        {
+            gameObject.SetActive(true);
+            _isOpen = false;
         }
     }
 

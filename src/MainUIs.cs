@@ -376,7 +376,10 @@ public class MainUIs : BaseUIForm
 
     private void SpeedUpCallback(bool isCom)
     {
-        FishSpeedUp(150, false);
+        if (isCom)
+        {
+            FishSpeedUp(150, false);
+        }
     }
     private void BonusFishClick(GameObject go)
     {
@@ -897,6 +900,7 @@ public class MainUIs : BaseUIForm
         }
         else
         {
+            _lstAllItems[emptyPos].SetLevel(0);
             TipsManager.Instance.OpenTips("金币不足");
             SetImmediateBuyInfo("");
         }

@@ -46,6 +46,7 @@ public class MineUIs : BaseUIForm
     private List<MineItems> _lstItems = new List<MineItems>();
     private Dictionary<int, MineModel> _dictMineModels = new Dictionary<int, MineModel>();
     private JsonData _jsonMine;
+    private Coroutine _coroMinePos;
 
 
     public override void Init()
@@ -161,6 +162,7 @@ public class MineUIs : BaseUIForm
     private void MineComplete()
     {
         _txtMine.SetActive(false);
+        StopCoroutine(_coroMinePos);
         _imgTinyMine.gameObject.SetActive(false);
         _timerMine.CloseTimer();
         _timerMine.gameObject.SetActive(false);
@@ -230,7 +232,11 @@ public class MineUIs : BaseUIForm
             MineComplete();
             _lstItems[id - 1].MComplete();
         };
-        StartCoroutine(SetMinePos());
+        if (_coroMinePos != null)
+        {
+            StopCoroutine(_coroMinePos);
+        }
+        _coroMinePos = StartCoroutine(SetMinePos());
     }
 
     public bool CheckIsOtherMine()

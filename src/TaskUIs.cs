@@ -105,14 +105,16 @@ public class TaskUIs : BaseUIForm
                 _isDoubleToday = jsonData.TryGetBool("isDouble");
                 _rewardCount = jsonData.TryGetInt("diamond", 0);
                 _isThird = jsonData.TryGetBool("third");
+                if (!_isSignedToday)
+                {
+                    UserInfoModel.Instance.AddDiamonds(_rewardCount);
+                }
             }
         }
         catch (Exception e)
         {
             LogUtils.LogError(e.Message, true);
         }
-
-        UserInfoModel.Instance.AddDiamonds(_rewardCount);
 
         RefreshSign();
     }

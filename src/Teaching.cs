@@ -13,6 +13,7 @@ public class Teaching : MonoBehaviour
     {
         UGUIEventListener.Get(_btnSkip).onClick = (go) =>
         {
+            _traHand.DOKill();
             Destroy(gameObject);
         };
     }

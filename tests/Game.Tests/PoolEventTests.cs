@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -104,6 +105,30 @@ namespace Game.Tests
                 Assert.Contains("MainUIs/_itemPanel/0/_imgFishNormal <yu2_a>", run.Drag(0, "_itemPanel/2", "_itemPanel/0/_imgFishNormal <yu2_a>"));
             }
             Assert.Contains("发起Post请求，URL：https://game-api.example/api/fish/addGift", run.Log);
+        });
+
+        [Fact]
+        public void AFishBoxTheServerRefusesStaysAndOpensOnALaterTap() => GameRun.Chances(0, 0, 1, () =>
+        {
+            var run = GameRun.LoggedIn().SkipTutorialAndBuy(4);
+            run.Drag(1, "_itemPanel/0", "_itemPanel/_prefGiftBox [tap]");
+            var player = run.ServerPlayer();
+            var gifts = (IList)player.GetType().GetField("Gifts").GetValue(player);
+            // The box made a level-1 fish box, seen on the next start.
+            var gift = gifts[0];
+            gift.GetType().GetField("Type").SetValue(gift, 1);
+            gift.GetType().GetField("Num").SetValue(gift, 1);
+            var again = new GameRun(run.Profile);
+            again.RunUntil("_itemPanel/_prefGiftBox [tap]");
+            // Refused once (the server has lost the box), it stays and opens on a later tap.
+            gifts.Clear();
+            again.Do("tap _itemPanel/_prefGiftBox");
+            Assert.Contains("MainUIs/_itemPanel/_prefGiftBox [tap]", again.RunUntil("礼盒不存在", 10));
+            gifts.Add(gift);
+            again.Do("tap _itemPanel/_prefGiftBox");
+            var screen = again.RunUntil("_itemPanel/3/_imgFishNormal <yu1_a>", 10);
+            Assert.Contains("MainUIs/_itemPanel/3/_imgFishNormal <yu1_a>", screen);
+            Assert.DoesNotContain("_prefGiftBox", screen);
         });
 
         [Fact]

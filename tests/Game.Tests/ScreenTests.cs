@@ -159,6 +159,9 @@ namespace Game.Tests
                 Assert.Matches("MineUIs/_timerMine \"00:00:0[12]\"", run.Show());
                 run.Do("tap _traMinePanl/_prefMineItem#1/_btnMine");
                 Assert.Contains("Tips/_txtTip \"已经在采矿了\"", run.Show());
+                // The dig ends with the panel open: the tiny mine goes and stays away.
+                run.Run(12);
+                Assert.DoesNotContain("_imgTinyMine", run.Show());
 
                 Dig(run, "");
                 Assert.Contains("RewardGetUI2s/_txtRDCount \"5.00K\"", run.RunUntil("RewardGetUI2s/"));
