@@ -47,7 +47,7 @@ public class GameMainManager : MonoBehaviour
     /// ends.
     /// </summary>
     private UnityEngine.Coroutine _coinEffectCoro;
-    private UnityEngine.Coroutine _poseEffectCoro;
+    private UnityEngine.Coroutine _composeEffectCoro;
     private UnityEngine.Coroutine _diamondEffectCoro;
 
     public void Awake()
@@ -266,11 +266,11 @@ public class GameMainManager : MonoBehaviour
             _coinEffect.gameObject.SetActive(false);
             _coinEffectCoro = null;
         }
-        if (_poseEffectCoro != null)
+        if (_composeEffectCoro != null)
         {
-            StopCoroutine(_poseEffectCoro);
+            StopCoroutine(_composeEffectCoro);
             _composeEffect.gameObject.SetActive(false);
-            _poseEffectCoro = null;
+            _composeEffectCoro = null;
         }
         StopDiamond();
     }
@@ -292,7 +292,7 @@ public class GameMainManager : MonoBehaviour
             // position had.
             pos.z = 0;
             _composeEffect.transform.position = pos;
-            _poseEffectCoro = StartCoroutine(Effect_Compose());
+            _composeEffectCoro = StartCoroutine(Effect_Compose());
         }
     }
 
@@ -322,7 +322,7 @@ public class GameMainManager : MonoBehaviour
         yield return WaitforUtils.WaitForSeconds(0.5f);
 
         _composeEffect.gameObject.SetActive(false);
-        _poseEffectCoro = null;
+        _composeEffectCoro = null;
     }
 
     /// <summary>
