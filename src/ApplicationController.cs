@@ -57,7 +57,7 @@ public class ApplicationController : MonoBehaviour
         coinDict.Add("coin", "0");
         paramHeart.Add("uid", UserInfoModel.Instance.UserId);
         paramHeart.Add("device", ChannelUtils.GetPlatformString());
-        paramHeart.Add("version", "1.0.20");
+        paramHeart.Add("version", ConstantUtils.Version);
         Application.targetFrameRate = 60;
         _canvasScaler = MainCanvas.GetComponent<CanvasScaler>();
 
@@ -324,7 +324,7 @@ public class ApplicationController : MonoBehaviour
     {
         Dictionary<string, string> paramObj = new Dictionary<string, string>();
         paramObj.Add("device", ChannelUtils.GetPlatformString());
-        paramObj.Add("version", "1.0.20");
+        paramObj.Add("version", ConstantUtils.Version);
         NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/version", NetworkUtils.GetParamSrc(paramObj), VersionCheckResult, isPrevent: true);
     }
 
@@ -506,7 +506,7 @@ public class ApplicationController : MonoBehaviour
         JsonData ret = JsonMapper.ToObject(uwr.downloadHandler.text);
         if (NetworkUtils.ValidateResponse(ref ret))
         {
-            TipsManager.Instance.OpenTips("已获得翻倍奖励");
+            TipsManager.Instance.OpenTips(ConstantUtils.DoubleRewardTip);
             UserInfoModel.Instance.AddCoins(UserInfoModel.Instance.OfflineEarning);
             UserInfoModel.Instance.OfflineEarning = 0;
         }

@@ -50,7 +50,7 @@ public class StartUIs : MonoBehaviour
         _sldLoading.value = 0f;
         _sldLoading.gameObject.SetActive(true);
         _objTimeOut.SetActive(false);
-        _txtVersion.text = StringUtils.Format("V{0}", "1.0.20");
+        _txtVersion.text = StringUtils.Format("V{0}", ConstantUtils.Version);
     }
 
     // 按钮绑定
@@ -104,7 +104,7 @@ public class StartUIs : MonoBehaviour
     {
         var para = new Dictionary<string, string>();
         para.Add("device", ChannelUtils.GetPlatformString());
-        para.Add("version", "1.0.20");
+        para.Add("version", ConstantUtils.Version);
         Utils.NetworkUtils.SendHttpPostRequest(ServerUrl + "user/version", Utils.NetworkUtils.GetParamSrc(para),VersionCheckResult,true);  
     }
     
@@ -345,7 +345,7 @@ public class StartUIs : MonoBehaviour
         var para = new Dictionary<string, string>();
         para.Add("imei", MiscUtils.GetDeviceSerialNumber());
         para.Add("device", ChannelUtils.GetPlatformString());
-        para.Add("version", "1.0.20");
+        para.Add("version", ConstantUtils.Version);
         para = AddExtraParams(para);
         MiscUtils.LogDictionary(para);
         Utils.NetworkUtils.SendHttpPostRequest(ServerUrl + "user/login", NetworkUtils.GetParamSrc(para),LoginCallback,true);
@@ -423,7 +423,7 @@ public class StartUIs : MonoBehaviour
             para.Add("avatar", _avatar);
             para.Add("wx_unionid", wxUnionId);
             para.Add("device", ChannelUtils.GetPlatformString());
-            para.Add("version", "1.0.20");
+            para.Add("version", ConstantUtils.Version);
             var finalpara = AddExtraParams(para);
             MiscUtils.LogDictionary(finalpara);
             WWWForm param = NetworkUtils.GetParamSrc(finalpara);
@@ -452,7 +452,7 @@ public class StartUIs : MonoBehaviour
         para.Add("phone", UserInfoModel.Instance.Phone);
         para.Add("code", bind._code);
         para.Add("device", ChannelUtils.GetPlatformString());
-        para.Add("version", "1.0.20");
+        para.Add("version", ConstantUtils.Version);
         
         WWWForm param = NetworkUtils.GetParamSrc(AddExtraParams(para));
         NetworkUtils.SendHttpPostRequest(ServerUrl + "user/login", param,LoginCallback,true);
@@ -507,7 +507,7 @@ public class StartUIs : MonoBehaviour
                 UserInfoModel.Instance.KFQQ = jd.TryGetString("qq");
                 var para = new Dictionary<string, string>();
                 para.Add("uid", UserInfoModel.Instance.UserId.ToString());
-                para.Add("version", "1.0.20");
+                para.Add("version", ConstantUtils.Version);
                 para.Add("device", ChannelUtils.GetPlatformString());
                 WWWForm param = NetworkUtils.GetParamSrc(para);
                 NetworkUtils.SendHttpPostRequest( ServerUrl+"user/getUserInfo", param,GetUserInfoCallback,true);
@@ -745,7 +745,7 @@ public class StartUIs : MonoBehaviour
         para.Add("source",ApplicationController.channel.ToString());
         para.Add("device_version", SystemInfo.operatingSystem);
         para.Add("phone_brand", SystemInfo.deviceModel);
-        para.Add("app_version", "1.0.20");
+        para.Add("app_version", ConstantUtils.Version);
         return para;
     }
     
