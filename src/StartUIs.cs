@@ -133,8 +133,8 @@ public class StartUIs : MonoBehaviour
                 ADManager.IsOpenBXM = jd.TryGetInt("AndroidFloatAd",1) == 1;
                 UserInfoModel.AndroidSplash =jd.TryGetBool("androidOpenScreenSwitch");
 
-                var a = jd.TryGetInt("registerReward", 0);
-                _txt.text = a.ToString();
+                var registerReward = jd.TryGetInt("registerReward", 0);
+                _txt.text = registerReward.ToString();
                 
                 //部分内容绑定
                 _objLogo1.SetActive(true); 
