@@ -478,11 +478,11 @@ public class ApplicationController : MonoBehaviour
             ComputeStringInt offlineEarning = ret.TryGetBigNumber("offlineEarning");
             if (offlineEarning > 0)
             {
-                var uiw = UserInfoModel.Instance;
+                var userInfo = UserInfoModel.Instance;
                 RewardGetUI2s rewardGet = UIManager.Instance.OpenUiForm<RewardGetUI2s>();
                 rewardGet.SetUIProperties(RewardUIType.OffLine_Coin, offlineEarning, UserInfoModel.Instance.CurDiamonds, true, OfflineDouble);
-                uiw.AddCoins(offlineEarning);
-                uiw.OfflineEarning = offlineEarning;
+                userInfo.AddCoins(offlineEarning);
+                userInfo.OfflineEarning = offlineEarning;
 
             }
         }
