@@ -97,15 +97,15 @@ public class UpdateUIs : UIGF.BaseUIForm
     }
     void DownloadAPK(string size) {
         string apkName = (ConstantUtils.APPName + serverVersion + ".apk").ToLower();
-        DownloadManager.BundleInfo getBundleInfoData = new DownloadManager.BundleInfo {
+        DownloadManager.BundleInfo bundleInfo = new DownloadManager.BundleInfo {
             Url = DownloadUrl,
             Path = ConstantUtils.APKFolderPath + apkName,
             Length = (long)(double.Parse(size) * 1024.0 * 1024.0)
         };
         string describe = "正在下载安装包...";
-        DownloadManager.Instance.DownloadFileUseThread(getBundleInfoData, (progress) =>
+        DownloadManager.Instance.DownloadFileUseThread(bundleInfo, (progress) =>
          {
-             RefreshUpdateProgress(describe, progress, getBundleInfoData.Length);
+             RefreshUpdateProgress(describe, progress, bundleInfo.Length);
          }, () =>
          {
              ThirdPartySdkManager.Instance.InstallAPP(ConstantUtils.APKFolderPath + apkName);
