@@ -8,13 +8,13 @@ public class ChannelUtils {
         return "2";
     }
     public static Channel GetChannelEnum() {
-        string channelInt = GetChannel();
-        return (Channel)System.Enum.Parse(typeof(Channel), channelInt);
+        string channelName = GetChannel();
+        return (Channel)System.Enum.Parse(typeof(Channel), channelName);
     }
 
     public static string GetChannel() {
-        string ss = ThirdPartySdkManager.Instance.GetChannelName();
-        Debug.LogError("渠道：" + ss);
-        return ss;
+        string channelName = ThirdPartySdkManager.Instance.GetChannelName();
+        Debug.LogError("渠道：" + channelName);
+        return channelName;
     }
 }
