@@ -107,17 +107,17 @@ namespace UIGF
         public void CloseAll()
         {
             //记录需要删除的ui
-            List<string> tmp1 = new List<string>();
+            List<string> keys = new List<string>();
             foreach (string key in _cachedFormsDict.Keys)
             {
-                tmp1.Add(key);
+                keys.Add(key);
             }
-            for (int i = 0; i < tmp1.Count; i++)
+            for (int i = 0; i < keys.Count; i++)
             {
                 // Forcing Destroy mode makes every cached form destroy itself rather than hide, so
                 // no hidden instance survives the Clear below.
-                _cachedFormsDict[tmp1[i]].CloseMode = UiCloseMode.Destroy;
-                _cachedFormsDict[tmp1[i]].Close();
+                _cachedFormsDict[keys[i]].CloseMode = UiCloseMode.Destroy;
+                _cachedFormsDict[keys[i]].Close();
             }
             _cachedFormsDict.Clear();
         }
