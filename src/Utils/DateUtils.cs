@@ -309,7 +309,7 @@ namespace Utils
             Vector3[] path = new Vector3[segmentNum];
             for (int i = 1; i <= segmentNum; i++)
             {
-                Vector3 point = CalculateCubicBezierPoint(i / (float)segmentNum, startPoint, controlPoint, endPoint);
+                Vector3 point = CalculateQuadraticBezierPoint(i / (float)segmentNum, startPoint, controlPoint, endPoint);
                 path[i - 1] = point;
             }
             return path;
@@ -322,7 +322,7 @@ namespace Utils
         /// <param name="p0">第一个点坐标</param>
         /// <param name="p1">控制点</param>
         /// <param name="p2">第二个点坐标</param>
-        private static Vector3 CalculateCubicBezierPoint(float t, Vector3 p0, Vector3 p1, Vector3 p2)
+        private static Vector3 CalculateQuadraticBezierPoint(float t, Vector3 p0, Vector3 p1, Vector3 p2)
         {
             float u = 1 - t;
             float tt = t * t;
