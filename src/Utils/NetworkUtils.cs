@@ -660,10 +660,10 @@ namespace Utils
             foreach (var map in maps)
             {
                 var key = map.Key;
-                var __value = map.Value;
+                var fieldValue = map.Value;
 
-                wwwf.AddField(key, __value);
-                sum.Append(key + "=" + __value + "&");
+                wwwf.AddField(key, fieldValue);
+                sum.Append(key + "=" + fieldValue + "&");
             }
 
             string sign = RSAUtils.RSASignJavaBouncyCastle(sum.ToString().Substring(0, sum.ToString().Length - 1), "UTF-8");
@@ -687,10 +687,10 @@ namespace Utils
             foreach (var map in maps)
             {
                 var key = map.Key;
-                var __value = map.Value;
+                var fieldValue = map.Value;
 
-                wwwf.AddField(key, __value);
-                sum.Append(key + "=" + __value + "&");
+                wwwf.AddField(key, fieldValue);
+                sum.Append(key + "=" + fieldValue + "&");
             }
 
             string sign = RSAUtils.RSASignJavaBouncyCastle(sum.ToString().Substring(0, sum.ToString().Length - 1), "UTF-8");
