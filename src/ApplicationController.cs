@@ -202,8 +202,8 @@ public class ApplicationController : MonoBehaviour
     }
     void ShowStartUI()
     {
-        var obj1 = Resources.Load<StartUIs>("StartUI");
-        startUI = Instantiate(obj1, MainCanvas.transform);
+        var startUIPrefab = Resources.Load<StartUIs>("StartUI");
+        startUI = Instantiate(startUIPrefab, MainCanvas.transform);
     }
     void ResLoadCompleted()
     {
