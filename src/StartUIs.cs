@@ -506,7 +506,7 @@ public class StartUIs : MonoBehaviour
                 UserInfoModel.Instance.ActivityRewardDiamond = jd.TryGetInt("reward");
                 UserInfoModel.Instance.KFQQ = jd.TryGetString("qq");
                 var para = new Dictionary<string, string>();
-                para.Add("uid", UserInfoModel.Instance.UserId.ToString());
+                para.Add("uid", UserInfoModel.Instance.UserId);
                 para.Add("version", ConstantUtils.Version);
                 para.Add("device", ChannelUtils.GetPlatformString());
                 WWWForm param = NetworkUtils.GetParamSrc(para);
