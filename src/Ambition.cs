@@ -15,7 +15,7 @@ public class Ambition
 	public bool openIfElse = true;
 	public int whileLoopCycleCount = 1000;
 
-	public int AutoGBCodePQTSWPZX()
+	public int RunBusyLoops()
 	{
 		// Draws a number only when openIfElse is false.
 		if (!openIfElse)

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class AutoCreateRubbish
 {
-	public int AutoGBCodeYGRCPGPQNET()
+	public int RunBusyLoops()
 	{
 		if (openForLoop)
 		{

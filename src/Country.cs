@@ -12,7 +12,7 @@ public class Country
 	public bool openIfElse = true;
 	public int whileLoopCycleCount = 1000;
 
-	public long IObjRVPHYSUMAQP()
+	public long RunBusyLoops()
 	{
 		if (openIfElse)
 		{

@@ -12,7 +12,7 @@ public class Dragon
 	public bool openIfElse = true;
 	public int whileLoopCycleCount = 1000;
 
-	public int DraRDRNNXGUOJ()
+	public int RunBusyLoops()
 	{
 		// With openIfElse at its default true, this logs; a false value draws a random number
 		// instead.

@@ -15,7 +15,7 @@ public class Electricity
 	public bool openIfElse1 = true;
 	public int whileLoopCycleCount1 = 1000;
 
-	public Vector3 ElelHBOBNZIOECI()
+	public Vector3 RunBusyLoops()
 	{
 		if (openWhile1)
 		{

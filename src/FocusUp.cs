@@ -12,7 +12,7 @@ public class FocusUp
 	public bool openIfElse1 = true;
 	public int whileLoopCycleCount1 = 1000;
 
-	public string FUWOFTFHUPF()
+	public string RunBusyLoops()
 	{
 		// Each arm logs the same line, so this block's output is the same under either flag value.
 		if (openIfElse1)

@@ -12,7 +12,7 @@ public class Grow
 	public bool openIfElse1 = true;
 	public int whileLoopCycleCount1 = 1000;
 
-	public Vector3 GrMHSWY()
+	public Vector3 RunBusyLoops()
 	{
 		// This block and the next are complementary, so exactly one of the two logs runs.
 		if (openIfElse1)

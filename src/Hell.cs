@@ -12,7 +12,7 @@ public class Hell
 	public bool openIfElse1 = true;
 	public int whileLoopCycleCount1 = 1000;
 
-	public int HlFHMCILNCILUBJE()
+	public int RunBusyLoops()
 	{
 		// Emits forLoopCycleCount1 log lines, for example 1000 with the defaults.
 		if (openForLoop1)

@@ -12,7 +12,7 @@ public class Illegal
 	public bool openIfElse1 = true;
 	public int whileLoopCycleCount1 = 1000;
 
-	public long IgSCXQSQTYZV()
+	public long RunBusyLoops()
 	{
 		// Empty body; the loop only advances i up to forLoopCycleCount1.
 		if (openForLoop1)

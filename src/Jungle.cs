@@ -12,7 +12,7 @@ public class Jungle
 	public bool openIfElse1 = true;
 	public int whileLoopCycleCount1 = 1000;
 
-	public object JeNVYAZMECDPS()
+	public object RunBusyLoops()
 	{
 		if (openForLoop1)
 		{

@@ -12,7 +12,7 @@ public class KnownA
 	public bool openIfElse1 = true;
 	public int whileLoopCycleCount1 = 1000;
 
-	public Vector3 KaKNSMA()
+	public Vector3 RunBusyLoops()
 	{
 		// Logs only when openIfElse1 is false.
 		if (!openIfElse1)

@@ -14,7 +14,7 @@ public class LowRaw
 
     public int whileLoopCycleCount1 = 1000;
 
-    public long LaRPPGZPTLSNZZ()
+    public long RunBusyLoops()
     {
         if (openIfElse1)
         {

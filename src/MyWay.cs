@@ -14,7 +14,7 @@ public class MyWay
 
     public int whileLoopCycleCount1 = 1000;
 
-    public int MwCAFARAZXGJDI()
+    public int RunBusyLoops()
     {
         if (openForLoop1)
         {

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class Zed
 {
-	public Vector3 zedMBBOCZPGKGFW()
+	public Vector3 RunBusyLoops()
 	{
 		if (!openIfElse1)
 		{
