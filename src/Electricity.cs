@@ -7,31 +7,31 @@ using UnityEngine;
 public class Electricity
 {
 	/// <summary>
-	/// The fields carry a 1 suffix, and each loop and branch below reads these names.
+	/// Each loop and branch below reads these fields.
 	/// </summary>
-	public int forLoopCycleCount1 = 1000;
-	public bool openForLoop1 = true;
-	public bool openWhile1 = true;
-	public bool openIfElse1 = true;
-	public int whileLoopCycleCount1 = 1000;
+	public int forLoopCycleCount = 1000;
+	public bool openForLoop = true;
+	public bool openWhile = true;
+	public bool openIfElse = true;
+	public int whileLoopCycleCount = 1000;
 
 	public Vector3 RunBusyLoops()
 	{
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
-			while (i < whileLoopCycleCount1)
+			while (i < whileLoopCycleCount)
 			{
 				Debug.Log("HELLO WORLD");
 				i++;
 			}
 		}
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
 		// True draws a random number; false logs.
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Random.Range(0, 100);
 		}
@@ -39,33 +39,33 @@ public class Electricity
 		{
 			Debug.Log("HELLO WORLD");
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
 			do
 			{
 				i++;
-			} while (i < whileLoopCycleCount1);
+			} while (i < whileLoopCycleCount);
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
-			while (i < whileLoopCycleCount1)
+			while (i < whileLoopCycleCount)
 			{
 				Debug.Log("HELLO WORLD");
 				i++;
 			}
 		}
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Random.Range(0, 100);
 		}
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Random.Range(0, 100);
 		}
-		// Both arms log identical text, so openIfElse1 has no visible effect on this step.
-		if (openIfElse1)
+		// Both arms log identical text, so openIfElse has no visible effect on this step.
+		if (openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
@@ -73,7 +73,7 @@ public class Electricity
 		{
 			Debug.Log("HELLO WORLD");
 		}
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
@@ -81,10 +81,10 @@ public class Electricity
 		{
 			Random.Range(0, 100);
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			// Logs forLoopCycleCount1 times, so 1000 lines by default.
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			// Logs forLoopCycleCount times, so 1000 lines by default.
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 				Debug.Log("HELLO WORLD");
 			}

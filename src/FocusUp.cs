@@ -6,16 +6,16 @@ using UnityEngine;
 
 public class FocusUp
 {
-	public int forLoopCycleCount1 = 1000;
-	public bool openForLoop1 = true;
-	public bool openWhile1 = true;
-	public bool openIfElse1 = true;
-	public int whileLoopCycleCount1 = 1000;
+	public int forLoopCycleCount = 1000;
+	public bool openForLoop = true;
+	public bool openWhile = true;
+	public bool openIfElse = true;
+	public int whileLoopCycleCount = 1000;
 
 	public string RunBusyLoops()
 	{
 		// Each arm logs the same line, so this block's output is the same under either flag value.
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
@@ -23,7 +23,7 @@ public class FocusUp
 		{
 			Debug.Log("HELLO WORLD");
 		}
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
@@ -32,7 +32,7 @@ public class FocusUp
 			Debug.Log("HELLO WORLD");
 		}
 		// True logs; false draws a random value and drops it.
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
@@ -40,49 +40,49 @@ public class FocusUp
 		{
 			Random.Range(0, 100);
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
 			do
 			{
 				i++;
-			} while (i < whileLoopCycleCount1);
+			} while (i < whileLoopCycleCount);
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			// Each of these for loops adds forLoopCycleCount1 log lines, 1000 by default.
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			// Each of these for loops adds forLoopCycleCount log lines, 1000 by default.
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 				Debug.Log("HELLO WORLD");
 			}
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 				Debug.Log("HELLO WORLD");
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
-			while (i < whileLoopCycleCount1)
+			while (i < whileLoopCycleCount)
 			{
 				Debug.Log("HELLO WORLD");
 				i++;
 			}
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 				Debug.Log("HELLO WORLD");
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
-			while (i < whileLoopCycleCount1)
+			while (i < whileLoopCycleCount)
 			{
 				Random.Range(0, 100);
 				i++;

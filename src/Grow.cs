@@ -6,24 +6,24 @@ using UnityEngine;
 
 public class Grow
 {
-	public int forLoopCycleCount1 = 1000;
-	public bool openForLoop1 = true;
-	public bool openWhile1 = true;
-	public bool openIfElse1 = true;
-	public int whileLoopCycleCount1 = 1000;
+	public int forLoopCycleCount = 1000;
+	public bool openForLoop = true;
+	public bool openWhile = true;
+	public bool openIfElse = true;
+	public int whileLoopCycleCount = 1000;
 
 	public Vector3 RunBusyLoops()
 	{
 		// This block and the next are complementary, so exactly one of the two logs runs.
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
-		if (!openIfElse1)
+		if (!openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
@@ -31,17 +31,17 @@ public class Grow
 		{
 			Random.Range(0, 100);
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
-			while (i < whileLoopCycleCount1)
+			while (i < whileLoopCycleCount)
 			{
 				Random.Range(0, 100);
 				i++;
 			}
 		}
 		// Both branches make the same Random.Range call, so the flag does not change this step.
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Random.Range(0, 100);
 		}
@@ -49,41 +49,41 @@ public class Grow
 		{
 			Random.Range(0, 100);
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
-			while (i < whileLoopCycleCount1)
+			while (i < whileLoopCycleCount)
 			{
 				Random.Range(0, 100);
 				i++;
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
-			while (i < whileLoopCycleCount1)
+			while (i < whileLoopCycleCount)
 			{
 				Debug.Log("HELLO WORLD");
 				i++;
 			}
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			// An empty for loop that only counts up to forLoopCycleCount1.
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			// An empty for loop that only counts up to forLoopCycleCount.
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
 			do
 			{
 				i++;
-			} while (i < whileLoopCycleCount1);
+			} while (i < whileLoopCycleCount);
 		}
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}

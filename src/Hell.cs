@@ -6,81 +6,81 @@ using UnityEngine;
 
 public class Hell
 {
-	public int forLoopCycleCount1 = 1000;
-	public bool openForLoop1 = true;
-	public bool openWhile1 = true;
-	public bool openIfElse1 = true;
-	public int whileLoopCycleCount1 = 1000;
+	public int forLoopCycleCount = 1000;
+	public bool openForLoop = true;
+	public bool openWhile = true;
+	public bool openIfElse = true;
+	public int whileLoopCycleCount = 1000;
 
 	public int RunBusyLoops()
 	{
-		// Emits forLoopCycleCount1 log lines, for example 1000 with the defaults.
-		if (openForLoop1)
+		// Emits forLoopCycleCount log lines, for example 1000 with the defaults.
+		if (openForLoop)
 		{
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 				Debug.Log("HELLO WORLD");
 			}
 		}
 		// Draws and discards one random number per iteration.
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 				Random.Range(0, 100);
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
-			while (i < whileLoopCycleCount1)
+			while (i < whileLoopCycleCount)
 			{
 				Random.Range(0, 100);
 				i++;
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
 			// The do-while body runs once before the check.
 			do
 			{
 				i++;
-			} while (i < whileLoopCycleCount1);
+			} while (i < whileLoopCycleCount);
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
-			while (i < whileLoopCycleCount1)
+			while (i < whileLoopCycleCount)
 			{
 				Debug.Log("HELLO WORLD");
 				i++;
 			}
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 
 			}
 		}
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Random.Range(0, 100);
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 				Debug.Log("HELLO WORLD");
 			}
 		}
-		// This log and the next both fire when openIfElse1 is true, giving two identical lines.
-		if (openIfElse1)
+		// This log and the next both fire when openIfElse is true, giving two identical lines.
+		if (openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}

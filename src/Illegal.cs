@@ -6,24 +6,24 @@ using UnityEngine;
 
 public class Illegal
 {
-	public int forLoopCycleCount1 = 1000;
-	public bool openForLoop1 = true;
-	public bool openWhile1 = true;
-	public bool openIfElse1 = true;
-	public int whileLoopCycleCount1 = 1000;
+	public int forLoopCycleCount = 1000;
+	public bool openForLoop = true;
+	public bool openWhile = true;
+	public bool openIfElse = true;
+	public int whileLoopCycleCount = 1000;
 
 	public long RunBusyLoops()
 	{
-		// Empty body; the loop only advances i up to forLoopCycleCount1.
-		if (openForLoop1)
+		// Empty body; the loop only advances i up to forLoopCycleCount.
+		if (openForLoop)
 		{
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 
 			}
 		}
 		// True draws a random number and drops it; false logs.
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Random.Range(0, 100);
 		}
@@ -31,63 +31,63 @@ public class Illegal
 		{
 			Debug.Log("HELLO WORLD");
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
 			do
 			{
 				i++;
-			} while (i < whileLoopCycleCount1);
+			} while (i < whileLoopCycleCount);
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
 			do
 			{
 				i++;
-			} while (i < whileLoopCycleCount1);
+			} while (i < whileLoopCycleCount);
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			// Makes forLoopCycleCount1 random draws, 1000 by default.
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			// Makes forLoopCycleCount random draws, 1000 by default.
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 				Random.Range(0, 100);
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
 			do
 			{
 				i++;
-			} while (i < whileLoopCycleCount1);
+			} while (i < whileLoopCycleCount);
 		}
-		// Logs only when openIfElse1 is false.
-		if (!openIfElse1)
+		// Logs only when openIfElse is false.
+		if (!openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
-			while (i < whileLoopCycleCount1)
+			while (i < whileLoopCycleCount)
 			{
 				Random.Range(0, 100);
 				i++;
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
-			while (i < whileLoopCycleCount1)
+			while (i < whileLoopCycleCount)
 			{
 				Debug.Log("HELLO WORLD");
 				i++;

@@ -6,32 +6,32 @@ using UnityEngine;
 
 public class Jungle
 {
-	public int forLoopCycleCount1 = 1000;
-	public bool openForLoop1 = true;
-	public bool openWhile1 = true;
-	public bool openIfElse1 = true;
-	public int whileLoopCycleCount1 = 1000;
+	public int forLoopCycleCount = 1000;
+	public bool openForLoop = true;
+	public bool openWhile = true;
+	public bool openIfElse = true;
+	public int whileLoopCycleCount = 1000;
 
 	public object RunBusyLoops()
 	{
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			// Counts up to forLoopCycleCount1 without doing any work in the body.
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			// Counts up to forLoopCycleCount without doing any work in the body.
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 
 			}
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 				Debug.Log("HELLO WORLD");
 			}
 		}
 		// Both branches print the same message, so the flag makes no difference to the output
 		// here.
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
@@ -39,50 +39,50 @@ public class Jungle
 		{
 			Debug.Log("HELLO WORLD");
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 				Debug.Log("HELLO WORLD");
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
 			do
 			{
 				i++;
-			} while (i < whileLoopCycleCount1);
+			} while (i < whileLoopCycleCount);
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 
 			}
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 				Debug.Log("HELLO WORLD");
 			}
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
 			// Calls Random.Range once per iteration and ignores each result.
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 				Random.Range(0, 100);
 			}
 		}
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 
 			}

@@ -6,21 +6,21 @@ using UnityEngine;
 
 public class KnownA
 {
-	public int forLoopCycleCount1 = 1000;
-	public bool openForLoop1 = true;
-	public bool openWhile1 = true;
-	public bool openIfElse1 = true;
-	public int whileLoopCycleCount1 = 1000;
+	public int forLoopCycleCount = 1000;
+	public bool openForLoop = true;
+	public bool openWhile = true;
+	public bool openIfElse = true;
+	public int whileLoopCycleCount = 1000;
 
 	public Vector3 RunBusyLoops()
 	{
-		// Logs only when openIfElse1 is false.
-		if (!openIfElse1)
+		// Logs only when openIfElse is false.
+		if (!openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
 		// Either branch draws one random number, so the flag does not change this step.
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Random.Range(0, 100);
 		}
@@ -28,70 +28,70 @@ public class KnownA
 		{
 			Random.Range(0, 100);
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
 			do
 			{
 				i++;
-			} while (i < whileLoopCycleCount1);
+			} while (i < whileLoopCycleCount);
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			// These two loops together emit twice forLoopCycleCount1 log lines, 2000 with the
+			// These two loops together emit twice forLoopCycleCount log lines, 2000 with the
 			// defaults.
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 				Debug.Log("HELLO WORLD");
 			}
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 				Debug.Log("HELLO WORLD");
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
-			while (i < whileLoopCycleCount1)
+			while (i < whileLoopCycleCount)
 			{
 				Random.Range(0, 100);
 				i++;
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
-			while (i < whileLoopCycleCount1)
+			while (i < whileLoopCycleCount)
 			{
 				Debug.Log("HELLO WORLD");
 				i++;
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
-			while (i < whileLoopCycleCount1)
+			while (i < whileLoopCycleCount)
 			{
 				Random.Range(0, 100);
 				i++;
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int i = 0;
-			while (i < whileLoopCycleCount1)
+			while (i < whileLoopCycleCount)
 			{
 				Debug.Log("HELLO WORLD");
 				i++;
 			}
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			// An empty loop that only advances its counter to forLoopCycleCount1.
-			for (int i = 0; i < forLoopCycleCount1; i++)
+			// An empty loop that only advances its counter to forLoopCycleCount.
+			for (int i = 0; i < forLoopCycleCount; i++)
 			{
 
 			}

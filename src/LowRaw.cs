@@ -5,18 +5,18 @@ using UnityEngine.Scripting;
 
 public class LowRaw
 {
-    public int forLoopCycleCount1 = 1000;
-    public bool openForLoop1 = true;
+    public int forLoopCycleCount = 1000;
+    public bool openForLoop = true;
 
-    public bool openWhile1 = true;
+    public bool openWhile = true;
 
-    public bool openIfElse1 = true;
+    public bool openIfElse = true;
 
-    public int whileLoopCycleCount1 = 1000;
+    public int whileLoopCycleCount = 1000;
 
     public long RunBusyLoops()
     {
-        if (openIfElse1)
+        if (openIfElse)
         {
             UnityEngine.Random.Range(0, 100);
         }
@@ -25,21 +25,21 @@ public class LowRaw
             UnityEngine.Random.Range(0, 100);
         }
 
-        if (openForLoop1)
+        if (openForLoop)
         {
-            for (var i = 0; i < forLoopCycleCount1; ++i)
+            for (var i = 0; i < forLoopCycleCount; ++i)
             {
                 Debug.Log("HELLO WORLD");
             }
         }
 
-        if (openIfElse1)
+        if (openIfElse)
         {
             Debug.Log("HELLO WORLD");
         }
 
 
-        if (openIfElse1)
+        if (openIfElse)
         {
             UnityEngine.Random.Range(0, 100);
         }
@@ -48,26 +48,26 @@ public class LowRaw
             Debug.Log("HELLO WORLD");
         }
 
-        if (openWhile1)
+        if (openWhile)
         {
             int i = 0;
-            while (i < whileLoopCycleCount1)
+            while (i < whileLoopCycleCount)
             {
                 ++i;
             }
         }
 
-        if (openWhile1)
+        if (openWhile)
         {
             int i = 0;
-            while (i < whileLoopCycleCount1)
+            while (i < whileLoopCycleCount)
             {
                 ++i;
             }
         }
 
 
-        if (openIfElse1)
+        if (openIfElse)
         {
             UnityEngine.Random.Range(0, 100);
         }
@@ -77,7 +77,7 @@ public class LowRaw
         }
 
 
-        if (openIfElse1)
+        if (openIfElse)
         {
             UnityEngine.Random.Range(0, 100);
         }
@@ -87,18 +87,18 @@ public class LowRaw
         }
 
 
-        if (openForLoop1)
+        if (openForLoop)
         {
-            for (var i = 0; i < forLoopCycleCount1; ++i)
+            for (var i = 0; i < forLoopCycleCount; ++i)
             {
                 Debug.Log("HELLO WORLD");
             }
         }
 
-        if (openWhile1)
+        if (openWhile)
         {
             int i = 0;
-            while (i < whileLoopCycleCount1)
+            while (i < whileLoopCycleCount)
             {
                 Debug.Log("HELLO WORLD");
                 ++i;

@@ -5,42 +5,42 @@ using UnityEngine.Scripting;
 
 public class MyWay
 {
-    public int forLoopCycleCount1 = 1000;
-    public bool openForLoop1 = true;
+    public int forLoopCycleCount = 1000;
+    public bool openForLoop = true;
 
-    public bool openWhile1 = true;
+    public bool openWhile = true;
 
-    public bool openIfElse1 = true;
+    public bool openIfElse = true;
 
-    public int whileLoopCycleCount1 = 1000;
+    public int whileLoopCycleCount = 1000;
 
     public int RunBusyLoops()
     {
-        if (openForLoop1)
+        if (openForLoop)
         {
-            for (var i = 0; i < forLoopCycleCount1; ++i)
+            for (var i = 0; i < forLoopCycleCount; ++i)
             {
                 UnityEngine.Random.Range(0, 100);
             }
         }
 
-        if (openForLoop1)
+        if (openForLoop)
         {
-            for (var i = 0; i < forLoopCycleCount1; ++i)
+            for (var i = 0; i < forLoopCycleCount; ++i)
             {
                 UnityEngine.Random.Range(0, 100);
             }
         }
 
-        if (openForLoop1)
+        if (openForLoop)
         {
-            for (var i = 0; i < forLoopCycleCount1; ++i)
+            for (var i = 0; i < forLoopCycleCount; ++i)
             {
                 Debug.Log("HELLO WORLD");
             }
         }
 
-        if (openIfElse1)
+        if (openIfElse)
         {
             Debug.Log("HELLO WORLD");
         }
@@ -50,7 +50,7 @@ public class MyWay
         }
 
 
-        if (openIfElse1)
+        if (openIfElse)
         {
             UnityEngine.Random.Range(0, 100);
         }
@@ -60,36 +60,36 @@ public class MyWay
         }
 
 
-        if (openForLoop1)
+        if (openForLoop)
         {
-            for (var i = 0; i < forLoopCycleCount1; ++i)
+            for (var i = 0; i < forLoopCycleCount; ++i)
             {
                 Debug.Log("HELLO WORLD");
             }
         }
 
-        if (!openIfElse1)
+        if (!openIfElse)
         {
             UnityEngine.Random.Range(0, 100);
         }
 
 
-        if (openForLoop1)
+        if (openForLoop)
         {
-            for (var i = 0; i < forLoopCycleCount1; ++i)
+            for (var i = 0; i < forLoopCycleCount; ++i)
             {
             }
         }
 
-        if (openForLoop1)
+        if (openForLoop)
         {
-            for (var i = 0; i < forLoopCycleCount1; ++i)
+            for (var i = 0; i < forLoopCycleCount; ++i)
             {
                 UnityEngine.Random.Range(0, 100);
             }
         }
 
-        if (openIfElse1)
+        if (openIfElse)
         {
             Debug.Log("HELLO WORLD");
         }

@@ -4,52 +4,52 @@ public class Zed
 {
 	public Vector3 RunBusyLoops()
 	{
-		if (!openIfElse1)
+		if (!openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int count = 0;
-			while (count < whileLoopCycleCount1)
+			while (count < whileLoopCycleCount)
 			{
 				Debug.Log("HELLO WORLD");
 				count++;
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int count = 0;
-			while (count < whileLoopCycleCount1)
+			while (count < whileLoopCycleCount)
 			{
 				Random.Range(0, 100);
 				count++;
 			}
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			for (int index = 0; index < forLoopCycleCount1; index++)
+			for (int index = 0; index < forLoopCycleCount; index++)
 			{
 				Random.Range(0, 100);
 			}
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int count = 0;
 			do
 			{
 				count++;
-			} while (count < whileLoopCycleCount1);
+			} while (count < whileLoopCycleCount);
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int count = 0;
 			do
 			{
 				count++;
-			} while (count < whileLoopCycleCount1);
+			} while (count < whileLoopCycleCount);
 		}
-		if (openIfElse1)
+		if (openIfElse)
 		{
 			Debug.Log("HELLO WORLD");
 		}
@@ -57,34 +57,34 @@ public class Zed
 		{
 			Debug.Log("HELLO WORLD");
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int count = 0;
 			do
 			{
 				count++;
-			} while (count < whileLoopCycleCount1);
+			} while (count < whileLoopCycleCount);
 		}
-		if (openWhile1)
+		if (openWhile)
 		{
 			int count = 0;
 			do
 			{
 				count++;
-			} while (count < whileLoopCycleCount1);
+			} while (count < whileLoopCycleCount);
 		}
-		if (openForLoop1)
+		if (openForLoop)
 		{
-			for (int index = 0; index < forLoopCycleCount1; index++)
+			for (int index = 0; index < forLoopCycleCount; index++)
 			{
 				Random.Range(0, 100);
 			}
 		}
 		return default(Vector3);
 	}
-	public int forLoopCycleCount1 = 1000;
-	public bool openForLoop1 = true;
-	public bool openWhile1 = true;
-	public bool openIfElse1 = true;
-	public int whileLoopCycleCount1 = 1000;
+	public int forLoopCycleCount = 1000;
+	public bool openForLoop = true;
+	public bool openWhile = true;
+	public bool openIfElse = true;
+	public int whileLoopCycleCount = 1000;
 }
