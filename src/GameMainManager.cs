@@ -60,7 +60,7 @@ public class GameMainManager : MonoBehaviour
         DictFishData.Clear();
         // Each entry becomes a FishModel, and Add throws on a duplicate LV, so levels in the
         // config must be unique.
-        var fishData = AssetManager.Instance.GetCommonJsonByPath(ConstantUtils.FishConfigName);
+        var fishData = AssetManager.Instance.GetCommonJsonByPath("fish");
         // Sprite names are built from this running position, starting at 1, not from LV, so they
         // match only if the config lists levels in order from 1.
         int index = 1;
@@ -82,9 +82,9 @@ public class GameMainManager : MonoBehaviour
             model.sellPrice = item.TryGetBigNumber("Value");
             model.name = item.TryGetString("Name");
             model.candy = item.TryGetInt("Candy");
-            model.normalSpr = AssetManager.Instance.GetFishByName(StringUtils.Format(ConstantUtils.FishSNFormat_Normal, index));
-            model.runSpr = AssetManager.Instance.GetFishByName(StringUtils.Format(ConstantUtils.FishSNFormat_Run, index));
-            model.lockSpr = AssetManager.Instance.GetFishByName(StringUtils.Format(ConstantUtils.FishSNFormat_Lock, index));
+            model.normalSpr = AssetManager.Instance.GetFishByName(StringUtils.Format("yu{0}_a", index));
+            model.runSpr = AssetManager.Instance.GetFishByName(StringUtils.Format("yu{0}_c", index));
+            model.lockSpr = AssetManager.Instance.GetFishByName(StringUtils.Format("yu{0}_b", index));
             DictFishData.Add(model.level, model);
             index += 1;
         }
@@ -117,7 +117,7 @@ public class GameMainManager : MonoBehaviour
 
     public Sprite GetFishNormalSprite(int level)
     {
-        return AssetManager.Instance.GetFishByName(StringUtils.Format(ConstantUtils.FishSNFormat_Normal, level));
+        return AssetManager.Instance.GetFishByName(StringUtils.Format("yu{0}_a", level));
     }
     /// <summary>
     /// The number of loaded fish, which equals the highest level only when levels run from 1
@@ -225,7 +225,7 @@ public class GameMainManager : MonoBehaviour
     {
         // The rank is chosen from the highest fish level unlocked, not from a separate user level.
         int curUserLevel = UserInfoModel.Instance.MaxFishLevel;  // 目前已解锁的最大鱼等级
-        JsonData certificateData = AssetManager.Instance.GetCommonJsonByPath(ConstantUtils.CertificateConfigName);
+        JsonData certificateData = AssetManager.Instance.GetCommonJsonByPath("Certificate");
 
         // Picks the first entry whose FishLv is at least the player's level. For example, with
         // FishLv values 5, 10 and 15 and a MaxFishLevel of 7, it picks the second entry.
@@ -375,7 +375,7 @@ public class GameMainManager : MonoBehaviour
             _bnbJet.Play();
         }
         // The sound plays for every reward type, including ones that match no jet.
-        AudioManager.Instance.PlayOneShot(ConstantUtils.DimondJetSoundName, Vector3.zero, 1f, 1f, null);
+        AudioManager.Instance.PlayOneShot("diamons", Vector3.zero, 1f, 1f, null);
     }
 
     public void StartCaiDai()
