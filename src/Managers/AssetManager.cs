@@ -93,7 +93,7 @@ namespace Managers
 
         private void LoadUIRes()
         {
-            var arrayAdd = _bundleInfoJson[ConstantUtils.UIJsonName];
+            var arrayAdd = _bundleInfoJson["UI"];
             // len counts the loads still pending, and the callback that brings it to zero fires
             // the event. A failed load never decrements len, so one failure suppresses the group's
             // event. An empty array starts no loads, so its group never fires at all.
@@ -130,7 +130,7 @@ namespace Managers
 
         private void LoadCommonConfig()
         {
-            var arrayAdd = _bundleInfoJson[ConstantUtils.ConfigJsonName];
+            var arrayAdd = _bundleInfoJson["Config"];
             var len = arrayAdd.Count;
             foreach (JsonData item in arrayAdd)
             {
@@ -161,7 +161,7 @@ namespace Managers
         
         private void LoadCommonSprite()
         {
-            var arrayAdd = _bundleInfoJson[ConstantUtils.CommonJsonName];
+            var arrayAdd = _bundleInfoJson["CommonRes"];
             var len = arrayAdd.Count;
             foreach (JsonData item in arrayAdd)
             {
@@ -189,7 +189,7 @@ namespace Managers
         
         private void LoadCommonAudio()
         {
-            var arrayAdd = _bundleInfoJson[ConstantUtils.AudioJsonName];
+            var arrayAdd = _bundleInfoJson["Audio"];
             var len = arrayAdd.Count;
             foreach (JsonData item in arrayAdd)
             {
@@ -217,7 +217,7 @@ namespace Managers
         
         private void LoadCommonText()
         {
-            var arrayAdd = _bundleInfoJson[ConstantUtils.TextJsonName];
+            var arrayAdd = _bundleInfoJson["CommonText"];
             var len = arrayAdd.Count;
             foreach (JsonData item in arrayAdd)
             {
@@ -333,7 +333,7 @@ namespace Managers
         {
             // Throws when no "fish" atlas is cached; the result is null when the atlas lacks the
             // named sprite.
-            return _cachedSpriteDict[ConstantUtils.FishAtlasName].GetSprite(name);
+            return _cachedSpriteDict["fish"].GetSprite(name);
         }
         
         
