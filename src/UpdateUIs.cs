@@ -96,7 +96,7 @@ public class UpdateUIs : UIGF.BaseUIForm
         Application.Quit();
     }
     void DownloadAPK(string size) {
-        string apkName = (ConstantUtils.APPName + serverVersion + ".apk").ToLower();
+        string apkName = ("深海巨鲸" + serverVersion + ".apk").ToLower();
         DownloadManager.BundleInfo bundleInfo = new DownloadManager.BundleInfo {
             Url = DownloadUrl,
             Path = ConstantUtils.APKFolderPath + apkName,
