@@ -506,7 +506,7 @@ public class ApplicationController : MonoBehaviour
         JsonData ret = JsonMapper.ToObject(uwr.downloadHandler.text);
         if (NetworkUtils.ValidateResponse(ref ret))
         {
-            TipsManager.Instance.OpenTips(ConstantUtils.DoubleRewardTip);
+            TipsManager.Instance.OpenTips("已获得翻倍奖励");
             UserInfoModel.Instance.AddCoins(UserInfoModel.Instance.OfflineEarning);
             UserInfoModel.Instance.OfflineEarning = 0;
         }
