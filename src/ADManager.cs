@@ -690,7 +690,7 @@ public class ADManager : MonoBehaviour
     {
         if (nbObj != null)
         {
-            nbObj.Call(LoadBannerMN, ConstantUtils.AD_BANNER_ID, (int)400);
+            nbObj.Call(LoadBannerMN, ConstantUtils.AD_BANNER_ID, 400);
         }
     }
 
@@ -898,7 +898,7 @@ public class ADManager : MonoBehaviour
         return false;
     }
 
-    private void onRewardedVideoLoadSuccessEvent_KS(string mg)
+    private void onRewardedVideoLoadSuccessEvent_KS(string msg)
     {
         if (_autoPlay)
         {
@@ -1009,7 +1009,7 @@ public class ADManager : MonoBehaviour
     /// <summary>
     /// 加载悬浮广告
     /// </summary>
-    public void LoadBxmFloatView1(int a, int b, int c, int d)
+    public void LoadBxmFloatView1(int x, int y, int width, int height)
     {
         if (!IsOpenBXM)
         {
@@ -1023,7 +1023,7 @@ public class ADManager : MonoBehaviour
 
         if (nbObj != null)
         {
-            nbObj.Call("LoadBXMFloatview", ConstantUtils.BXMFloatviewID, a, b, c, d);
+            nbObj.Call("LoadBXMFloatview", ConstantUtils.BXMFloatviewID, x, y, width, height);
         }
 
     }
