@@ -108,8 +108,8 @@ public class ThirdPartySdkManager : MonoBehaviour
             return;
         }
 
-        AndroidJavaClass WXAndroid = new AndroidJavaClass("com.telveto.jujing.qq.QQLogin");
-        WXAndroid.CallStatic("LoginQQ");
+        AndroidJavaClass QQAndroid = new AndroidJavaClass("com.telveto.jujing.qq.QQLogin");
+        QQAndroid.CallStatic("LoginQQ");
     }
     public void QQLoginCallback(string callBackInfo)
     {
@@ -167,7 +167,7 @@ public class ThirdPartySdkManager : MonoBehaviour
     {
         // Dividing by 10000.0 keeps the fraction: count 123456 gives 12.3456, which rounds to
         // 12.35.
-        double num = (double)(count / 10000.0);
+        double num = count / 10000.0;
         num = System.Math.Round(num, 2);
 
         StringUtils.Format("昨天有人收徒分红了{0}元，快来收徒赚钱吧！", num);
