@@ -1,5 +1,5 @@
 /// <summary>
-/// Tags for the kind of video placement and whether an experience scene is a reward one.
+/// Tags for the kind of video placement and whether an express ad scene is a reward one.
 /// </summary>
 public enum VideoScene
 {
