@@ -1009,7 +1009,7 @@ public class ADManager : MonoBehaviour
     /// <summary>
     /// 加载悬浮广告
     /// </summary>
-    public void LoadBxmFloatView1(int x, int y, int width, int height)
+    public void LoadBxmFloatView(int x, int y, int width, int height)
     {
         if (!IsOpenBXM)
         {

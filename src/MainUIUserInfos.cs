@@ -226,7 +226,7 @@ public class MainUIUserInfos : MonoBehaviour
     public void LoadBXMFloatView()
     {
         var rect = CalcuAdViewRect(_traFloatView);
-        ADManager.Instance.LoadBxmFloatView1((int)rect.x, (int)rect.y, (int)rect.width, (int)rect.height);
+        ADManager.Instance.LoadBxmFloatView((int)rect.x, (int)rect.y, (int)rect.width, (int)rect.height);
     }
 
     void UpdatePlacementNow()
