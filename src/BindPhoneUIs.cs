@@ -66,11 +66,11 @@ public class BindPhoneUIs : BaseUIForm
         _way = way;
         _objBind.SetActive(way == WayBind);
         _objLogin.SetActive(way == WayLogin);
-        if (way == 0)
+        if (way == WayBind)
         {
             _txtBtn.text = "绑 定";
         }
-        else if (way == 1)
+        else if (way == WayLogin)
         {
             _txtBtn.text = "登 录";
         }
@@ -152,7 +152,7 @@ public class BindPhoneUIs : BaseUIForm
             param.Add("phone", _ifPhone.text);
             param.Add("code", _ifCode.text);
             param.Add("device", ChannelUtils.GetPlatformString());
-            param.Add("version", "1.0.20");
+            param.Add("version", ConstantUtils.Version);
             WWWForm formData = NetworkUtils.GetParamSrc(StartUIs.AddExtraParams(param));
             NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/login", formData, _loginCallback);
         }

@@ -193,7 +193,7 @@ public class MineItems : MonoBehaviour
     void AdCallBack(bool isCom)
     {
         RewardGetUI2s ui = UIGF.UIManager.Instance.OpenUiForm<RewardGetUI2s>();
-        if (_model.RewardType == 1)
+        if (_model.RewardType == RewardCoin)
         {
             ui.SetUIProperties(RewardUIType.NormalCoin, rewardCount, UserInfoModel.Instance.CurDiamonds, true, RequestReceive);
         }
@@ -230,7 +230,7 @@ public class MineItems : MonoBehaviour
         if (success)
         {
             ThirdPartySdkManager.Instance.UmengCollect(Anlytics.Click_collect_minerals);
-            if (_model.RewardType == 1)
+            if (_model.RewardType == RewardCoin)
             {
                 UserInfoModel.Instance.AddCoins(rewardCount);
             }
@@ -240,7 +240,7 @@ public class MineItems : MonoBehaviour
             }
             if (_isDouble)
             {
-                if (_model.RewardType == 1)
+                if (_model.RewardType == RewardCoin)
                 {
                     UserInfoModel.Instance.AddCoins(rewardCount);
                 }

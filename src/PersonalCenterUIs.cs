@@ -173,7 +173,7 @@ public class PersonalCenterUIs : BaseUIForm
     {
         var parDic = new System.Collections.Generic.Dictionary<string, string>();
         parDic.Add("uid", UserInfoModel.Instance.UserId.ToString());
-        parDic.Add("version", "1.0.20");
+        parDic.Add("version", ConstantUtils.Version);
         parDic.Add("device", ChannelUtils.GetPlatformString());
 
         WWWForm param = NetworkUtils.GetParamSrc(parDic);

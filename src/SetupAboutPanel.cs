@@ -31,12 +31,12 @@ public class SetupAboutPanel : MonoBehaviour
     
     private void PrivacyClick(GameObject go)
     {
-        UIGF.UIManager.Instance.OpenUiForm<ContractUIs>().SetProperties(1);
+        UIGF.UIManager.Instance.OpenUiForm<ContractUIs>().SetProperties(ContractUIs.ShowPrivacy);
     }
     
     private void TkClick(GameObject go)
     {
-        UIGF.UIManager.Instance.OpenUiForm<ContractUIs>().SetProperties(0);
+        UIGF.UIManager.Instance.OpenUiForm<ContractUIs>().SetProperties(ContractUIs.ShowContract);
     }
 
     #endregion

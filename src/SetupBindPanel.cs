@@ -70,7 +70,7 @@ public class SetupBindPanel : MonoBehaviour
     
     private void BindPhoneClick(GameObject go)
     {
-        UIManager.Instance.OpenUiForm<BindPhoneUIs>().SetProperties(0);
+        UIManager.Instance.OpenUiForm<BindPhoneUIs>().SetProperties(BindPhoneUIs.WayBind);
     }
     
     private void BindWxClick(GameObject go)

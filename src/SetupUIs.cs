@@ -57,7 +57,7 @@ public class SetupUIs : BaseUIForm
         BindListener();
         _rdMusic.isTrue = AudioManager.Instance.IsMusicOn;
         _rdSound.isTrue = AudioManager.Instance.IsSoundOn;
-        _txtVersion.text = StringUtils.Format("v{0}", "1.0.20");
+        _txtVersion.text = StringUtils.Format("v{0}", ConstantUtils.Version);
         _imgHead.sprite = UserInfoModel.Instance.UserHeadSpr;
     }
 
