@@ -194,7 +194,7 @@ public class BindPhoneUIs : BaseUIForm
         else
         {
             _isCodeCD = true;
-            _txtCounter.text = ((long)(remainTime)).ToString() + "s";
+            _txtCounter.text = remainTime.ToString() + "s";
             do
             {
                 yield return WaitforUtils.WaitForSecondsRealtime(1);

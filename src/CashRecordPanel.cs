@@ -106,7 +106,7 @@ public class CashRecordPanel : MonoBehaviour {
                 model.Date = itemJd.TryGetString("created_at");
                 model.Status = itemJd.TryGetInt("status");
                 model.Remark = itemJd.TryGetString("remark");
-                CashRecordItem record = Instantiate(_prefRecordItem, _traContent) as CashRecordItem;
+                CashRecordItem record = Instantiate(_prefRecordItem, _traContent);
                 record.Init(model);
                 _lstItems.Add(record);
             }

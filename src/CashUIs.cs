@@ -123,7 +123,7 @@ public class CashUIs : BaseUIForm
                         model.Days = itemJd.TryGetInt("login");
                         model.Commission = itemJd.TryGetString("charge");
                         int tmpi = tmpIndex;
-                        CashItem item = Instantiate(_prefItem, _traContent) as CashItem;
+                        CashItem item = Instantiate(_prefItem, _traContent);
                         item.Init(model);
                         UGUIEventListener.Get(item.gameObject).onClick = (GameObject go) => { CashItemClick(tmpi); };
                         _lstAllItems.Add(item);

@@ -160,7 +160,7 @@ public class InviteUIs : BaseUIForm
         _txtStageTotal.text     = StringUtils.Format("{0}<size=20> 元</size>", Math.Round(_stageEaring / 10000F, 2));
         _txtSpeed.text          = StringUtils.Format("{0}<size=20> 元</size>", model.Target);
         _txtStage.text          = StringUtils.Format("{0}x{1}倍加速", model.Desc, model.Mutiple);
-        float progress = (float)_stageEaring / (float)model.Diamond;
+        float progress = (float)_stageEaring / model.Diamond;
         _imgSlider.fillAmount = progress; //当前金额 /目标
         _txtProgress.text       = StringUtils.Format("已解锁{0}%，满足{1}元后将自动转入钱包", progress * 100, model.Target);
         _txtYesterdayMCount.text =

@@ -37,7 +37,7 @@ public class MineItems : MonoBehaviour
     }
     private MineUIs _ui;
     public int _id = 0;
-    private ComputeStringInt rewardCount = (ComputeStringInt)"0";
+    private ComputeStringInt rewardCount = "0";
     private MineModel _model;
     private bool _isDouble;
 
@@ -236,7 +236,7 @@ public class MineItems : MonoBehaviour
             }
             else
             {
-                UserInfoModel.Instance.AddDiamonds(int.Parse((string)rewardCount));
+                UserInfoModel.Instance.AddDiamonds(int.Parse(rewardCount));
             }
             if (_isDouble)
             {
@@ -246,7 +246,7 @@ public class MineItems : MonoBehaviour
                 }
                 else
                 {
-                    UserInfoModel.Instance.AddDiamonds(int.Parse((string)rewardCount));
+                    UserInfoModel.Instance.AddDiamonds(int.Parse(rewardCount));
                 }
                 TipsManager.Instance.OpenTips("已获得翻倍奖励");
             }

@@ -9,5 +9,5 @@ public class MineModel
     public int RewardType;
     public long StartTime;
     public int LeftNumber;
-    public ComputeStringInt RewardCount = (ComputeStringInt)"0";
+    public ComputeStringInt RewardCount = "0";
 }

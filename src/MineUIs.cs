@@ -98,7 +98,7 @@ public class MineUIs : BaseUIForm
         {
             response = JsonMapper.ToObject(responseStr);
             if (NetworkUtils.ValidateResponse(ref response))
-                response = (JsonData)response["data"];
+                response = response["data"];
         }
         catch (Exception ex)
         {

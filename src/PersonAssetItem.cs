@@ -42,7 +42,7 @@ public class PersonAssetItem : MonoBehaviour
 
     public void Init(string count, DigitType type, string iconUrl, string name,System.Action<string, string, string, DigitType> action)
     {
-        _txtCount.text = count.ToString();
+        _txtCount.text = count;
         _type = type;
         _count = count;
         _icon = iconUrl;

@@ -120,7 +120,7 @@ public class PersonalCenterUIs : BaseUIForm
             JsonData response = JsonMapper.ToObject(uwr.downloadHandler.text);
             if (NetworkUtils.ValidateResponse(ref response))
             {
-                response = (JsonData)response["data"];
+                response = response["data"];
                 UserInfoModel.Instance.FH_Progress = JsonExtension.TryGetFloat(response, "bonusProgress", 0f);
             }
         }
@@ -140,8 +140,8 @@ public class PersonalCenterUIs : BaseUIForm
             JsonData response = JsonMapper.ToObject(uwr.downloadHandler.text);
             if (NetworkUtils.ValidateResponse(ref response))
             {
-                response = (JsonData)response["data"];
-                foreach (JsonData data in (JsonData)response["lists"])
+                response = response["data"];
+                foreach (JsonData data in response["lists"])
                 {
                     DigitType digitType = (DigitType)JsonExtension.TryGetInt(data, "digit_id", 0);
                     string amount = JsonExtension.TryGetString(data, "amount", "");
@@ -172,7 +172,7 @@ public class PersonalCenterUIs : BaseUIForm
     private void LoginCallback()
     {
         var parDic = new System.Collections.Generic.Dictionary<string, string>();
-        parDic.Add("uid", UserInfoModel.Instance.UserId.ToString());
+        parDic.Add("uid", UserInfoModel.Instance.UserId);
         parDic.Add("version", ConstantUtils.Version);
         parDic.Add("device", ChannelUtils.GetPlatformString());
 
@@ -191,12 +191,12 @@ public class PersonalCenterUIs : BaseUIForm
         JsonData response = JsonMapper.ToObject(uwr.downloadHandler.text);
         if (NetworkUtils.ValidateResponse(ref response))
         {
-            response = (JsonData)response["data"];
+            response = response["data"];
             //diamonds
             UserInfoModel.Instance.TodayDiamonds = JsonExtension.TryGetIntInFalse(response, "todayDiamond", 0);
             UserInfoModel.Instance.TotalDiamonds = (int)JsonExtension.TryGetFloat(response, "allDiamond", 0f);
             UserInfoModel.Instance.TotalCashDivide = (int)JsonExtension.TryGetFloat(response, "diamond_division", 0f);
-            UserInfoModel.Instance.CurDiamonds = (int)JsonExtension.TryGetIntInFalse(response, "diamond", 0);
+            UserInfoModel.Instance.CurDiamonds = JsonExtension.TryGetIntInFalse(response, "diamond", 0);
             UserInfoModel.Instance.IsBxUser = JsonExtension.TryGetBool(response, "isBiXiang");
             _todayChannelCount = JsonExtension.TryGetInt(response, "channelRevenueToday", 0);
             _totalChannelCount = JsonExtension.TryGetInt(response, "channelRevenue", 0);

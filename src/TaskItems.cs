@@ -202,7 +202,7 @@ public class TaskItems : MonoBehaviour
                 }
                 else
                 {
-                    UserInfoModel.Instance.AddDiamonds(int.Parse((string)_model.RewardCount));
+                    UserInfoModel.Instance.AddDiamonds(int.Parse(_model.RewardCount));
 
                     if (_model.Type == TypeAchivement)
                     {
@@ -257,11 +257,11 @@ public class TaskItems : MonoBehaviour
                 {
                     if (_isThird)
                     {
-                        UserInfoModel.Instance.AddDiamonds(int.Parse((string)(_model.RewardCount*2)));
+                        UserInfoModel.Instance.AddDiamonds(int.Parse(_model.RewardCount*2));
                     }
                     else
                     {
-                        UserInfoModel.Instance.AddDiamonds(int.Parse((string)_model.RewardCount));
+                        UserInfoModel.Instance.AddDiamonds(int.Parse(_model.RewardCount));
                     }
                 }
             }

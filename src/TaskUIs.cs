@@ -88,7 +88,7 @@ public class TaskUIs : BaseUIForm
     private void RequestSign()
     {
         NetworkUtils.SendHttpPostRequest("https://game-server.example/api/coin/sign", 
-            NetworkUtils.GetParamSrc("uid", UserInfoModel.Instance.UserId.ToString()),
+            NetworkUtils.GetParamSrc("uid", UserInfoModel.Instance.UserId),
             RequestSignCallback);
     }
 
@@ -126,7 +126,7 @@ public class TaskUIs : BaseUIForm
     public static void CheckTaskStatus()
     {
         NetworkUtils.SendHttpPostRequest_("https://game-server.example/api/task/index",
-            NetworkUtils.GetParamSrc("uid", UserInfoModel.Instance.UserId.ToString()),
+            NetworkUtils.GetParamSrc("uid", UserInfoModel.Instance.UserId),
             CheckTaskCallback, false);
     }
 
@@ -173,7 +173,7 @@ public class TaskUIs : BaseUIForm
     private void RequestTask()
     {
         NetworkUtils.SendHttpPostRequest("https://game-server.example/api/task/index", 
-            NetworkUtils.GetParamSrc("uid", UserInfoModel.Instance.UserId.ToString()),
+            NetworkUtils.GetParamSrc("uid", UserInfoModel.Instance.UserId),
             RequestTaskCallback);
     }
 
@@ -478,7 +478,7 @@ public class TaskUIs : BaseUIForm
         }
         else
         {
-            count = (ComputeStringInt)(long)(int.Parse(taskReward[1]));
+            count = int.Parse(taskReward[1]);
         }
     }
 
