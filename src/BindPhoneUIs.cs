@@ -108,10 +108,10 @@ public class BindPhoneUIs : BaseUIForm
 
     void PhoneCodeCallback(UnityWebRequest uwr)
     {
-        string responseXml = uwr.downloadHandler.text;
+        string responseText = uwr.downloadHandler.text;
         try
         {
-            JsonData rootData = LitJson.JsonMapper.ToObject(responseXml);
+            JsonData rootData = LitJson.JsonMapper.ToObject(responseText);
             if (NetworkUtils.ValidateResponse(ref rootData))
             {
                 rootData = rootData["data"];
@@ -160,11 +160,11 @@ public class BindPhoneUIs : BaseUIForm
 
     void BindPhoneCallback(UnityWebRequest uwr)
     {
-        string responseXml = uwr.downloadHandler.text;
+        string responseText = uwr.downloadHandler.text;
 
         try
         {
-            JsonData rootData = LitJson.JsonMapper.ToObject(responseXml);
+            JsonData rootData = LitJson.JsonMapper.ToObject(responseText);
             if(NetworkUtils.ValidateResponse(ref rootData))
             {
                 UserInfoModel.Instance.Phone = _ifPhone.text;

@@ -15,7 +15,7 @@ public class BindTipPanel : MonoBehaviour
     [SerializeField] BindPhoneUIs _ui;
     Sequence _openAnim;
 
-    LoginMethod BindMethod;
+    LoginMethod _bindMethod;
     void Awake()
     {
         BindListener();
@@ -57,7 +57,7 @@ public class BindTipPanel : MonoBehaviour
         _openAnim.PlayBackwards();
     }
 
-    public void OpenBindTips(LoginMethod metd)
+    public void OpenBindTips(LoginMethod method)
     {
         if(!this.gameObject.activeSelf)
         {
@@ -69,14 +69,14 @@ public class BindTipPanel : MonoBehaviour
         _openAnim.Append(this.transform.DOScale(1.2f, 0.3f));
         _openAnim.Append(this.transform.DOScale(1, 0.1f));
 
-        BindMethod = metd;
+        _bindMethod = method;
         SetPanel();
     }
 
     void SetPanel()
     {
-        string met = BindMethod == LoginMethod.Phone ? "手机" : "微信";
-        _txtTips.text = StringUtils.Format("亲，您还未绑定{0}，先绑定{1}后才能提现哦。", met, met);
-        _txtBind.text = StringUtils.Format("绑定{0}", met);
+        string methodName = _bindMethod == LoginMethod.Phone ? "手机" : "微信";
+        _txtTips.text = StringUtils.Format("亲，您还未绑定{0}，先绑定{1}后才能提现哦。", methodName, methodName);
+        _txtBind.text = StringUtils.Format("绑定{0}", methodName);
     }
 }

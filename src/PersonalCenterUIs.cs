@@ -109,7 +109,7 @@ public class PersonalCenterUIs : BaseUIForm
         InitPersonInfo();
         InitDiamondsInfo();
         InitAppPop();
-        LoginCallback();
+        RequestUserInfo();
         _digitInfo.SetActive(UserInfoModel.Instance.MaxFishLevel >= 20);
     }
 
@@ -167,9 +167,9 @@ public class PersonalCenterUIs : BaseUIForm
     }
 
     /// <summary>
-    /// 玩家登录
+    /// 请求玩家信息
     /// </summary>
-    private void LoginCallback()
+    private void RequestUserInfo()
     {
         var parDic = new System.Collections.Generic.Dictionary<string, string>();
         parDic.Add("uid", UserInfoModel.Instance.UserId);
@@ -184,7 +184,7 @@ public class PersonalCenterUIs : BaseUIForm
     }
 
     /// <summary>
-    /// 登录回调
+    /// 玩家信息回调
     /// </summary>
     private void GetUserInfoCallback(UnityWebRequest uwr)
     {
@@ -251,23 +251,23 @@ public class PersonalCenterUIs : BaseUIForm
     private void InitPersonInfo()
     {
         //头像昵称
-        UserInfoModel _model = UserInfoModel.Instance;
-        Debug.LogError(_model.HeadUrl);
-        if (_model.UserHeadSpr != null)
+        UserInfoModel info = UserInfoModel.Instance;
+        Debug.LogError(info.HeadUrl);
+        if (info.UserHeadSpr != null)
         {
-            SetUserHead(_model.UserHeadSpr);
+            SetUserHead(info.UserHeadSpr);
         }
-        else if (!string.IsNullOrEmpty(_model.HeadUrl) && _model.UserHeadSpr == null)
+        else if (!string.IsNullOrEmpty(info.HeadUrl) && info.UserHeadSpr == null)
         {
-            StartCoroutine(NetworkUtils.DownloadImage(_model.HeadUrl, SetUserHead));
+            StartCoroutine(NetworkUtils.DownloadImage(info.HeadUrl, SetUserHead));
         }
 
-        _txtNickpro.text = _model.UserNick;
+        _txtNickpro.text = info.UserNick;
 
         //等级信息
         UserLevelModel modelLevel = GameMainManager.Instance.GetCurUserLevelModel();
         _txtLevel.text = StringUtils.Format("Lv.{0}  {1}", modelLevel.Level, modelLevel.PoolName);
-        _ifSign.text = string.IsNullOrEmpty(_model.UserSign) ? "场主很懒，什么都没有留下" : _model.UserSign;
+        _ifSign.text = string.IsNullOrEmpty(info.UserSign) ? "场主很懒，什么都没有留下" : info.UserSign;
         _txtPrgress.text = StringUtils.Format("已完成 {0}%", UserInfoModel.Instance.FH_Progress);
         _imgProgress.fillAmount = UserInfoModel.Instance.FH_Progress / 100f;
 
@@ -279,11 +279,11 @@ public class PersonalCenterUIs : BaseUIForm
     private void InitDiamondsInfo()
     {
         //玩家代币相关
-        UserInfoModel _model = UserInfoModel.Instance;
-        _txtDiamonds.text = StringUtils.Format("{0} = <color=#E03434>{1} 元</color>", _model.CurDiamonds, Math.Round(_model.CurDiamonds / 10000d, 2));
-        _txtTodayDiamonds.text = StringUtils.Format("{0} = <color=#E03434>{1} 元</color>", _model.TodayDiamonds, Math.Round(_model.TodayDiamonds / 10000d, 2));
-        _txtFenhong.text = StringUtils.Format("<color=#E03434>{0} 元</color>", Math.Round(_model.TotalCashDivide / 10000d, 2));
-        _txtHuoYue.text = StringUtils.Format("<color=#E03434>{0} 元</color>", Math.Round((_model.TotalDiamonds - _model.TotalCashDivide) / 10000d, 2));
+        UserInfoModel info = UserInfoModel.Instance;
+        _txtDiamonds.text = StringUtils.Format("{0} = <color=#E03434>{1} 元</color>", info.CurDiamonds, Math.Round(info.CurDiamonds / 10000d, 2));
+        _txtTodayDiamonds.text = StringUtils.Format("{0} = <color=#E03434>{1} 元</color>", info.TodayDiamonds, Math.Round(info.TodayDiamonds / 10000d, 2));
+        _txtFenhong.text = StringUtils.Format("<color=#E03434>{0} 元</color>", Math.Round(info.TotalCashDivide / 10000d, 2));
+        _txtHuoYue.text = StringUtils.Format("<color=#E03434>{0} 元</color>", Math.Round((info.TotalDiamonds - info.TotalCashDivide) / 10000d, 2));
         _txtBouns.text = StringUtils.Format("<color=#E03434>{0} 元</color>", 0);
         _txtQdSy.text = StringUtils.Format("预计 <color=#E03434>{0} 元</color>", Math.Round(_totalChannelCount / 10000d, 2));
     }
@@ -329,20 +329,20 @@ public class PersonalCenterUIs : BaseUIForm
     /// </summary>
     private void ModifySignClick(GameObject go)
     {
-        string str_Sign = _ifSign.text;
-        if (str_Sign.Length > 40)
+        string sign = _ifSign.text;
+        if (sign.Length > 40)
         {
             TipsManager.Instance.OpenTips("宣言过长，最多支持20个汉字，请修改");
             return;
         }
-        if (StringUtils.IsIlligal(str_Sign))
+        if (StringUtils.IsIlligal(sign))
         {
             TipsManager.Instance.OpenTips("您输入内容有屏蔽字符，请重新编辑");
             return;
         }
         var parDic = new System.Collections.Generic.Dictionary<string, string>();
         parDic.Add("uid", UserInfoModel.Instance.UserId);
-        parDic.Add("signature", str_Sign);
+        parDic.Add("signature", sign);
 
         NetworkUtils.SendHttpPostRequest(
         "https://api.fishgame.example/api/user/signature",

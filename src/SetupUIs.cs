@@ -84,8 +84,8 @@ public class SetupUIs : BaseUIForm
         _ifNick.gameObject.SetActive(false);
         _isModifyNick = false;
         string str= Managers.AssetManager.Instance.GetCommonTextByPath("illicittxtconfig");
-        var ctent = new CtentCheck(new WordsLib(str.Split('|')), name);
-        var result= ctent.FindSensitiveWords();
+        var contentCheck = new CtentCheck(new WordsLib(str.Split('|')), name);
+        var result= contentCheck.FindSensitiveWords();
         if (result!=null&&result.Count>0)
         {
             TipsManager.Instance.OpenTips("昵称非法");
@@ -126,10 +126,10 @@ public class SetupUIs : BaseUIForm
         source.Add("nickname",newNick);
         Utils.NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/nickname",
        Utils.NetworkUtils.GetParamSrc(source),
-       FishDoubleCallback,true);
+       UpdateNickNameCallback,true);
     }
 
-    private void FishDoubleCallback(UnityEngine.Networking.UnityWebRequest uwr)
+    private void UpdateNickNameCallback(UnityEngine.Networking.UnityWebRequest uwr)
     {
         bool result = false;
         try
@@ -225,8 +225,8 @@ public class SetupUIs : BaseUIForm
         UserInfoModel.Instance.ExitLogin();
         PlayDataManager.StayLogin = false;
         var prefab = Resources.Load<StartUIs>("StartUI");
-        var go1 = GameObject.Instantiate(prefab, ApplicationController.Instance.MainCanvas.transform);
-        go1.LoadComplete();
+        var startUI = GameObject.Instantiate(prefab, ApplicationController.Instance.MainCanvas.transform);
+        startUI.LoadComplete();
         UIManager.Instance.CloseAll();
         ApplicationController.Instance.IsStartHeart = false;
     }

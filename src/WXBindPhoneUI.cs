@@ -56,9 +56,9 @@ public class WXBindPhoneUI : UIGF.BaseUIForm
                 _isCodeCD = true;
                 StartCoroutine(SetCodeCoolDown());
                 _codePhone = _ifPhone.text;
-                Dictionary<string, string> jsonData = new Dictionary<string, string>();
-                jsonData.Add("phone", _ifPhone.text);
-                Utils.NetworkUtils.SendHttpPostRequest("https://game-api.example/api/sms/index", Utils.NetworkUtils.GetParamSrc(jsonData), PhoneCodeCallback, true, null, 20);
+                Dictionary<string, string> args = new Dictionary<string, string>();
+                args.Add("phone", _ifPhone.text);
+                Utils.NetworkUtils.SendHttpPostRequest("https://game-api.example/api/sms/index", Utils.NetworkUtils.GetParamSrc(args), PhoneCodeCallback, true, null, 20);
             }
         }
         else
