@@ -57,11 +57,11 @@ public class CashAlipayPanel : MonoBehaviour
 
     void SubmitClick(GameObject go)
     {
-        string ac = _ifAccount.text;
+        string account = _ifAccount.text;
         string name = _ifName.text;
         Dictionary<string, string> param = new Dictionary<string, string>();
         param.Add("uid", UserInfoModel.Instance.UserId);
-        param.Add("ali_account", ac);
+        param.Add("ali_account", account);
         param.Add("ali_nickname", name);
         WWWForm formData = NetworkUtils.GetParamSrc(param);
         NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/alipay", formData, AlipayBindCallback);
@@ -69,14 +69,14 @@ public class CashAlipayPanel : MonoBehaviour
 
     void AlipayBindCallback(UnityWebRequest uwr)
     {
-        string responseXml = uwr.downloadHandler.text;
-        bool sc = false;
+        string responseText = uwr.downloadHandler.text;
+        bool success = false;
         try
         {
-            JsonData rootData = LitJson.JsonMapper.ToObject(responseXml);
+            JsonData rootData = LitJson.JsonMapper.ToObject(responseText);
             if(NetworkUtils.ValidateResponse(ref rootData))
             {
-                sc = true;
+                success = true;
             }
         }
         catch (System.Exception e)
@@ -84,7 +84,7 @@ public class CashAlipayPanel : MonoBehaviour
             LogUtils.LogError(e.Message, true);
         }
 
-        if(sc)
+        if(success)
         {
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("uid", UserInfoModel.Instance.UserId);
@@ -92,9 +92,9 @@ public class CashAlipayPanel : MonoBehaviour
             param.Add("amount", _cash.ToString());
             WWWForm formData = NetworkUtils.GetParamSrc(param);
             NetworkUtils.SendHttpPostRequest("https://api.game.example/api/withdraws/confirm", formData, CashRequestCallback);
-            string ac = _ifAccount.text;
+            string account = _ifAccount.text;
             string name = _ifName.text;
-            UserInfoModel.Instance.AliAccount = ac;
+            UserInfoModel.Instance.AliAccount = account;
             UserInfoModel.Instance.AliNickName = name;
         }
         else
@@ -108,11 +108,11 @@ public class CashAlipayPanel : MonoBehaviour
     void CashRequestCallback(UnityWebRequest uwr)
     {
 
-        string responseXml = uwr.downloadHandler.text;
+        string responseText = uwr.downloadHandler.text;
 
         try
         {
-            JsonData rootData = LitJson.JsonMapper.ToObject(responseXml);
+            JsonData rootData = LitJson.JsonMapper.ToObject(responseText);
             if(NetworkUtils.ValidateResponse(ref rootData))
             {
                 UserInfoModel.Instance.AddDiamonds(-_diamond);

@@ -22,44 +22,44 @@ public class CashRecordItem : MonoBehaviour
     public const int StatusRefuse = 3;      // 拒绝提现
 
 
-    private RecordModel _mode;
+    private RecordModel _model;
 
     public void Init(RecordModel model)
     {
-        _mode = model;
+        _model = model;
         RefreshView();
     }
 
     private void RefreshView()
     {
-        _txtCash.text = StringUtils.Format("+ {0} 元", _mode.Cash);
-        if (_mode.Status == StatusReview)
+        _txtCash.text = StringUtils.Format("+ {0} 元", _model.Cash);
+        if (_model.Status == StatusReview)
         {
             _txtAccount.text = StringUtils.Format("提现至微信");
             _txtStatus.text = "(审核中)";
             _txtStatus.color = Color.black;
         }
-        else if (_mode.Status == StatusComplete)
+        else if (_model.Status == StatusComplete)
         {
             _txtAccount.text = StringUtils.Format("提现至微信");
             _txtStatus.text = "(提现成功)";
             _txtCash.color = Color.green;
         }
-        else if (_mode.Status == StatusRefuse)
+        else if (_model.Status == StatusRefuse)
         {
             _txtAccount.text = StringUtils.Format("提现至微信");
-            if (string.IsNullOrEmpty(_mode.Remark))
+            if (string.IsNullOrEmpty(_model.Remark))
             {
                 _txtStatus.text = "(已拒绝)";
             }
             else
             {
-                _txtStatus.text = StringUtils.Format("(已拒绝，{0})", _mode.Remark);
+                _txtStatus.text = StringUtils.Format("(已拒绝，{0})", _model.Remark);
             }
             _txtCash.color = Color.red;
         }
 
-        _txtDate.text = _mode.Date;
+        _txtDate.text = _model.Date;
     }
 }
 

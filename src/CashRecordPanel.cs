@@ -68,12 +68,12 @@ public class CashRecordPanel : MonoBehaviour {
 
     private void RequestRecordCallback(UnityWebRequest uwr)
     {
-        string sTmp = uwr.downloadHandler.text;
-        sTmp = sTmp.Replace(":null", ":\"\"");
+        string text = uwr.downloadHandler.text;
+        text = text.Replace(":null", ":\"\"");
         JsonData jd = null;
         try
         {
-            jd = JsonMapper.ToObject(sTmp);
+            jd = JsonMapper.ToObject(text);
             if (NetworkUtils.ValidateResponse(ref jd))
             {
                 jd = jd["data"];

@@ -95,10 +95,10 @@ public class CashUIs : BaseUIForm
 
     private void CashIndexCallback(UnityWebRequest uwr)
     {
-        string sTmp = uwr.downloadHandler.text;
+        string text = uwr.downloadHandler.text;
         try
         {
-            JsonData jd = JsonMapper.ToObject(sTmp);
+            JsonData jd = JsonMapper.ToObject(text);
             if (NetworkUtils.ValidateResponse(ref jd))
             {
                 jd = jd["data"];
@@ -109,7 +109,7 @@ public class CashUIs : BaseUIForm
                 _isCash2 = jd.TryGetBool("new_2");
                 _isCash3 = jd.TryGetBool("new_3");
                 _cashJd = jd["cashes"];
-                int tmpIndex = 0;
+                int index = 0;
                 if (_lstAllItems.Count <= 0)
                 {
                     foreach (JsonData itemJd in _cashJd)
@@ -122,13 +122,13 @@ public class CashUIs : BaseUIForm
                         model.NewComer = itemJd.TryGetInt("isNew");
                         model.Days = itemJd.TryGetInt("login");
                         model.Commission = itemJd.TryGetString("charge");
-                        int tmpi = tmpIndex;
+                        int itemIndex = index;
                         CashItem item = Instantiate(_prefItem, _traContent);
                         item.Init(model);
-                        UGUIEventListener.Get(item.gameObject).onClick = (GameObject go) => { CashItemClick(tmpi); };
+                        UGUIEventListener.Get(item.gameObject).onClick = (GameObject go) => { CashItemClick(itemIndex); };
                         _lstAllItems.Add(item);
 
-                        tmpIndex += 1;
+                        index += 1;
                     }
                 }
 
@@ -272,10 +272,10 @@ public class CashUIs : BaseUIForm
 
     private void CashRequestCallback(UnityWebRequest uwr)
     {
-        string sTmp = uwr.downloadHandler.text;
+        string text = uwr.downloadHandler.text;
         try
         {
-            JsonData jd = JsonMapper.ToObject(sTmp);
+            JsonData jd = JsonMapper.ToObject(text);
             
             if (NetworkUtils.ValidateResponse(ref jd))
             {

@@ -130,13 +130,13 @@ public class GainRecordPnl : MonoBehaviour
     {
         if (_isBxUser)
         {
-            BX();
+            OpenBxWallet();
             return;
         }
-        _pop.Open("","",BX);
+        _pop.Open("","",OpenBxWallet);
     }
 
-    void BX()
+    void OpenBxWallet()
     {
         if (ThirdPartySdkManager.Instance.IsApkInstall("com.coinstation.bixiang"))
         {
