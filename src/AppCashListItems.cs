@@ -22,10 +22,10 @@ public class AppCashListItems : MonoBehaviour
 
     private void DetailClick(GameObject go)
     {
-        var ex = UIManager.Instance.GetExistsUiForm<InviteUIs>();
-        if (ex != null)
+        var inviteUI = UIManager.Instance.GetExistsUiForm<InviteUIs>();
+        if (inviteUI != null)
         {
-            ex.DetailPanel.Open(_date.Replace('.','-'));
+            inviteUI.DetailPanel.Open(_date.Replace('.','-'));
         }
     }
 }

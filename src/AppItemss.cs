@@ -22,19 +22,19 @@ public class AppItemss : MonoBehaviour
         if (!string.IsNullOrEmpty(loginAt))
         {
             _txtTimeLogin.gameObject.SetActive(true);
-            var subTs = (int) ((DateUtils.GetCurTimeStamp() - long.Parse(loginAt)) / 60);
+            var minutes = (int) ((DateUtils.GetCurTimeStamp() - long.Parse(loginAt)) / 60);
             string result;
-            if (subTs < 60)
+            if (minutes < 60)
             {
-                result = StringUtils.Format("最近登录： {0}分钟前", subTs);
+                result = StringUtils.Format("最近登录： {0}分钟前", minutes);
             }
-            else if(subTs < 60 * 24)
+            else if(minutes < 60 * 24)
             {
-                result = StringUtils.Format("最近登录： {0}小时前", subTs / 60);
+                result = StringUtils.Format("最近登录： {0}小时前", minutes / 60);
             }
             else
             {
-                result = StringUtils.Format("最近登录： {0}天前", subTs / 60 / 24);
+                result = StringUtils.Format("最近登录： {0}天前", minutes / 60 / 24);
             }
 
             if (long.Parse(loginAt) > 0)
@@ -62,9 +62,9 @@ public class AppItemss : MonoBehaviour
         
         _txtDate.text = DateUtils.GetDateTimeByTimeStamp(date).ToString("yyyy-MM-dd HH:mm:ss");
         _txtLevel.text = StringUtils.Format("等级   <size=28>{0}</size>", level);
-        int shi = 0;
-        int.TryParse(stage,out shi);
-        _txtStage.text = StringUtils.Format("当前收益阶段   {0}阶段", stages[shi]);
+        int stageIndex = 0;
+        int.TryParse(stage,out stageIndex);
+        _txtStage.text = StringUtils.Format("当前收益阶段   {0}阶段", stages[stageIndex]);
         _objStatus.SetActive(!isActive);
         if (isActive)
         {

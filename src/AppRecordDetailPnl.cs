@@ -71,10 +71,10 @@ public class AppRecordDetailPnl : MonoBehaviour
         JsonData data = null;
         try
         {
-            var a = JsonMapper.ToObject(str);
-            if (NetworkUtils.ValidateResponse(ref a))
+            var root = JsonMapper.ToObject(str);
+            if (NetworkUtils.ValidateResponse(ref root))
             {
-                data = a["data"];
+                data = root["data"];
             }
         }
         catch (Exception e)
@@ -93,9 +93,9 @@ public class AppRecordDetailPnl : MonoBehaviour
                 var amount = item.TryGetFloat("amount", 0f);
                 var level = item.TryGetInt("level", 0);
                 var fishLevel = item.TryGetInt("fishLevel", 0);
-                var pb = Instantiate(_prefItem, _traContent1);
-                pb.Init(name, avatar, phone, amount, level, fishLevel);
-                _lstItem.Add(pb);
+                var detailItem = Instantiate(_prefItem, _traContent1);
+                detailItem.Init(name, avatar, phone, amount, level, fishLevel);
+                _lstItem.Add(detailItem);
             }
             if (data.Count <= 0)
             {

@@ -51,10 +51,10 @@ public class AppRecordPnls : MonoBehaviour
         JsonData data = null;
         try
         {
-            var a = JsonMapper.ToObject(str);
-            if (NetworkUtils.ValidateResponse(ref a))
+            var root = JsonMapper.ToObject(str);
+            if (NetworkUtils.ValidateResponse(ref root))
             {
-                data = a["data"];
+                data = root["data"];
             }
         }
         catch (Exception e)
@@ -70,9 +70,9 @@ public class AppRecordPnls : MonoBehaviour
                 var title = item.TryGetString("title", "");
                 var date = item.TryGetString("d", "");
                 var amount = item.TryGetFloat("amount", 0f);
-                var pb = Instantiate(_prefItem, _traContent1);
-                pb.Init(title, date, amount);
-                _lstItem.Add(pb);
+                var listItem = Instantiate(_prefItem, _traContent1);
+                listItem.Init(title, date, amount);
+                _lstItem.Add(listItem);
             }
             if (data.Count <= 0)
             {

@@ -72,10 +72,10 @@ public class InviteAppPnls : MonoBehaviour
         JsonData data = null;
         try
         {
-            var a = JsonMapper.ToObject(str);
-            if (NetworkUtils.ValidateResponse(ref a))
+            var root = JsonMapper.ToObject(str);
+            if (NetworkUtils.ValidateResponse(ref root))
             {
-                data = a["data"];
+                data = root["data"];
             }
         }
         catch (Exception e)
@@ -101,10 +101,10 @@ public class InviteAppPnls : MonoBehaviour
                 phone = item.TryGetString("phone", "");
                 var strLoginAt = item.TryGetString("login_at", "");
                 jsonStage = item.TryGetString("stage", "");
-                var pb = Instantiate(_prefItem, _traContent1);
+                var appItem = Instantiate(_prefItem, _traContent1);
 
-                pb.Init(jsonAvatar, jsonName, jsonTime,jsonLevel, _curType != 0, phone, strLoginAt, jsonStage);
-                _lstItem.Add(pb);
+                appItem.Init(jsonAvatar, jsonName, jsonTime,jsonLevel, _curType != 0, phone, strLoginAt, jsonStage);
+                _lstItem.Add(appItem);
             }
             if (data.Count <= 0)
             {

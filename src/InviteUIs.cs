@@ -100,7 +100,6 @@ public class InviteUIs : BaseUIForm
         string json = uwr.downloadHandler.text;
         json = json.Replace(":null", ":\"\"");
 
-        JsonData respData = null;
         JsonData data = null;
         JsonData master = null;
         JsonData respJson = JsonMapper.ToObject(json);
@@ -110,8 +109,8 @@ public class InviteUIs : BaseUIForm
         {
             if (NetworkUtils.ValidateResponse(ref respJson))
             {
-                data = respData = respJson["data"];
-                master = respData["teacher"];
+                data = respJson["data"];
+                master = data["teacher"];
             }
         }
         catch (Exception e)
