@@ -138,10 +138,10 @@ public class MineItems : MonoBehaviour
         Dictionary<string, string> paras = new Dictionary<string, string>();
         paras.Add("uid", UserInfoModel.Instance.UserId);
         paras.Add("id", _model.Id.ToString());
-        NetworkUtils.SendHttpPostRequest("https://api.example/api/mining/pick", NetworkUtils.GetParamSrc(paras), RequestMineSuccess);
+        NetworkUtils.SendHttpPostRequest("https://api.example/api/mining/pick", NetworkUtils.GetParamSrc(paras), RequestMineCallback);
     }
 
-    void RequestMineSuccess(UnityWebRequest uwr)
+    void RequestMineCallback(UnityWebRequest uwr)
     {
         string json = uwr.downloadHandler.text;
         bool success = false;

@@ -91,7 +91,7 @@ public class MineUIs : BaseUIForm
         string responseStr = uwr.downloadHandler.text;
         long beginMineTime = 0;
         int timeInterval = 0;
-        int beginType = 0;
+        int miningIndex = 0;
 
         JsonData response = null;
         try
@@ -112,7 +112,7 @@ public class MineUIs : BaseUIForm
                 string curId = _lstItems[i]._id.ToString();
                 string strBeginTime = JsonExtension.TryGetString(response[curId], "beginTime", "");
                 long curBeginMineTime = strBeginTime.ToLower() == "false" ? 0 : long.Parse(strBeginTime);
-                int leftFishNum = JsonExtension.TryGetInt(response[curId], "leftNumber", 0);
+                int leftNumber = JsonExtension.TryGetInt(response[curId], "leftNumber", 0);
                 int curTimeInterval = JsonExtension.TryGetInt(response[curId], "TimeInterval", 0);
                 int curBeginType = JsonExtension.TryGetInt(response[curId], "type", 0);
                 ComputeStringInt reward = JsonExtension.TryGetBigNumber(response[curId], "reward", 0);
@@ -122,18 +122,18 @@ public class MineUIs : BaseUIForm
                     isOpen = false;
                     beginMineTime = curBeginMineTime;
                     timeInterval = curTimeInterval;
-                    beginType = i;
+                    miningIndex = i;
                 }
-                _lstItems[i].SetData(leftFishNum, curBeginMineTime, curTimeInterval, reward, curBeginType);
+                _lstItems[i].SetData(leftNumber, curBeginMineTime, curTimeInterval, reward, curBeginType);
             }
         }
 
         if (!isOpen)
         {
-            int restTime = (int)(DateUtils.GetCurTimeStamp() - beginMineTime);
-            if (timeInterval - restTime > 0)
+            int elapsedTime = (int)(DateUtils.GetCurTimeStamp() - beginMineTime);
+            if (timeInterval - elapsedTime > 0)
             {
-                StartMine(_lstItems[beginType]._id, (timeInterval - restTime));
+                StartMine(_lstItems[miningIndex]._id, (timeInterval - elapsedTime));
             }
             else
             {
@@ -172,27 +172,27 @@ public class MineUIs : BaseUIForm
     /// 初始化矿场
     private void InitMine()
     {
-        foreach (var _data in _dictMineModels.Values)
+        foreach (var model in _dictMineModels.Values)
         {
-            var fish = Instantiate(_prefMineItem, _traMinePanl);
-            _data.RewardType = RewardType.RealDigit;
-            fish.Init(this, _data);
-            _lstItems.Add(fish);
+            var item = Instantiate(_prefMineItem, _traMinePanl);
+            model.RewardType = RewardType.RealDigit;
+            item.Init(this, model);
+            _lstItems.Add(item);
         }
     }
 
     private IEnumerator SetMinePos()
     {
         Vector3 pos = Vector3.zero;
-        bool isGen = false;
+        bool isMoving = false;
         float preX = 200f;
 
         while (true)
         {
             yield return WaitforUtils.WaitForSeconds(10f);
-            if (!isGen)
+            if (!isMoving)
             {
-                isGen = true;
+                isMoving = true;
                 _imgTinyMine.gameObject.SetActive(true);
 
                 pos.x = UnityEngine.Random.Range((int)_traLB.localPosition.x, (int)_traRT.localPosition.x);
@@ -200,14 +200,14 @@ public class MineUIs : BaseUIForm
                 _imgTinyMine.transform.localPosition = pos;
 
 
-                float xx = (pos.x >= preX) ? 1 : -1;
+                float direction = (pos.x >= preX) ? 1 : -1;
                 preX = pos.x;
-                _traFish.DOScaleX(xx * -1f, 0.3f);
+                _traFish.DOScaleX(direction * -1f, 0.3f);
 
                 _traFish.DOLocalMove(pos, UnityEngine.Random.Range(2f, 5f)).SetDelay(0.4f)
                     .onComplete = () =>
                     {
-                        isGen = false;
+                        isMoving = false;
                     };
             }
         }
@@ -241,9 +241,9 @@ public class MineUIs : BaseUIForm
 
     public bool CheckIsOtherMine()
     {
-        foreach (MineItems _item in _lstItems)
+        foreach (MineItems item in _lstItems)
         {
-            if (_item.MineStatus == MineStatus.MINING)
+            if (item.MineStatus == MineStatus.MINING)
             {
                 return true;
             }
@@ -262,13 +262,13 @@ public class MineUIs : BaseUIForm
         _jsonMine = AssetManager.Instance.GetCommonJsonByPath("mining");
         foreach (JsonData data in _jsonMine)
         {
-            MineModel _mineModel = new MineModel();
-            _mineModel.Id = JsonExtension.TryGetInt(data, "Id", 0);
-            _mineModel.LimitNumber = JsonExtension.TryGetInt(data, "Num", 0);
-            _mineModel.Desc = JsonExtension.TryGetString(data, "Desc", "");
-            _mineModel.Time = JsonExtension.TryGetInt(data, "Time", 0);
-            _mineModel.RewardCount = 0;
-            _dictMineModels.Add(_mineModel.Id, _mineModel);
+            MineModel mineModel = new MineModel();
+            mineModel.Id = JsonExtension.TryGetInt(data, "Id", 0);
+            mineModel.LimitNumber = JsonExtension.TryGetInt(data, "Num", 0);
+            mineModel.Desc = JsonExtension.TryGetString(data, "Desc", "");
+            mineModel.Time = JsonExtension.TryGetInt(data, "Time", 0);
+            mineModel.RewardCount = 0;
+            _dictMineModels.Add(mineModel.Id, mineModel);
         }
     }
 

@@ -57,8 +57,8 @@ public class ShareUIs : BaseUIForm
         InitAnimation();
         _objShareScene.transform.localScale = Vector3.zero;
         _len = UserInfoModel.Instance.LstShareImage.Count;
-        var cwxNick= UserInfoModel.Instance.WXNick;
-        _txtName.text = StringUtils.Format("Hi，我是{0}", !string.IsNullOrEmpty(cwxNick)? cwxNick: UserInfoModel.Instance.UserNick);
+        var wxNick= UserInfoModel.Instance.WXNick;
+        _txtName.text = StringUtils.Format("Hi，我是{0}", !string.IsNullOrEmpty(wxNick)? wxNick: UserInfoModel.Instance.UserNick);
         if (UserInfoModel.Instance.UserHeadSpr == null)
         {
             StartCoroutine(NetworkUtils.DownloadImage(UserInfoModel.Instance.HeadUrl, SetHeadImage, null));
@@ -69,9 +69,9 @@ public class ShareUIs : BaseUIForm
         }
     }
 
-    private void ChangeShareImage(int id)
+    private void ChangeShareImage(int step)
     {
-        _curId += id;
+        _curId += step;
         if (_curId < 0)
         {
             _curId = _len - 1;
@@ -210,10 +210,10 @@ public class ShareUIs : BaseUIForm
         _openAnim.Kill(false);
     }
 
-    public UnityEngine.Rect CalcuAdViewRect(RectTransform a)
+    public UnityEngine.Rect CalcuAdViewRect(RectTransform rectTransform)
     {
-        Vector2 leftBottom = new Vector2(a.localPosition.x - a.rect.width / 2, a.localPosition.y - a.rect.height * 0.5f);
-        Vector2 rightUp = new Vector2(a.localPosition.x + a.rect.width / 2, a.localPosition.y + a.rect.height / 2);
+        Vector2 leftBottom = new Vector2(rectTransform.localPosition.x - rectTransform.rect.width / 2, rectTransform.localPosition.y - rectTransform.rect.height * 0.5f);
+        Vector2 rightUp = new Vector2(rectTransform.localPosition.x + rectTransform.rect.width / 2, rectTransform.localPosition.y + rectTransform.rect.height / 2);
         leftBottom = _mainCamera.WorldToScreenPoint(_matrix.MultiplyPoint(leftBottom));
         rightUp = _mainCamera.WorldToScreenPoint(_matrix.MultiplyPoint(rightUp));
         return new Rect((int)leftBottom.x, leftBottom.y, (int)rightUp.x - leftBottom.x, rightUp.y - leftBottom.y);

@@ -176,12 +176,12 @@ public class ShopUIItems : MonoBehaviour
         ADManager.Instance.ShowVideoAd(VideoBuy);
     }
 
-    private void VideoBuy(bool isCom)
+    private void VideoBuy(bool isComplete)
     {
-        if (isCom)
+        if (isComplete)
         {
-            int a = UnityEngine.Random.Range(UserInfoModel.Instance.FreeVdIntervalMin, UserInfoModel.Instance.FreeVdIntervalMax);
-            PlayDataManager.FreeTimeStamp = DateUtils.GetCurTimeStamp() + a;
+            int interval = UnityEngine.Random.Range(UserInfoModel.Instance.FreeVdIntervalMin, UserInfoModel.Instance.FreeVdIntervalMax);
+            PlayDataManager.FreeTimeStamp = DateUtils.GetCurTimeStamp() + interval;
             FreeVideoTimeup();
             StartCoroutine(FreeCountOn());
             ++UserInfoModel.Instance.VideoHastimes;
@@ -212,7 +212,7 @@ public class ShopUIItems : MonoBehaviour
             {
                 _txtVideoTime.text = StringUtils.Format("{0}秒", t);
                 yield return WaitforUtils.WaitForSeconds(1f);
-                t = --t;
+                t--;
             } while (t > 0);
         }
 

@@ -39,7 +39,7 @@ public class ShopUIs : BaseUIForm
 
     private List<ShopUIItems> _lstShopItems = new List<ShopUIItems>();
     private MainUIs _mainUI;
-    private float _halfHeight;
+    private float _scrollHeight;
     private static Vector3 StayPos = Vector3.zero;
 
     public void BindListener()
@@ -110,7 +110,7 @@ public class ShopUIs : BaseUIForm
         InitShopPnl();
 
         StartCoroutine(GetHeight());
-        _halfHeight = _traItemPanel.rect.height;
+        _scrollHeight = _traItemPanel.rect.height;
 
         _txtBtc.text = StringUtils.Format("<size=21>BTC</size> {0}", UserInfoModel.Instance.TodayBTC);
     }
@@ -135,17 +135,17 @@ public class ShopUIs : BaseUIForm
     private IEnumerator GetHeight()
     {
         yield return WaitforUtils.WaitFrame;
-        _halfHeight = _traItemPanel.rect.height - _traViewPort.rect.height;
+        _scrollHeight = _traItemPanel.rect.height - _traViewPort.rect.height;
     }
 
-    int t = 0;
+    int _frameCount = 0;
     public void Update()
     {
-        if (t >= 2)
+        if (_frameCount >= 2)
         {
-            if ((_traItemPanel.localPosition.y / _halfHeight) >= 0.9)
+            if ((_traItemPanel.localPosition.y / _scrollHeight) >= 0.9)
             {
-                _cgBoat.alpha = ((0.1f - (1 - ((_traItemPanel.localPosition.y / _halfHeight)))) * 10);
+                _cgBoat.alpha = ((0.1f - (1 - ((_traItemPanel.localPosition.y / _scrollHeight)))) * 10);
             }
             else
             {
@@ -154,9 +154,9 @@ public class ShopUIs : BaseUIForm
                     _cgBoat.alpha = 0;
                 }
             }
-            t = 0;
+            _frameCount = 0;
         }
-        t++;
+        _frameCount++;
     }
 
     protected void OnDestroy()

@@ -196,9 +196,9 @@ public class TaskItems : MonoBehaviour
 
                 if (_model.RewardType == RewardCoin)
                 {
-                    var getui = UIGF.UIManager.Instance.OpenUiForm<RewardGetUI2s>();
+                    var rewardUI = UIGF.UIManager.Instance.OpenUiForm<RewardGetUI2s>();
                     UserInfoModel.Instance.AddCoins(_model.RewardCount);
-                    getui.SetUIProperties(RewardUIType.NormalCoin, _model.RewardCount, UserInfoModel.Instance.CurDiamonds, true, TaskDoubleCallback, false, 0);
+                    rewardUI.SetUIProperties(RewardUIType.NormalCoin, _model.RewardCount, UserInfoModel.Instance.CurDiamonds, true, TaskDoubleCallback, false, 0);
                 }
                 else
                 {

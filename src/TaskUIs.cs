@@ -147,7 +147,7 @@ public class TaskUIs : BaseUIForm
             LogUtils.LogError(e.Message, true);
         }
 
-        var isClick = false;
+        var hasReceivable = false;
         //daily task
         if (allTasks != null && allTasks[0]!= null)
         {
@@ -155,7 +155,7 @@ public class TaskUIs : BaseUIForm
             {
                 if (task.TryGetInt("status", 0) == TaskItems.Arrived)
                 {
-                    isClick = true;
+                    hasReceivable = true;
                     break;
                 }
             }
@@ -165,7 +165,7 @@ public class TaskUIs : BaseUIForm
 
         if (mainui)
         {
-            mainui.SetTaskTip(isClick);
+            mainui.SetTaskTip(hasReceivable);
         }
     }
 
@@ -359,10 +359,10 @@ public class TaskUIs : BaseUIForm
             {
                 if (_lstTaskItems[i].Type == TaskItems.TypeTask)
                 {
-                    var find = JsonUtils.MatchJsonDataByKey(data, _lstTaskItems[i]._id.ToString(), "id")[0];
-                    var isDouble = find.TryGetBool("double");
-                    var number = find.TryGetString("number").ToLower().Equals("false") ? 0 : int.Parse(find.TryGetString("number"));
-                    var status = find.TryGetInt("status", 0);
+                    var taskData = JsonUtils.MatchJsonDataByKey(data, _lstTaskItems[i]._id.ToString(), "id")[0];
+                    var isDouble = taskData.TryGetBool("double");
+                    var number = taskData.TryGetString("number").ToLower().Equals("false") ? 0 : int.Parse(taskData.TryGetString("number"));
+                    var status = taskData.TryGetInt("status", 0);
                     _lstTaskItems[i].SetData(isDouble, number, status);
                     _lstTaskItems[i].RewardCount = _dictTaskModel[_lstTaskItems[i]._id].RewardCount;
                 }
@@ -379,8 +379,8 @@ public class TaskUIs : BaseUIForm
             {
                 if (_lstTaskItems[i].Type == TaskItems.TypeAchivement)
                 {
-                    var find = JsonUtils.MatchJsonDataByKey(data, _lstTaskItems[i]._id.ToString(), "id")[0];
-                    var status = find.TryGetInt("status", 0);
+                    var taskData = JsonUtils.MatchJsonDataByKey(data, _lstTaskItems[i]._id.ToString(), "id")[0];
+                    var status = taskData.TryGetInt("status", 0);
                     _lstTaskItems[i].SetData(status);
                 }
             }
