@@ -431,7 +431,7 @@ public class StartUIs : MonoBehaviour
         }
         else
         {
-            UIGF.UIManager.Instance.OpenUiForm<WXBindPhoneUI>().SetPropertie(Login_after_bind);
+            UIGF.UIManager.Instance.OpenUiForm<WXBindPhoneUI>().SetProperties(Login_after_bind);
         }
     }
     

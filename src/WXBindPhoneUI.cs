@@ -41,7 +41,7 @@ public class WXBindPhoneUI : UIGF.BaseUIForm
         _loginCallback = null;
         StartCoroutine(ResumeTime());
     }
-    public void SetPropertie(Action action) {
+    public void SetProperties(Action action) {
         _traPanel.gameObject.SetActive(true);
         Sequence seq = DOTween.Sequence();
         seq.Append(_traPanel.DOScale(1.2f, 0.1f));
