@@ -70,7 +70,7 @@ public class TaskUI_SignItems : MonoBehaviour
             _txtRdCount.text = ("神秘大礼");
         }
 
-        if ((int)ItemStatus >= (int)SignStatus.Reach)
+        if (ItemStatus >= SignStatus.Reach)
         {
             _txtDays.text = "已签";
         }
