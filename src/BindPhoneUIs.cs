@@ -66,11 +66,11 @@ public class BindPhoneUIs : BaseUIForm
         _way = way;
         _objBind.SetActive(way == WayBind);
         _objLogin.SetActive(way == WayLogin);
-        if (way == 0)
+        if (way == WayBind)
         {
             _txtBtn.text = "绑 定";
         }
-        else if (way == 1)
+        else if (way == WayLogin)
         {
             _txtBtn.text = "登 录";
         }
@@ -108,10 +108,10 @@ public class BindPhoneUIs : BaseUIForm
 
     void PhoneCodeCallback(UnityWebRequest uwr)
     {
-        string responseXml = uwr.downloadHandler.text;
+        string responseText = uwr.downloadHandler.text;
         try
         {
-            JsonData rootData = LitJson.JsonMapper.ToObject(responseXml);
+            JsonData rootData = LitJson.JsonMapper.ToObject(responseText);
             if (NetworkUtils.ValidateResponse(ref rootData))
             {
                 rootData = rootData["data"];
@@ -152,7 +152,7 @@ public class BindPhoneUIs : BaseUIForm
             param.Add("phone", _ifPhone.text);
             param.Add("code", _ifCode.text);
             param.Add("device", ChannelUtils.GetPlatformString());
-            param.Add("version", "1.0.20");
+            param.Add("version", ConstantUtils.Version);
             WWWForm formData = NetworkUtils.GetParamSrc(StartUIs.AddExtraParams(param));
             NetworkUtils.SendHttpPostRequest("https://api.game.example/api/user/login", formData, _loginCallback);
         }
@@ -160,11 +160,11 @@ public class BindPhoneUIs : BaseUIForm
 
     void BindPhoneCallback(UnityWebRequest uwr)
     {
-        string responseXml = uwr.downloadHandler.text;
+        string responseText = uwr.downloadHandler.text;
 
         try
         {
-            JsonData rootData = LitJson.JsonMapper.ToObject(responseXml);
+            JsonData rootData = LitJson.JsonMapper.ToObject(responseText);
             if(NetworkUtils.ValidateResponse(ref rootData))
             {
                 UserInfoModel.Instance.Phone = _ifPhone.text;
@@ -194,7 +194,7 @@ public class BindPhoneUIs : BaseUIForm
         else
         {
             _isCodeCD = true;
-            _txtCounter.text = ((long)(remainTime)).ToString() + "s";
+            _txtCounter.text = remainTime.ToString() + "s";
             do
             {
                 yield return WaitforUtils.WaitForSecondsRealtime(1);

@@ -37,7 +37,7 @@ public class MineItems : MonoBehaviour
     }
     private MineUIs _ui;
     public int _id = 0;
-    private ComputeStringInt rewardCount = (ComputeStringInt)"0";
+    private ComputeStringInt rewardCount = "0";
     private MineModel _model;
     private bool _isDouble;
 
@@ -138,10 +138,10 @@ public class MineItems : MonoBehaviour
         Dictionary<string, string> paras = new Dictionary<string, string>();
         paras.Add("uid", UserInfoModel.Instance.UserId);
         paras.Add("id", _model.Id.ToString());
-        NetworkUtils.SendHttpPostRequest("https://api.example/api/mining/pick", NetworkUtils.GetParamSrc(paras), RequestMineSuccess);
+        NetworkUtils.SendHttpPostRequest("https://api.example/api/mining/pick", NetworkUtils.GetParamSrc(paras), RequestMineCallback);
     }
 
-    void RequestMineSuccess(UnityWebRequest uwr)
+    void RequestMineCallback(UnityWebRequest uwr)
     {
         string json = uwr.downloadHandler.text;
         bool success = false;
@@ -193,7 +193,7 @@ public class MineItems : MonoBehaviour
     void AdCallBack(bool isCom)
     {
         RewardGetUI2s ui = UIGF.UIManager.Instance.OpenUiForm<RewardGetUI2s>();
-        if (_model.RewardType == 1)
+        if (_model.RewardType == RewardCoin)
         {
             ui.SetUIProperties(RewardUIType.NormalCoin, rewardCount, UserInfoModel.Instance.CurDiamonds, true, RequestReceive);
         }
@@ -230,23 +230,23 @@ public class MineItems : MonoBehaviour
         if (success)
         {
             ThirdPartySdkManager.Instance.UmengCollect(Anlytics.Click_collect_minerals);
-            if (_model.RewardType == 1)
+            if (_model.RewardType == RewardCoin)
             {
                 UserInfoModel.Instance.AddCoins(rewardCount);
             }
             else
             {
-                UserInfoModel.Instance.AddDiamonds(int.Parse((string)rewardCount));
+                UserInfoModel.Instance.AddDiamonds(int.Parse(rewardCount));
             }
             if (_isDouble)
             {
-                if (_model.RewardType == 1)
+                if (_model.RewardType == RewardCoin)
                 {
                     UserInfoModel.Instance.AddCoins(rewardCount);
                 }
                 else
                 {
-                    UserInfoModel.Instance.AddDiamonds(int.Parse((string)rewardCount));
+                    UserInfoModel.Instance.AddDiamonds(int.Parse(rewardCount));
                 }
                 TipsManager.Instance.OpenTips("已获得翻倍奖励");
             }

@@ -196,13 +196,13 @@ public class TaskItems : MonoBehaviour
 
                 if (_model.RewardType == RewardCoin)
                 {
-                    var getui = UIGF.UIManager.Instance.OpenUiForm<RewardGetUI2s>();
+                    var rewardUI = UIGF.UIManager.Instance.OpenUiForm<RewardGetUI2s>();
                     UserInfoModel.Instance.AddCoins(_model.RewardCount);
-                    getui.SetUIProperties(RewardUIType.NormalCoin, _model.RewardCount, UserInfoModel.Instance.CurDiamonds, true, TaskDoubleCallback, false, 0);
+                    rewardUI.SetUIProperties(RewardUIType.NormalCoin, _model.RewardCount, UserInfoModel.Instance.CurDiamonds, true, TaskDoubleCallback, false, 0);
                 }
                 else
                 {
-                    UserInfoModel.Instance.AddDiamonds(int.Parse((string)_model.RewardCount));
+                    UserInfoModel.Instance.AddDiamonds(int.Parse(_model.RewardCount));
 
                     if (_model.Type == TypeAchivement)
                     {
@@ -257,11 +257,11 @@ public class TaskItems : MonoBehaviour
                 {
                     if (_isThird)
                     {
-                        UserInfoModel.Instance.AddDiamonds(int.Parse((string)(_model.RewardCount*2)));
+                        UserInfoModel.Instance.AddDiamonds(int.Parse(_model.RewardCount*2));
                     }
                     else
                     {
-                        UserInfoModel.Instance.AddDiamonds(int.Parse((string)_model.RewardCount));
+                        UserInfoModel.Instance.AddDiamonds(int.Parse(_model.RewardCount));
                     }
                 }
             }

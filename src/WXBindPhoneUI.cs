@@ -41,7 +41,7 @@ public class WXBindPhoneUI : UIGF.BaseUIForm
         _loginCallback = null;
         StartCoroutine(ResumeTime());
     }
-    public void SetPropertie(Action action) {
+    public void SetProperties(Action action) {
         _traPanel.gameObject.SetActive(true);
         Sequence seq = DOTween.Sequence();
         seq.Append(_traPanel.DOScale(1.2f, 0.1f));
@@ -56,9 +56,9 @@ public class WXBindPhoneUI : UIGF.BaseUIForm
                 _isCodeCD = true;
                 StartCoroutine(SetCodeCoolDown());
                 _codePhone = _ifPhone.text;
-                Dictionary<string, string> jsonData = new Dictionary<string, string>();
-                jsonData.Add("phone", _ifPhone.text);
-                Utils.NetworkUtils.SendHttpPostRequest("https://game-api.example/api/sms/index", Utils.NetworkUtils.GetParamSrc(jsonData), PhoneCodeCallback, true, null, 20);
+                Dictionary<string, string> args = new Dictionary<string, string>();
+                args.Add("phone", _ifPhone.text);
+                Utils.NetworkUtils.SendHttpPostRequest("https://game-api.example/api/sms/index", Utils.NetworkUtils.GetParamSrc(args), PhoneCodeCallback, true, null, 20);
             }
         }
         else
