@@ -332,12 +332,12 @@ public class MainUIs : BaseUIForm
         {
             var jd = AssetManager.Instance.GetCommonJsonByPath("Event");
             int curWeight = UnityEngine.Random.Range(0, 10000);
-            int curWeighatCount = 0;
+            int curWeightCount = 0;
             int curIndex = 0;
             for (int i = 0; i < jd.Count; i++)
             {
-                curWeighatCount += JsonExtension.TryGetInt(jd[i], "Weight");
-                if (curWeight <= curWeighatCount)
+                curWeightCount += JsonExtension.TryGetInt(jd[i], "Weight");
+                if (curWeight <= curWeightCount)
                 {
                     curIndex = i;
                     break;
@@ -680,7 +680,7 @@ public class MainUIs : BaseUIForm
 		_lstAllItems[pos].SetLevel(0);
     }
 
-    void BuyFishCallback_shop(UnityWebRequest uwr,string lv, string pe)
+    void BuyFishCallback_shop(UnityWebRequest uwr,string levelAndPos, string priceText)
     {
         bool isBuySuccess = false;
         string newFishId = "";
@@ -700,9 +700,9 @@ public class MainUIs : BaseUIForm
         }
         if (isBuySuccess)
         {
-            var splitStr = lv.Split('#');
+            var splitStr = levelAndPos.Split('#');
             int level = int.Parse(splitStr[0]);
-			ComputeStringInt price = new ComputeStringInt(pe) ;
+			ComputeStringInt price = new ComputeStringInt(priceText) ;
 			var index = int.Parse(splitStr[1]);
             _lstAllItems[index].SetLevel(level);
             FishModel model = GameMainManager.Instance.GetFishModelById(level);
@@ -741,8 +741,8 @@ public class MainUIs : BaseUIForm
         else
         {
             //恢复
-            UserInfoModel.Instance.AddCoins(new ComputeStringInt(pe));
-            var splitStr = lv.Split('#');
+            UserInfoModel.Instance.AddCoins(new ComputeStringInt(priceText));
+            var splitStr = levelAndPos.Split('#');
             var id = int.Parse(splitStr[1]);
             _lstAllItems[id].SetLevel(0);
         }
@@ -776,9 +776,7 @@ public class MainUIs : BaseUIForm
 
         if (isBuySuccess)
         {
-            var index = posIndex;
-
-            _lstAllItems[index].SetLevel(_imBuyLevel);
+            _lstAllItems[posIndex].SetLevel(_imBuyLevel);
             FishModel model = GameMainManager.Instance.GetFishModelById(_imBuyLevel);
             model.fishId = newFishId;
             if (UserInfoModel.Instance.HistoryBuyCount.ContainsKey(_imBuyLevel))
@@ -792,9 +790,9 @@ public class MainUIs : BaseUIForm
             Image tmp = Instantiate(_prefTmpBuyAnimation, _itemPanel);
             tmp.sprite = model.normalSpr;
             tmp.transform.localPosition = _buyBtnPos;
-            tmp.transform.DOLocalMove(_lstAllItems[index].transform.localPosition, 0.2f).onComplete += () =>
+            tmp.transform.DOLocalMove(_lstAllItems[posIndex].transform.localPosition, 0.2f).onComplete += () =>
             {
-                _lstAllItems[index].SetData(model, FishItemType.Game);
+                _lstAllItems[posIndex].SetData(model, FishItemType.Game);
                 Destroy(tmp.gameObject);
                 RecordFishPos();
             };
@@ -814,15 +812,13 @@ public class MainUIs : BaseUIForm
         TaskUIs.CheckTaskStatus();
     }
 
-    public void GetGiftFish(int posIndx, string fishId, int level)
+    public void GetGiftFish(int posIndex, string fishId, int level)
     {
-        var index = posIndx;
-
-        _lstAllItems[index].SetLevel(_imBuyLevel);
+        _lstAllItems[posIndex].SetLevel(_imBuyLevel);
         FishModel model = GameMainManager.Instance.GetFishModelById(level);
         model.fishId = fishId;
-        _lstAllItems[index].SetData(model, FishItemType.Game);
-        ReleaseEventPos(posIndx);
+        _lstAllItems[posIndex].SetData(model, FishItemType.Game);
+        ReleaseEventPos(posIndex);
     }
 
 	private void ImmediatelyBuyClick(GameObject go)
@@ -906,12 +902,12 @@ public class MainUIs : BaseUIForm
         }
     }
 
-    void BuyFishShopFail(UnityWebRequest uwr,string a, string b)
+    void BuyFishShopFail(UnityWebRequest uwr,string levelAndPos, string priceText)
     {
-        var splitStr = a.Split('#');
+        var splitStr = levelAndPos.Split('#');
         var id = int.Parse(splitStr[1]);
         _lstAllItems[id].SetLevel(0);
-        UserInfoModel.Instance.AddCoins(new ComputeStringInt(b));
+        UserInfoModel.Instance.AddCoins(new ComputeStringInt(priceText));
     }
 
     private void SellClick(GameObject go)
@@ -1172,11 +1168,11 @@ public class MainUIs : BaseUIForm
                         int id1 = _selIndex;
                         int id2 = fishIndex;
                         _combineLimit = true;
-                        int newLvel = _lstAllItems[_selIndex].Level + 1;
-                        if (newLvel <= GameMainManager.Instance.GetLevelMax())
+                        int newLevel = _lstAllItems[_selIndex].Level + 1;
+                        if (newLevel <= GameMainManager.Instance.GetLevelMax())
                         {
-                            CombineFishRequest("" + _lstAllItems[_selIndex].FishId, "" + _lstAllItems[fishIndex].FishId, "" + newLvel,
-                                (newLvel > UserInfoModel.Instance.MaxFishLevel), id1, id2);
+                            CombineFishRequest("" + _lstAllItems[_selIndex].FishId, "" + _lstAllItems[fishIndex].FishId, "" + newLevel,
+                                (newLevel > UserInfoModel.Instance.MaxFishLevel), id1, id2);
                         }
                         else
                         {
@@ -1416,11 +1412,11 @@ public class MainUIs : BaseUIForm
             if (NetworkUtils.ValidateResponse(ref data))
             {
                 data = data["data"];
-                long beginTIme = JsonExtension.TryGetLong(data, "stime");
-                long endTIme = JsonExtension.TryGetLong(data, "etime");
+                long beginTime = JsonExtension.TryGetLong(data, "stime");
+                long endTime = JsonExtension.TryGetLong(data, "etime");
                 int bonusEarning = JsonExtension.TryGetInt(data, "bonusEarning");
                 int pos2 = FindEmptyPos();
-                _lstAllItems[pos2].SetData(null, FishItemType.Bonus, endTIme, bonusEarning);
+                _lstAllItems[pos2].SetData(null, FishItemType.Bonus, endTime, bonusEarning);
             }
         }
         catch (System.Exception e)
@@ -1610,7 +1606,7 @@ public class MainUIs : BaseUIForm
 
     }
 
-    void FishRunCallback(UnityWebRequest uwr, int idnex)
+    void FishRunCallback(UnityWebRequest uwr, int index)
     {
         try
         {
@@ -1620,19 +1616,19 @@ public class MainUIs : BaseUIForm
             {
                 if (UpdateArrow(true))
                 {
-                    _lstAllItems[idnex].SetRunStatu(true);
+                    _lstAllItems[index].SetRunStatu(true);
                     var item = Instantiate(_prefMainItem, _pathPanel);
                     item.transform.localPosition = _startPos;
-                    var model = GameMainManager.Instance.GetFishModelById(_lstAllItems[idnex].Level);
+                    var model = GameMainManager.Instance.GetFishModelById(_lstAllItems[index].Level);
                     item.SetData(model, FishItemType.Run);
-                    _dictRuningFish.Add(idnex, item);
+                    _dictRuningFish.Add(index, item);
                     int scaleRun = UserInfoModel.Instance.SpeedUpTime > 0 ? 2 : 1;
                     item.IsOnSpeedup = scaleRun == 2;
                     Tween tween = item.transform.DOLocalPath(_lstPath, model.intervalSec / scaleRun, PathType.CatmullRom, PathMode.Sidescroller2D)
                     .SetOptions(true).SetLookAt(0.01f).SetEase(Ease.Linear).SetLoops(-1);
                     tween.onWaypointChange = (s) =>
                     {
-                        ItemOnTerminal(s, idnex);
+                        ItemOnTerminal(s, index);
                     };
                     if (_teaching != null)
                     {
@@ -1770,11 +1766,11 @@ public class MainUIs : BaseUIForm
 
             if (!_lstCoinGetTxts[i].gameObject.activeSelf)
             {
-                var _txt = _lstCoinGetTxts[i];
-                var tra = _txt.transform;
+                var txt = _lstCoinGetTxts[i];
+                var tra = txt.transform;
                 tra.localPosition = _prefTextCoinGet.transform.localPosition + _coinTxtOffsetY * i;
-                _txt.text = coinCounts;
-                _txt.gameObject.SetActive(true);
+                txt.text = coinCounts;
+                txt.gameObject.SetActive(true);
                 int j = i;
                 if (!_lstCoinTxtAnim[i].playedOnce)
                 {
@@ -1850,14 +1846,14 @@ public class MainUIs : BaseUIForm
         }
     }
 
-    public bool CompleteTeach(int l)
+    public bool CompleteTeach(int step)
     {
         _btnSkip.SetActive(false);
-        if (l == 1)
+        if (step == 1)
         {
             _teachA.SetActive(false);
         }
-        else if(l == 2)
+        else if(step == 2)
         {
             if (_teachB.activeSelf)
             {
