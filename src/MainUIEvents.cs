@@ -37,7 +37,7 @@ public class MainUIEvents : MonoBehaviour
 
     public void GenerateEvent()
     {
-        if (UserInfoModel.Instance.MaxFishLevel < 3)
+        if (UserInfoModel.Instance.MaxFishLevel < MainUIUserInfos.EventLevelMin)
         {
             return;
         }
@@ -73,7 +73,7 @@ public class MainUIEvents : MonoBehaviour
                 eventCount = 1;
             }
             //未解锁
-            if (UserInfoModel.Instance.MaxFishLevel < 3)
+            if (UserInfoModel.Instance.MaxFishLevel < MainUIUserInfos.EventLevelMin)
             {
                 _eventTimeRuning = true;
             }
@@ -96,7 +96,7 @@ public class MainUIEvents : MonoBehaviour
 
     void Update()
     {
-        if (UserInfoModel.Instance.MaxFishLevel < 3)
+        if (UserInfoModel.Instance.MaxFishLevel < MainUIUserInfos.EventLevelMin)
         {
             return;
         }

@@ -201,7 +201,7 @@ public class MainUIs : BaseUIForm
             _inviteBtn.SetActive(false);
         }
         _honorBtn.SetActive(false);
-        _speedBtn.SetActive(UserInfoModel.Instance.MaxFishLevel >= 3);
+        _speedBtn.SetActive(UserInfoModel.Instance.MaxFishLevel >= MainUIUserInfos.SpeedLevelMin);
         if (UserInfoModel.IsInCheck)
         {
             _speedBtn.SetActive(true);
@@ -548,7 +548,7 @@ public class MainUIs : BaseUIForm
 
     public void InitRaceArrow()
     {
-        for (int i = 0; i < 10; i++)
+        for (int i = 0; i < ConstantUtils.MAX_ARROW_COUNT; i++)
         {
             var item = Instantiate(_prefArrow, _startPanel);
             _lstArrows.Add(item);
@@ -1306,13 +1306,13 @@ public class MainUIs : BaseUIForm
                 else
                 {
 
-					if (level == 3 && UserInfoModel.Instance.MaxFishLevel == 2 && !UserInfoModel.IsInCheck)
+					if (level == MainUIUserInfos.SpeedLevelMin && UserInfoModel.Instance.MaxFishLevel == 2 && !UserInfoModel.IsInCheck)
 					{
 						_speedBtn.SetActive(true);
 						_teachB.SetActive(true);
 						_btnSkip.SetActive(true);
 					}
-					else if (level == 4 && UserInfoModel.Instance.MaxFishLevel == 3 && !UserInfoModel.IsInCheck)
+					else if (level == MainUIUserInfos.MineLevelMin && UserInfoModel.Instance.MaxFishLevel == 3 && !UserInfoModel.IsInCheck)
 					{
 						_btnSkip.SetActive(true);
 						_teachA.SetActive(true);
@@ -1931,10 +1931,10 @@ public class MainUIs : BaseUIForm
             _chestThird = JsonExtension.TryGetBool(jdChest, "third");
                chestRewardCount = JsonExtension.TryGetString(jdChest, "reward");
             _chestRewardType = JsonExtension.TryGetInt(jdChest, "type");
-            if(_chestRewardType == 1)
+            if(_chestRewardType == ChestRewardUI.RewardType_Diamond)
                 userInfo.AddDiamonds((int)float.Parse(chestRewardCount));
 
-			if (float.Parse(chestRewardCount) >= 1000 && _chestRewardType == 2)
+			if (float.Parse(chestRewardCount) >= 1000 && _chestRewardType == ChestRewardUI.RewardType_Bx)
 			{
 				UIManager.Instance.OpenUiForm<ChestRewardUI>().SetProperties(_chestRewardType, chestRewardCount, false, true, _chestThird);
 			}
@@ -1972,7 +1972,7 @@ public class MainUIs : BaseUIForm
             {
                 ThirdPartySdkManager.Instance.UmengCollect(Anlytics.Click_Treasure_chest_2X);
                 TipsManager.Instance.OpenTips("已获得翻倍奖励");
-                if (_chestRewardType == 1)
+                if (_chestRewardType == ChestRewardUI.RewardType_Diamond)
                 {
                     _chestRewardType = JsonExtension.TryGetInt(jd["data"], "type");
                     chestRewardCount = JsonExtension.TryGetString(jd["data"], "reward");
