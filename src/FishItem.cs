@@ -197,8 +197,8 @@ public class FishItem : MonoBehaviour
             // Integer rate per second, which needs AllSec to be nonzero. With BonusDia 600, AllSec
             // 300 and 120 seconds left, the rate is 2, the shown amount starts at (300-120)*2 =
             // 360 and reaches 600 when sec hits 0.
-            int interva = BonusDia / AllSec;
-            float curCash = (AllSec - sec) * interva;
+            int cashPerSec = BonusDia / AllSec;
+            float curCash = (AllSec - sec) * cashPerSec;
             while (sec > 0)
             {
                 // Only diamond bonuses show the rolling amount; digit rewards leave _txtCash
@@ -207,7 +207,7 @@ public class FishItem : MonoBehaviour
                     _txtCash.text = StringUtils.Format("{0}", curCash);
                 yield return WaitforUtils.WaitForSeconds(1);
                 sec--;
-                curCash += interva;
+                curCash += cashPerSec;
             }
         }
 
@@ -242,8 +242,8 @@ public class FishItem : MonoBehaviour
             {
                 jd = jd["data"];
                 string digitEarning = jd.TryGetString("digitEarning");
-                int digitf = jd.TryGetInt("candyEarning");
-                UIManager.Instance.OpenUiForm<RewardGetUI2s>().SetBonusProperties_reward(RewardUIType.DigitBonus, digitEarning, digitf, _digitType);
+                int candyEarning = jd.TryGetInt("candyEarning");
+                UIManager.Instance.OpenUiForm<RewardGetUI2s>().SetBonusProperties_reward(RewardUIType.DigitBonus, digitEarning, candyEarning, _digitType);
                 Clear();
                 if (digitEarning != "0")
                 {
