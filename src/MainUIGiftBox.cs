@@ -51,18 +51,18 @@ public class MainUIGiftBox : MonoBehaviour
 
     private void RequestGetGiftCall(UnityWebRequest uwr)
     {
-        bool valiedate = false;
+        bool isValid = false;
         int diamondCount = 0;
-        string NewFishId = "";
-        int fishCount = 0;
+        string newFishId = "";
+        int fishLevel = 0;
         try
         {
             JsonData jsonData = JsonMapper.ToObject(uwr.downloadHandler.text);
-            valiedate = NetworkUtils.ValidateResponse(ref jsonData);
-            if (valiedate)
+            isValid = NetworkUtils.ValidateResponse(ref jsonData);
+            if (isValid)
             {
                 jsonData = jsonData["data"];
-                NewFishId = jsonData.TryGetString("newFishId");
+                newFishId = jsonData.TryGetString("newFishId");
                 int type = jsonData.TryGetInt("type");
                 if (type == 2)
                 {
@@ -70,7 +70,7 @@ public class MainUIGiftBox : MonoBehaviour
                 }
                 else if (type == 1)
                 {
-                    fishCount = jsonData.TryGetInt("giftNum");
+                    fishLevel = jsonData.TryGetInt("giftNum");
                 }
             }
         }
@@ -79,12 +79,12 @@ public class MainUIGiftBox : MonoBehaviour
             LogUtils.LogError(ex.Message, true);
         }
 
-        if (valiedate)
+        if (isValid)
         {
             var mainUI = UIGF.UIManager.Instance.GetExistsUiForm<MainUIs>();
-            if (!string.IsNullOrEmpty(NewFishId) && NewFishId.ToLower() != "0")
+            if (!string.IsNullOrEmpty(newFishId) && newFishId.ToLower() != "0")
             {
-                mainUI.GetGiftFish(_giftData.PosIndex, NewFishId, fishCount);
+                mainUI.GetGiftFish(_giftData.PosIndex, newFishId, fishLevel);
             }
             else
             {
