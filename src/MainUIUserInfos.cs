@@ -134,28 +134,28 @@ public class MainUIUserInfos : MonoBehaviour
 
     public void GetClick(GameObject go)
     {
-        RedEnvelopUIs ui = UIGF.UIManager.Instance.OpenUiForm<RedEnvelopUIs>();
+        UIGF.UIManager.Instance.OpenUiForm<RedEnvelopUIs>();
     }
 
     public void CashClick(GameObject go)
     {
-        CashUIs ui = UIGF.UIManager.Instance.OpenUiForm<CashUIs>();
+        UIGF.UIManager.Instance.OpenUiForm<CashUIs>();
     }
 
     public void MiningClick(GameObject go)
     {
-        MineUIs ui = UIGF.UIManager.Instance.OpenUiForm<MineUIs>();
+        UIGF.UIManager.Instance.OpenUiForm<MineUIs>();
         _main.CompleteTeach(1);
     }
 
     public void LottoryClick(GameObject go)
     {
-        LotteryUIs ui = UIGF.UIManager.Instance.OpenUiForm<LotteryUIs>();
+        UIGF.UIManager.Instance.OpenUiForm<LotteryUIs>();
     }
 
     public void SetupClick(GameObject go)
     {
-        SetupUIs ui = UIGF.UIManager.Instance.OpenUiForm<SetupUIs>();
+        UIGF.UIManager.Instance.OpenUiForm<SetupUIs>();
     }
 
     public void MsgClick(GameObject go)
@@ -171,7 +171,7 @@ public class MainUIUserInfos : MonoBehaviour
         {
             return;
         }
-        PersonalCenterUIs ui = UIGF.UIManager.Instance.OpenUiForm<PersonalCenterUIs>();
+        UIGF.UIManager.Instance.OpenUiForm<PersonalCenterUIs>();
     }
 
     public void RefreshIntervalGainText()
