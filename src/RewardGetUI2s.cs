@@ -336,11 +336,11 @@ public class RewardGetUI2s : BaseUIForm {
     /// </summary>
     /// <param name="isCom"></param>
     private void FreeWatchCallback(bool isCom) {
-        int offding = 0;
+        int delay = 0;
         if (UserInfoModel.Instance.FreeVdIntervalMax > 0) {
-            offding = UnityEngine.Random.Range(UserInfoModel.Instance.FreeVdIntervalMin, UserInfoModel.Instance.FreeVdIntervalMax);
+            delay = UnityEngine.Random.Range(UserInfoModel.Instance.FreeVdIntervalMin, UserInfoModel.Instance.FreeVdIntervalMax);
         }
-        PlayDataManager.FreeTimeStamp = DateUtils.GetCurTimeStamp() + offding;
+        PlayDataManager.FreeTimeStamp = DateUtils.GetCurTimeStamp() + delay;
         FreeVideoTimeup();
         StartCoroutine(FreeCountOn());
 
@@ -369,12 +369,12 @@ public class RewardGetUI2s : BaseUIForm {
     private IEnumerator FreeCountOn() {
         long time = PlayDataManager.FreeTimeStamp;
         if (time > 0 && time >= DateUtils.GetCurTimeStamp()) {
-            long cutTime = time - DateUtils.GetCurTimeStamp();
+            long restTime = time - DateUtils.GetCurTimeStamp();
             do {
-                _txtVideoTime.text = StringUtils.Format("下一次免费：{0}秒", cutTime);
+                _txtVideoTime.text = StringUtils.Format("下一次免费：{0}秒", restTime);
                 yield return WaitforUtils.WaitForSeconds(1);
-                cutTime--;
-            } while (cutTime > 0);
+                restTime--;
+            } while (restTime > 0);
         }
         _txtFreeGet.SetActive(true);
         _txtVideoTime.gameObject.SetActive(false);
@@ -442,9 +442,9 @@ public class RewardGetUI2s : BaseUIForm {
     /// <param name="uwr"></param>
     private void GetUploadRewardCallback(UnityWebRequest uwr) {
         try {
-            JsonData jj = JsonMapper.ToObject(uwr.downloadHandler.text);
-            if (NetworkUtils.ValidateResponse(ref jj)) {
-                UserInfoModel.Instance.VideoLeftTimes = jj["data"].TryGetInt("leftTimes", 0);
+            JsonData jd = JsonMapper.ToObject(uwr.downloadHandler.text);
+            if (NetworkUtils.ValidateResponse(ref jd)) {
+                UserInfoModel.Instance.VideoLeftTimes = jd["data"].TryGetInt("leftTimes", 0);
                 _txtVideoTimes.text = StringUtils.Format(VIDEO_WATCH,
                     UserInfoModel.Instance.VideoLeftTimes >= 0 ? UserInfoModel.Instance.VideoLeftTimes : 0);
             }
@@ -633,7 +633,7 @@ public class RewardGetUI2s : BaseUIForm {
             _txtFishTime.StartTime(stamp);
 
 
-            if (_digitType == 0) {
+            if (_digitType == DigitTypeReward.Diamond) {
                 _txtBonusTime.text = StringUtils.Format("可持续获得{0}分钟内平台广告收益分红", ((int)stamp - 10) / 60 + 1);
             }
             else {
@@ -726,8 +726,8 @@ public class RewardGetUI2s : BaseUIForm {
     }
 
     private void OfflineDoubleCall(UnityWebRequest uwr) {
-        JsonData jj = JsonMapper.ToObject(uwr.downloadHandler.text);
-        if (NetworkUtils.ValidateResponse(ref jj)) {
+        JsonData jd = JsonMapper.ToObject(uwr.downloadHandler.text);
+        if (NetworkUtils.ValidateResponse(ref jd)) {
             TipsManager.Instance.OpenTips("已获得翻倍奖励");
             UserInfoModel.Instance.AddCoins(UserInfoModel.Instance.OfflineEarning);
         }
