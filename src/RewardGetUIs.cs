@@ -397,7 +397,7 @@ public class RewardGetUIs : BaseUIForm
         {
             if (_isBonusDia)
             {
-                _txtRDCount.text = StringUtils.Format("x{0}（≈ {1}元）", normalCount, (normalCount / (ComputeStringInt)10000L));
+                _txtRDCount.text = StringUtils.Format("x{0}（≈ {1}元）", normalCount, (normalCount / 10000L));
             }
             else
             {
