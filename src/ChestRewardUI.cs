@@ -86,14 +86,14 @@ public class ChestRewardUI : BaseUIForm
         _txtVideoTimes.text = StringUtils.Format(VIDEO_WATCH, UserInfoModel.Instance.VideoLeftTimes >= 0 ? UserInfoModel.Instance.VideoLeftTimes : 0);
     }
 
-    public Rect CalcuAdViewRect(RectTransform a)
+    public Rect CalcuAdViewRect(RectTransform rectTransform)
     {
         Camera cam = Camera.main;
-        Matrix4x4 localTransform = _traAd.parent.localToWorldMatrix;
-        Vector2 minPoint = new Vector2(a.localPosition.x - a.rect.width / 2f, a.localPosition.y - a.rect.height * 0.5f);
-        Vector2 maxPoint = new Vector2(a.localPosition.x + a.rect.width / 2f, a.localPosition.y + a.rect.height / 2f);
-        minPoint = cam.WorldToScreenPoint(localTransform.MultiplyPoint(minPoint));
-        maxPoint = cam.WorldToScreenPoint(localTransform.MultiplyPoint(maxPoint));
+        Matrix4x4 matrix = _traAd.parent.localToWorldMatrix;
+        Vector2 minPoint = new Vector2(rectTransform.localPosition.x - rectTransform.rect.width / 2f, rectTransform.localPosition.y - rectTransform.rect.height * 0.5f);
+        Vector2 maxPoint = new Vector2(rectTransform.localPosition.x + rectTransform.rect.width / 2f, rectTransform.localPosition.y + rectTransform.rect.height / 2f);
+        minPoint = cam.WorldToScreenPoint(matrix.MultiplyPoint(minPoint));
+        maxPoint = cam.WorldToScreenPoint(matrix.MultiplyPoint(maxPoint));
         return new Rect((int)minPoint.x, (int)(Screen.height - maxPoint.y), (int)maxPoint.x, (int)(Screen.height - minPoint.y));
     }
 
@@ -152,15 +152,15 @@ public class ChestRewardUI : BaseUIForm
         Close();
     }
 
-    public void SetVideoDiamond(int count, Action<bool> _callback)
+    public void SetVideoDiamond(int count, Action<bool> callback)
     {
-        SetProperties(RewardType_Diamond, count.ToString(), false, false, false, _callback);
+        SetProperties(RewardType_Diamond, count.ToString(), false, false, false, callback);
         _btnVideo.SetActive(true);
     }
 
-    public void SetProperties(int rewardType, string count, bool isMayDouble, bool isJump, bool isMayTrible, Action<bool> _callback = null)
+    public void SetProperties(int rewardType, string count, bool isMayDouble, bool isJump, bool isMayTrible, Action<bool> callback = null)
     {
-        _doubleCallback = _callback;
+        _doubleCallback = callback;
         _objRDDiamond.SetActive(rewardType == RewardType_Diamond);
         _objRDNBx.SetActive(rewardType == RewardType_Bx);
         _objRDNBtc.SetActive(rewardType == RewardType_BTC);
