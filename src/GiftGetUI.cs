@@ -76,14 +76,14 @@ public class GiftGetUI : BaseUIForm
     {
         var overlayCamera = Camera.main;
         var parent = _traAd.parent;
-        var in3dSpace = parent.localToWorldMatrix;
+        var matrix = parent.localToWorldMatrix;
         
-        var minSize = new Vector2(rectTransform.localPosition.x - rectTransform.rect.width / 2.0f, rectTransform.localPosition.y - rectTransform.rect.height * 0.5f);
-        var maxSize = new Vector2(rectTransform.localPosition.x + rectTransform.rect.width / 2.0f, rectTransform.localPosition.y + rectTransform.rect.height / 2.0f);
+        var minPoint = new Vector2(rectTransform.localPosition.x - rectTransform.rect.width / 2.0f, rectTransform.localPosition.y - rectTransform.rect.height * 0.5f);
+        var maxPoint = new Vector2(rectTransform.localPosition.x + rectTransform.rect.width / 2.0f, rectTransform.localPosition.y + rectTransform.rect.height / 2.0f);
         
-        minSize = overlayCamera.WorldToScreenPoint(in3dSpace.MultiplyPoint(minSize));
-        maxSize = overlayCamera.WorldToScreenPoint(in3dSpace.MultiplyPoint(maxSize));
-        return new Rect((int)minSize.x, (int)(Screen.height - maxSize.y), (int)maxSize.x, (int)(Screen.height - minSize.y));
+        minPoint = overlayCamera.WorldToScreenPoint(matrix.MultiplyPoint(minPoint));
+        maxPoint = overlayCamera.WorldToScreenPoint(matrix.MultiplyPoint(maxPoint));
+        return new Rect((int)minPoint.x, (int)(Screen.height - maxPoint.y), (int)maxPoint.x, (int)(Screen.height - minPoint.y));
     }
 
 }

@@ -71,11 +71,11 @@ public class TShirtGetUI : UIGF.BaseUIForm {
     public Rect CalcuAdViewRect(RectTransform rect) {
         Camera cam = Camera.main;
         Matrix4x4 matrix = _traAd.parent.localToWorldMatrix;
-        Vector2 tl = new Vector2(rect.localPosition.x - rect.rect.width / 2, rect.localPosition.y - rect.rect.height * 0.5f);
-        Vector2 br = new Vector2(rect.localPosition.x + rect.rect.width / 2, rect.localPosition.y + rect.rect.height / 2);
-        tl = cam.WorldToScreenPoint(matrix.MultiplyPoint(tl));
-        br = cam.WorldToScreenPoint(matrix.MultiplyPoint(br));
+        Vector2 min = new Vector2(rect.localPosition.x - rect.rect.width / 2, rect.localPosition.y - rect.rect.height * 0.5f);
+        Vector2 max = new Vector2(rect.localPosition.x + rect.rect.width / 2, rect.localPosition.y + rect.rect.height / 2);
+        min = cam.WorldToScreenPoint(matrix.MultiplyPoint(min));
+        max = cam.WorldToScreenPoint(matrix.MultiplyPoint(max));
 
-        return new Rect((int)tl.x, (int)(Screen.height - br.y), (int)br.x, (int)(Screen.height - tl.y));
+        return new Rect((int)min.x, (int)(Screen.height - max.y), (int)max.x, (int)(Screen.height - min.y));
     }
 }
