@@ -31,9 +31,9 @@ public class ActivityUI : BaseUIForm
         _imgBtn.sprite = UserInfoModel.Instance.ActivityBtn;
         _imgBtn.SetNativeSize();
 
-        var dir = _imgBtn.transform.localPosition;
-        dir.x = 0;
-        _imgBtn.transform.localPosition = dir;
+        var pos = _imgBtn.transform.localPosition;
+        pos.x = 0;
+        _imgBtn.transform.localPosition = pos;
     }
 
     private void JoinClick(GameObject go)
@@ -47,7 +47,7 @@ public class ActivityUI : BaseUIForm
     }
     public void JugeOfflineReward()
     {
-        if(UserInfoModel.Instance.OfflineEarning > (ComputeStringInt)0 || UserInfoModel.Instance.ActivityRewardDiamond > 0)
+        if(UserInfoModel.Instance.OfflineEarning > 0 || UserInfoModel.Instance.ActivityRewardDiamond > 0)
         {
             ApplicationController.Instance.StartCoroutine(PopOfflineReward());
         }
@@ -61,10 +61,10 @@ public class ActivityUI : BaseUIForm
         {
             var ui = UIManager.Instance.OpenUiForm<RewardGetUI2s>();
             model.AddDiamonds(model.ActivityRewardDiamond);
-            ui.SetUIProperties(RewardUIType.Diamond_Invite, (ComputeStringInt)model.ActivityRewardDiamond, model.CurDiamonds, false, null);
+            ui.SetUIProperties(RewardUIType.Diamond_Invite, model.ActivityRewardDiamond, model.CurDiamonds, false, null);
             model.ActivityRewardDiamond = 0;
         }
-        else if(model.OfflineEarning > (ComputeStringInt)0)
+        else if(model.OfflineEarning > 0)
         {
             var ui = UIManager.Instance.OpenUiForm<RewardGetUI2s>();
             ui.SetUIProperties(RewardUIType.OffLine_Coin, model.OfflineEarning, model.CurDiamonds, true, OfflineDouble);     
@@ -82,26 +82,26 @@ public class ActivityUI : BaseUIForm
                                     NetworkUtils.GetParamSrc("uid", UserInfoModel.Instance.UserId),
                                     OfflineDoubleCall,false,uwr=> 
                                     { 
-                                        UserInfoModel.Instance.OfflineEarning = (ComputeStringInt)0;
+                                        UserInfoModel.Instance.OfflineEarning = 0;
                                     });
             
         }
         else
         {
-            UserInfoModel.Instance.OfflineEarning = (ComputeStringInt)0;
+            UserInfoModel.Instance.OfflineEarning = 0;
         }
         UIManager.Instance.CloseUiForm<RewardGetUI2s>();
     }
 
     void OfflineDoubleCall(UnityWebRequest uwr)
     {
-        string responseXml = uwr.downloadHandler.text;
-        JsonData rootData = LitJson.JsonMapper.ToObject(responseXml);
+        string responseText = uwr.downloadHandler.text;
+        JsonData rootData = LitJson.JsonMapper.ToObject(responseText);
         if (NetworkUtils.ValidateResponse(ref rootData))
         {
             TipsManager.Instance.OpenTips("已获得翻倍奖励");
             UserInfoModel.Instance.AddCoins(UserInfoModel.Instance.OfflineEarning);
         }
-        UserInfoModel.Instance.OfflineEarning = (ComputeStringInt)0;
+        UserInfoModel.Instance.OfflineEarning = 0;
     }
 }
