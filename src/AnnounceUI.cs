@@ -35,17 +35,17 @@ public class AnnounceUI : BaseUIForm
             ClosePointer(false);
         };
     }
-    public void SetProperties(AnnounceStatu statu,string ac,string title = "",int AutoCloseTime = 0)
+    public void SetProperties(AnnounceStatu statu,string content,string title = "",int autoCloseTime = 0)
     {
         _curStatu = statu;
         _txtButton.text = _curStatu == AnnounceStatu.Announce ? BtnAnnounceText : BtnMaintainText;
         _txtTitle.text = title;
-        _txtAnnounce.text = ac;
+        _txtAnnounce.text = content;
         if (statu == AnnounceStatu.Maintain)
             StartCoroutine(AutoExit());
 
-        if (statu == AnnounceStatu.Announce && AutoCloseTime > 0)
-            StartCoroutine(AutoClose(AutoCloseTime));
+        if (statu == AnnounceStatu.Announce && autoCloseTime > 0)
+            StartCoroutine(AutoClose(autoCloseTime));
         LayoutRebuilder.ForceRebuildLayoutImmediate(_txtAnnounce.rectTransform);
     }
 

@@ -34,18 +34,18 @@ public class JingyuIntro : MonoBehaviour
         }
     }
 
-    public void Open(string title, string ct, Action a = null)
+    public void Open(string title, string content, Action closeAction = null)
     {
         if (!string.IsNullOrEmpty(title))
         {
             _txtTitle.text = title;
-            _txtContent.text = ct;
+            _txtContent.text = content;
         }
 
         this.transform.GetChild(0).localScale = Vector3.zero;
         this.gameObject.SetActive(true);
         this.transform.GetChild(0).DOScale(1, 0.3f);
 
-        _closeAction = a;
+        _closeAction = closeAction;
     }
 }

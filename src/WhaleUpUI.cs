@@ -13,7 +13,7 @@ public class WhaleUpUI : UIGF.BaseUIForm
     [SerializeField] GameObject _MainBG;
     [SerializeField] Text _txtMain;
     [SerializeField] GameObject _objEffect;
-    string c2;
+    string _rewardContent;
     void BindListener() {
         UGUIEventListener.Get(_btnTeleport).onClick = TeleportClick;
         UGUIEventListener.Get(_btnAdventrue).onClick = (a) => { UIGF.UIManager.Instance.GetExistsUiForm<MainUIs>().GetServerBounsFish(); Close(); };
@@ -23,9 +23,9 @@ public class WhaleUpUI : UIGF.BaseUIForm
         base.Init();
         BindListener();
     }
-    public void SetContent(string c1, string c2) {
-        _txtMain.text = c1;
-        this.c2 = c2;
+    public void SetContent(string successContent, string rewardContent) {
+        _txtMain.text = successContent;
+        _rewardContent = rewardContent;
     }
     public override void Open()
     {
@@ -49,7 +49,7 @@ public class WhaleUpUI : UIGF.BaseUIForm
         _objComplete.SetActive(true);
         _btnAdventrue.SetActive(true);
         _btnTeleport.SetActive(false);
-        _txtMain.text = c2;
+        _txtMain.text = _rewardContent;
     }
     void OnDestroy() {
 
