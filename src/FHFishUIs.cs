@@ -127,21 +127,21 @@ public class FHFishUIs : BaseUIForm
         RefreshView();
     }
 
-    public void Five()
+    public void RefreshRadar()
     {
-        float a = 3.142f;
-        float Attack = _rd2_mine;//矿场
-        float Mage = _rd1_vd;//视频次数
-        float Strength = _rd3_fish;//鲲分红
-        float Agility = _rd4_pupil;//徒弟
-        float stamina = _rd5_divide;  //收益1%/888
+        float pi = 3.142f;
+        float mine = _rd2_mine;//矿场
+        float video = _rd1_vd;//视频次数
+        float fish = _rd3_fish;//鲲分红
+        float pupil = _rd4_pupil;//徒弟
+        float divide = _rd5_divide;  //收益1%/888
 
         List<Vector2> radarValues = new List<Vector2>();
-        radarValues.Add(new Vector2(Attack * (float)System.Math.Cos(0.1f * a), Attack * (float)System.Math.Sin(0.1f * a)));
-        radarValues.Add(new Vector2(0f, Mage));
-        radarValues.Add(new Vector2(-Strength * (float)System.Math.Cos(0.1f * a), Strength * (float)System.Math.Sin(0.1f * a)));
-        radarValues.Add(new Vector2(-Agility * (float)System.Math.Sin(0.2f * a), -Agility * (float)System.Math.Cos(0.2f * a)));
-        radarValues.Add(new Vector2(stamina * (float)System.Math.Sin(0.2f * a), -stamina * (float)System.Math.Cos(0.2f * a)));
+        radarValues.Add(new Vector2(mine * (float)System.Math.Cos(0.1f * pi), mine * (float)System.Math.Sin(0.1f * pi)));
+        radarValues.Add(new Vector2(0f, video));
+        radarValues.Add(new Vector2(-fish * (float)System.Math.Cos(0.1f * pi), fish * (float)System.Math.Sin(0.1f * pi)));
+        radarValues.Add(new Vector2(-pupil * (float)System.Math.Sin(0.2f * pi), -pupil * (float)System.Math.Cos(0.2f * pi)));
+        radarValues.Add(new Vector2(divide * (float)System.Math.Sin(0.2f * pi), -divide * (float)System.Math.Cos(0.2f * pi)));
 
         _imgPro.allPoints = radarValues;
     }
@@ -172,7 +172,7 @@ public class FHFishUIs : BaseUIForm
     private void ProgressClick(GameObject go)
     {
         _pnlProgress.SetActive(true);
-        Five();
+        RefreshRadar();
     }
 
     private void RecordClick(GameObject go)
