@@ -599,8 +599,7 @@ public class MainUIs : BaseUIForm
             pri = pri.ToComputeStringFloat() * priD;
         }
         pri = pri.TrimFloat();
-        var pricStrEveryM = MiscUtils.GetDataUnit(pri);
-        _txtPrice.text = pricStrEveryM;
+        _txtPrice.text = MiscUtils.GetDataUnit(pri);
         _txtLevel.text = "" + lv;
         _imBuyLevel = lv;
         _imBuyPrice = pri;
@@ -1034,8 +1033,6 @@ public class MainUIs : BaseUIForm
 
     public void ItemOnDown(GameObject go, PointerEventData eventData, int selIndex)
     {
-
-        var l = FindEmptyPos();
 
         if (_teaching != null)
         {
