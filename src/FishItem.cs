@@ -727,8 +727,8 @@ public class UserInfoModel
         // speedTime is either "false" or a timestamp. Any other text makes long.Parse throw. A
         // time already past becomes 0, so a nonzero SpeedUpTime always lies in the future at
         // login.
-        string temp = jd.TryGetString("speedTime");
-        SpeedUpTime = (temp.ToLower() == "false" ? 0 : long.Parse(temp));
+        string speedTime = jd.TryGetString("speedTime");
+        SpeedUpTime = (speedTime.ToLower() == "false" ? 0 : long.Parse(speedTime));
         if (SpeedUpTime <= DateUtils.GetCurTimeStamp())
         {
             SpeedUpTime = 0;
