@@ -1009,7 +1009,7 @@ public class ADManager : MonoBehaviour
     /// <summary>
     /// 加载悬浮广告
     /// </summary>
-    public void LoadBxmFloatView(int x, int y, int width, int height)
+    public void LoadBxmFloatView(int left, int top, int right, int bottom)
     {
         if (!IsOpenBXM)
         {
@@ -1023,7 +1023,7 @@ public class ADManager : MonoBehaviour
 
         if (nbObj != null)
         {
-            nbObj.Call("LoadBXMFloatview", ConstantUtils.BXMFloatviewID, x, y, width, height);
+            nbObj.Call("LoadBXMFloatview", ConstantUtils.BXMFloatviewID, left, top, right, bottom);
         }
 
     }
