@@ -159,11 +159,11 @@ public class ShareUIs : BaseUIForm
         _openAnim.PlayForward();
     }
 
-    private void SetShareImage2(Texture2D spr)
+    private void SetShareTexture(Texture2D texture)
     {
-        if (spr != null)
+        if (texture != null)
         {
-            _imgS.texture = spr;
+            _imgS.texture = texture;
         }
     }
 
